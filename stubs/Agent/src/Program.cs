@@ -24,7 +24,7 @@ namespace Agent
                     form.Add(new StringContent(args.Length > i + 3 ? args[i + 3].Replace("||", "\"") : ""), fields[i]);
                 foreach (string file in Directory.GetFiles(args[2], "*", SearchOption.AllDirectories).OrderBy(f => f))
                     form.Add(new ByteArrayContent(File.ReadAllBytes(file)), "files", Path.GetFileName(file));
-                HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, args[0].TrimEnd('/') + "/exchange/dicom/v1/request") { Content = form };
+                HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, args[0].TrimEnd('/') + "/api/request") { Content = form };
                 message.Headers.Add("token", args[1]);
                 HttpResponseMessage response = client.SendAsync(message).Result;
                 string text = response.Content.ReadAsStringAsync().Result;

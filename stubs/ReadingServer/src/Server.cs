@@ -105,13 +105,18 @@ namespace ReadingServer
             // RestFull joins "/exchange/..." to its base URL with another '/', so empty segments are dropped.
             string[] p = q.Url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             string path = string.Join("/", p);
+            // The program's URL_* resources put its calls under "api/"; RestFull's case calls and ucInterwork's
+            // attachment upload name the same requests by their own paths.
+            if (path.StartsWith("exchange/dicom/v1/request")) path = "api/request" + path.Substring(25);
+            else if (p.Length == 3 && p[0] == "attachment") path = string.Format("api/request/{0}/attachment/{1}", p[1], p[2]);
+            p = path.Split('/');
             NameValueCollection qs = q.QueryString;
             byte[] body;
             using (MemoryStream ms = new MemoryStream()) { q.InputStream.CopyTo(ms); body = ms.ToArray(); }
             string type = q.ContentType ?? "";
             JObject json = type.StartsWith("application/json") && body.Length > 0 ? JObject.Parse(Encoding.UTF8.GetString(body)) : new JObject();
 
-            if (method == "POST" && path == "login")
+            if (method == "POST" && path == "api/login")
             {
                 User u;
                 users.TryGetValue((string)json["userID"] ?? "", out u);
@@ -134,47 +139,46 @@ namespace ReadingServer
                 return;
             }
 
-            string id = p.Length > 1 && (p[0] == "attachment" || p[0] == "opinion") ? p[1]
-                      : p.Length > 4 && path.StartsWith("exchange/dicom/v1/request/") ? p[4] : null;
+            string id = p.Length > 2 && (p[1] == "request" || p[1] == "opinion") ? p[2] : null;
             Request r = id != null ? Find(id) : null;
-            if (method == "GET" && path == "user")
+            if (method == "GET" && path == "api/user")
             {
                 User u;
                 if (!users.TryGetValue(qs["email"] ?? "", out u)) u = user;
                 Reply(c, 200, new JObject { { "id", u.Id }, { "name", u.Name }, { "scu", u.Requestor }, { "licenseNo", u.LicenseNo } });
             }
-            else if (method == "GET" && path == "scu")
+            else if (method == "GET" && path == "api/scu")
             {
                 Reply(c, 200, new JArray(users.Values.Where(u => !u.Requestor)
                     .Select(u => new JObject { { "id", u.Id }, { "name", u.Name }, { "licenseNo", u.LicenseNo } })));
             }
-            else if (method == "GET" && path == "studyuid")
+            else if (method == "GET" && path == "api/studyuid")
             {
                 Reply(c, 200, new JArray(requests.Where(x => Visible(user, x)).SelectMany(x => x.Exams)
-                    .Where(e => (string)e["patientID"] == qs["patientid"]).Select(e => (string)e["studyInstanceUID"]).Distinct()));
+                    .Where(e => (string)e["patientID"] == qs["patientId"]).Select(e => (string)e["studyInstanceUID"]).Distinct()));
             }
-            else if (method == "GET" && path == "nighttime")
+            else if (method == "GET" && path == "api/nighttime")
             {
                 // Night runs from 18:00 to 08:59 by the caller's time, given as yyyyMMddHHmm.
                 int hour = int.Parse(qs["time"].Substring(8, 2));
                 Reply(c, 200, Encoding.UTF8.GetBytes(hour >= 18 || hour < 9 ? "true" : "false"), "text/plain");
             }
-            else if (method == "POST" && path == "exchange/dicom/v1/request")
+            else if (method == "POST" && path == "api/request")
                 Upload(c, user, Multipart(body, type));
             else if (id != null && r == null)
                 Reply(c, 404, Error("PE404", "no such request"));
-            else if (method == "GET" && p.Length == 5 && path.StartsWith("exchange/dicom/v1/request/"))
+            else if (method == "GET" && p.Length == 3 && p[1] == "request")
             {
                 if (!user.Requestor) r.Opened = true;
                 Reply(c, 200, RequestJson(r));
             }
-            else if (method == "DELETE" && p.Length == 5 && path.StartsWith("exchange/dicom/v1/request/"))
+            else if (method == "DELETE" && p.Length == 3 && p[1] == "request")
             {
-                r.CancelReason = qs["reason"] ?? "";
+                r.CancelReason = qs["memo"] ?? "";
                 r.CancelTime = Now();
                 Reply(c, 200, Ok(new JObject { { "id", r.Id } }));
             }
-            else if (method == "GET" && p.Length == 6 && p[5] == "relatedcase")
+            else if (method == "GET" && p.Length == 4 && p[3] == "relatedcase")
             {
                 string patient = (string)r.Exams[0]["patientID"];
                 Reply(c, 200, new JObject { { "relatedCaseList", new JArray(requests.Where(x => x != r && Visible(user, x) && x.Exams.Any(e => (string)e["patientID"] == patient))
@@ -182,15 +186,15 @@ namespace ReadingServer
             }
             else if (method == "POST" && path == "exchange/dicom/v2/search")
                 Reply(c, 200, Search(user, json));
-            else if (method == "GET" && path == "opinion")
+            else if (method == "GET" && path == "api/opinion")
             {
                 long from = long.Parse(qs["starttime"]), to = long.Parse(qs["endtime"]);
                 Reply(c, 200, new JArray(requests.Where(x => Visible(user, x)).Select(OpinionEntry)
                     .Where(o => o != null && (long)o["approveTime"] >= from && (long)o["approveTime"] <= to)));
             }
-            else if (method == "GET" && p.Length == 2 && p[0] == "opinion")
+            else if (method == "GET" && p.Length == 3 && p[1] == "opinion")
                 Reply(c, 200, (JToken)OpinionEntry(r) ?? new JObject());
-            else if (method == "POST" && path == "opinion")
+            else if (method == "POST" && path == "api/opinion")
             {
                 JObject o = json["opinion"] as JObject;
                 r = Find((string)o["caseId"]);
@@ -204,18 +208,18 @@ namespace ReadingServer
                     LicenseNo = user.LicenseNo, Approved = string.Equals((string)json["isApproved"], "true", StringComparison.OrdinalIgnoreCase), Time = Now() });
                 Reply(c, 200, Ok(new JObject { { "caseId", r.Id }, { "status", Status(r) } }));
             }
-            else if (method == "GET" && path == "cancel")
+            else if (method == "GET" && path == "api/cancel")
             {
                 long from = long.Parse(qs["starttime"]), to = long.Parse(qs["endtime"]);
                 Reply(c, 200, new JArray(requests.Where(x => x.CancelTime != 0 && x.CancelTime >= from && x.CancelTime <= to && (!user.Requestor || x.Owner == user.Id))
                     .Select(x => new JObject { { "requestId", x.Id }, { "readingStatus", x.Opinions.Any(o => o.Approved) ? "approved" : "wait" }, { "processingStatus", "cancel" },
                         { "cancelReason", new JObject { { "reason", x.CancelReason }, { "cancelDtime", x.CancelTime } } } })));
             }
-            else if (method == "POST" && p.Length == 3 && p[0] == "attachment")
+            else if (method == "POST" && p.Length == 5 && p[3] == "attachment")
             {
                 List<Part> files = Multipart(body, type).Where(x => x.FileName != null).ToList();
                 r.Attachments.AddRange(files.Select(x => new KeyValuePair<string, byte[]>(x.FileName, x.Data)));
-                Reply(c, 200, Ok(new JObject { { "caseId", r.Id }, { "role", p[2] }, { "files", new JArray(files.Select(x => x.FileName)) } }));
+                Reply(c, 200, Ok(new JObject { { "caseId", r.Id }, { "role", p[4] }, { "files", new JArray(files.Select(x => x.FileName)) } }));
             }
             else if (method == "GET" && p.Length == 3 && p[0] == "content" && contents.ContainsKey(p[2]))
             {
