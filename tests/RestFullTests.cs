@@ -34,7 +34,7 @@ public class ReadingServerFixture : IDisposable
         using (WebClient web = new WebClient())
         {
             web.Headers[HttpRequestHeader.ContentType] = "application/json";
-            JObject r = JObject.Parse(web.UploadString(Url + "/login", new JObject { { "userID", id }, { "passwd", pwd } }.ToString()));
+            JObject r = JObject.Parse(web.UploadString(Url + "/api/login", new JObject { { "userID", id }, { "passwd", pwd } }.ToString()));
             return (string)r["data"]?["token"];
         }
     }
