@@ -85,12 +85,13 @@ namespace dorvevia.cysania
 
             JObject jCommand = JObject.Parse(sCommand);
 
-            string sCommandName = jCommand.GetValue(resource.CRad.GetName(resource.CRad.Name.i_Command_Name)).ToString();
-            var jArgs = jCommand.GetValue(resource.CRad.GetName(resource.CRad.Name.i_Command_Args)) as JObject;
+            string sCommandName = jCommand.GetValue(resource.CRad.GetName(resource.CRad.Name.Cmd)).ToString();
+            var jArgs = jCommand.GetValue(resource.CRad.GetName(resource.CRad.Name.Args)) as JObject;
 
             switch (resource.CRad.GetName(sCommandName))
             {
-                case resource.CRad.Name.cmd_GetServiceId_FacilityId:
+                case resource.CRad.Name.CmdGetServiceIdAndFacilityId:
+                    cr = GetServiceIdFacilityId(jArgs);
                     break;
                 default:
                     // The full raw command text is attached to the warning so the rejected input
@@ -161,7 +162,7 @@ namespace dorvevia.cysania
             JArray jArr = GetJArray(bsonList);
             bsonList.Clear();
 
-            cr.SetValue(CResult.enValueStyle.JArray, jArr);
+            cr.SetValue(CResult.enValueStyle.JsonArray, jArr);
 
             return cr;
         }
@@ -190,9 +191,9 @@ namespace dorvevia.cysania
                 {
                     // Only the first matching user is examined, even if several share the id.
                     JObject jUserInfo = jArr[0] as JObject;
-                    if (jUserInfo.ContainsKey(resource.CRad.GetName(resource.CRad.Name.i_user_arrFacilityIds)))
+                    if (jUserInfo.ContainsKey(resource.CRad.GetName(resource.CRad.Name.FacilityIds)))
                     {
-                        JArray jUserFacilityIds = jUserInfo.GetValue(resource.CRad.GetName(resource.CRad.Name.i_user_arrFacilityIds)) as JArray;
+                        JArray jUserFacilityIds = jUserInfo.GetValue(resource.CRad.GetName(resource.CRad.Name.FacilityIds)) as JArray;
                         // Zero ids gives #2, and more than one gives #1, because the facility
                         // would be ambiguous.
                         if (jUserFacilityIds.Count.Equals(1))
@@ -200,7 +201,7 @@ namespace dorvevia.cysania
                             sId = jUserFacilityIds[0].ToString();
 
                             JObject jFindId = new JObject();
-                            jFindId.Add(resource.CRad.GetName(resource.CRad.Name.i_Mg_id), sId);
+                            jFindId.Add(resource.CRad.GetName(resource.CRad.Name.Id), sId);
                             cr = GetFacility(jFindId);
                             if (cr.IsSucceed)
                             {
@@ -258,7 +259,7 @@ namespace dorvevia.cysania
             JObject jReq = new JObject();
             // The filter is an exact-equality match on the user id field, copied as-is from the
             // arguments. It is passed on as JSON text.
-            jReq.Add(resource.CRad.GetName(resource.CRad.Name.i_User_id), jArgs.GetValue(resource.CRad.GetName(resource.CRad.Name.i_User_id)));
+            jReq.Add(resource.CRad.GetName(resource.CRad.Name.UserId), jArgs.GetValue(resource.CRad.GetName(resource.CRad.Name.UserId)));
             cr = GetMongoData(docs, jReq.ToString());
 
             return cr;
@@ -272,11 +273,11 @@ namespace dorvevia.cysania
             IMongoCollection<BsonDocument> docs = GetCollection(MongoCollection.Facility);
 
             JObject jReq = new JObject();
-            string sId = resource.CRad.GetName(resource.CRad.Name.i_Mg_ObjectId);
+            string sId = resource.CRad.GetName(resource.CRad.Name._Id);
             // The id comes from the user's array as text and is converted to ObjectId below, so
             // the filter matches an ObjectId-typed key. ObjectId.Parse throws on text that is not
             // a valid 24-hex-digit id.
-            string sIdValue = jArgs.GetValue(resource.CRad.GetName(resource.CRad.Name.i_Mg_id)).ToString();
+            string sIdValue = jArgs.GetValue(resource.CRad.GetName(resource.CRad.Name.Id)).ToString();
 
             BsonDocument bsonFilter = new BsonDocument();
             bsonFilter.Add(sId, ObjectId.Parse(sIdValue));

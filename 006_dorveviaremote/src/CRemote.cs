@@ -6,7 +6,6 @@ using System.IO;
 
 using dorvevia.basic;
 using dorvevia.basic.Data.MySQL;
-using dorvevia.basic.Data.PostgreSQL;
 using dorvevia.basic.SharedData;
 using dorvevia.resource;
 using System.Collections.Specialized;
@@ -126,7 +125,7 @@ namespace dorvevia.remote
 		{
 			CResult oReturn = new CResult();
 			int nNo = 0;
-			if (CServerSharedData.SessionRemove(sKey, ref nNo))
+			if (CServerSharedData.SessionRemove(sKey, out nNo))
 			{
 				oReturn = SetDataExt("USRSESOUTD", 0, sKey);
 				if (oReturn.IsSucceed)
@@ -225,6 +224,10 @@ namespace dorvevia.remote
 							oReturn.AddWarning(CResources.enMesasge.W_User, oReturn.LastQuery);
 						}
 					}
+				}
+				else
+				{
+					oReturn.AddWarning(CResources.enMesasge.W_User, oReturn.LastQuery);
 				}
 			}
 
@@ -345,7 +348,7 @@ namespace dorvevia.remote
 
 			try
 			{
-				oReturn = CRadnet.ExeCommand(sCmd);
+				oReturn = CCysania.ExeCommand(sCmd);
 			}
 			catch (Exception ex)
 			{

@@ -9,7 +9,7 @@ namespace dorvevia.resource
         /// <summary>
         /// Members missing from NameString map to an empty string in GetName.
         /// </summary>
-        public enum Name { None, ServiceId, FacilityId, Facility, UserId, Email, _Id, Args, CmdGetServiceIdAndFacilityId, Cmd }
+        public enum Name { None, ServiceId, FacilityId, Facility, UserId, Email, _Id, Args, CmdGetServiceIdAndFacilityId, Cmd, Id, FacilityIds }
         public static Dictionary<Name, string> NameString = new Dictionary<Name, string>
         {
             { Name.None, "none" },
@@ -21,7 +21,9 @@ namespace dorvevia.resource
             { Name.Email, "email"},
             { Name.Args, "args"  },
             { Name.CmdGetServiceIdAndFacilityId, "getServiceIdAndFacilityId" },
-            { Name.Cmd, "command" }
+            { Name.Cmd, "command" },
+            { Name.Id, "id" },
+            { Name.FacilityIds, "facilityIds" }
 
         };
 

@@ -18,7 +18,13 @@ namespace dorvevia.resource
             PageNext16 = 211,
             PagePrev16 = 212,
             PageNext32 = 231,
-            PagePrev32 = 232
+            PagePrev32 = 232,
+            QueryNext,
+            QueryPrevious,
+            CheckGreen,
+            ErrorRed,
+            HelpBlue,
+            WarningYellow
         };
 
         private static Hashtable ImageNames { get; set; }= null;
@@ -50,6 +56,12 @@ namespace dorvevia.resource
                 ImageNames.Add(enImage.PagePrev16, "PagePrev16");
                 ImageNames.Add(enImage.PageNext32, "PageNext32");
                 ImageNames.Add(enImage.PagePrev32, "PagePrev32");
+                ImageNames.Add(enImage.QueryNext, "QueryNext");
+                ImageNames.Add(enImage.QueryPrevious, "QueryPrevious");
+                ImageNames.Add(enImage.CheckGreen, "CheckGreen");
+                ImageNames.Add(enImage.ErrorRed, "ErrorRed");
+                ImageNames.Add(enImage.HelpBlue, "HelpBlue");
+                ImageNames.Add(enImage.WarningYellow, "WarningYellow");
             }
         }
 
@@ -59,7 +71,11 @@ namespace dorvevia.resource
             Error32 = 131,
             Info32 = 132,
             Question32 = 133,
-            Warning32 = 134
+            Warning32 = 134,
+            CheckGreen,
+            ErrorRed,
+            HelpBlue,
+            WarningYellow
         };
 
         private static Hashtable IconNames { get; set; } = null;
@@ -84,6 +100,10 @@ namespace dorvevia.resource
                 IconNames.Add(enIcon.Info32, "IconInfo32");
                 IconNames.Add(enIcon.Question32, "IconQuestion32");
                 IconNames.Add(enIcon.Warning32, "IconWarning32");
+                IconNames.Add(enIcon.CheckGreen, "IconCheckGreen");
+                IconNames.Add(enIcon.ErrorRed, "IconErrorRed");
+                IconNames.Add(enIcon.HelpBlue, "IconHelpBlue");
+                IconNames.Add(enIcon.WarningYellow, "IconWarningYellow");
             }
         }
 
@@ -97,7 +117,9 @@ namespace dorvevia.resource
         public enum enMesasge
         {
             None, Error, FileNotFound, EmptyValue, NoPixelData, NoTag, FillInForm ,EmptyCommand, NonexistentPath ,
-            NotAppliedToDB,MoreThanOneValueExists, NotConnected, DuplicateCode, NoPermission,NoMatchingData
+            NotAppliedToDB,MoreThanOneValueExists, NotConnected, DuplicateCode, NoPermission,NoMatchingData,
+            SystemError, NoResult, NoDatabase, MgsUnknowCommand, MgsUnknown, MgsNoDate,
+            W_Scode, W_User, W_DupSession, W_SESSIONEXPIRED, W_File
         }
         /// <summary>
         /// Falls back to the member name, e.g. FileNotFound returns "FileNotFound", when

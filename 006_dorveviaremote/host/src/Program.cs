@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Threading;
+
+using dorvevia.basic.Data.MySQL;
+
+namespace dorvevia.remote
+{
+	/// <summary>Hosts CRemote where SydeVo's RemoteUrl/RemotePort/RemoteUri settings reach it.</summary>
+	static class Program
+	{
+		public const int RemotePort = 8090;
+		public const string RemoteUri = "CRemote";
+
+		static void Main()
+		{
+			CMySQL.InitializeMember(new Dictionary<CMySQL.enDatas, string>
+			{
+				{ CMySQL.enDatas.Jenny, "Server=127.0.0.1;Database=sydevo;Uid=sydevo;Pwd=sydevo;SslMode=None" }
+			});
+
+			ChannelServices.RegisterChannel(new TcpChannel(RemotePort), false);
+			RemotingConfiguration.RegisterWellKnownServiceType(typeof(CRemote), RemoteUri, WellKnownObjectMode.Singleton);
+
+			Console.WriteLine("CRemote at tcp://127.0.0.1:{0}/{1}", RemotePort, RemoteUri);
+			Thread.Sleep(Timeout.Infinite);
+		}
+	}
+}

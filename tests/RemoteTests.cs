@@ -1,0 +1,66 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using dorvevia.basic.Data.MySQL;
+using dorvevia.remote;
+using Xunit;
+
+public class RemoteTests
+{
+    static void UseMariaDb()
+    {
+        CMySQL.InitializeMember(new Dictionary<CMySQL.enDatas, string>
+        {
+            { CMySQL.enDatas.Jenny, "Server=127.0.0.1;Database=sydevo;Uid=sydevo;Pwd=sydevo;SslMode=None" }
+        });
+    }
+
+    [Fact]
+    public void SqlCodeIsReadFromTheCodeTableAndRun()
+    {
+        UseMariaDb();
+        var ret = CMySQL.GetData("usrinfinps", "sydevo");
+        Assert.True(ret.IsSucceed);
+        Assert.Equal("SydeVo", ((DataTable)ret.Value).Rows[0]["usrnm"]);
+
+        var none = CMySQL.GetData("NOSUCHCODE");
+        Assert.False(none.IsSucceed);
+        Assert.Equal("NOSUCHCODE", none.GetItem(0).SqlCode);
+    }
+
+    [Fact]
+    public void ClientLogsInQueriesAndLogsOutOverTcp()
+    {
+        UseMariaDb();
+        var channel = new TcpChannel(new Hashtable { ["name"] = "remote-test", ["port"] = 0 }, null, null);
+        ChannelServices.RegisterChannel(channel, false);
+        try
+        {
+            RemotingConfiguration.RegisterWellKnownServiceType(typeof(CRemote), "CRemote", WellKnownObjectMode.Singleton);
+            int port = new Uri(channel.GetUrlsForUri("CRemote")[0]).Port;
+            var remote = (CRemote)Activator.GetObject(typeof(CRemote), $"tcp://127.0.0.1:{port}/CRemote");
+
+            Assert.True(Math.Abs((remote.GetDateTime() - DateTime.Now).TotalMinutes) < 1);
+            Assert.False(remote.SetSession("sydevo", "wrong").IsSucceed);
+
+            var login = remote.SetSession("sydevo", "sydevo");
+            Assert.True(login.IsSucceed);
+            string key = ((NameValueCollection)login.Value)["Key"];
+
+            var data = remote.GetData(key, "USRSESCHKS", key);
+            Assert.Equal("sydevo", ((DataTable)data.Value).Rows[0]["usrid"]);
+
+            Assert.True(remote.SetLogout(key).IsSucceed);
+            Assert.False(remote.GetData(key, "USRSESCHKS", key).IsSucceed);
+        }
+        finally
+        {
+            ChannelServices.UnregisterChannel(channel);
+        }
+    }
+}
