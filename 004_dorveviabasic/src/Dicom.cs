@@ -607,4 +607,65 @@ namespace dorvevia.basic
 		}
 	}
 	#endregion "DashBoard.DicomFiles"
+
+
+	#region "h2dicom"
+	/// <summary>DICOM file access for DicomFiles</summary>
+	public static class h2dicom
+	{
+		/// <summary>Opens a DICOM file: Value (style DicomFile) holds it; a file that cannot be read is an error.</summary>
+		public static CResult GetDicomFile(string sFile)
+		{
+			CResult ret = new CResult();
+			try
+			{
+				ret.SetValue(CResult.enValueStyle.DicomFile, DicomFile.Open(sFile));
+			}
+			catch (Exception ex)
+			{
+				ret.AddError(ex, sFile);
+			}
+
+			return ret;
+		}
+	}
+	#endregion "h2dicom"
+
+
+	#region "cDicomPatientBase"
+	/// <summary>
+	/// Patient - study - series - image tree of the files DicomFiles loads, keyed by Patient ID, Study
+	/// Instance UID, Series Instance UID and SOP Instance UID. A node keeps the tag values of the first
+	/// file that reached it; an image node also keeps its file.
+	/// </summary>
+	public class cDicomPatientBase
+	{
+		private static readonly string[] LevelTags = { "(0010,0020)", "(0020,000D)", "(0020,000E)", "(0008,0018)" };
+
+		public Dictionary<string, string> Tags { get; private set; } = null;
+
+		public DicomFile File { get; private set; } = null;
+
+		public Dictionary<string, cDicomPatientBase> Items { get; } = new Dictionary<string, cDicomPatientBase>();
+
+		/// <summary>Files the tag values (keys "(gggg,eeee)") and the file under its patient, study and series.</summary>
+		/// <returns>number of patients</returns>
+		public int Add(Dictionary<string, string> dicTags, ref DicomFile dcm)
+		{
+			cDicomPatientBase node = this;
+			foreach (string sTag in LevelTags)
+			{
+				string sKey = dicTags[sTag];
+				if (!node.Items.ContainsKey(sKey))
+				{
+					node.Items.Add(sKey, new cDicomPatientBase() { Tags = dicTags });
+				}
+				node = node.Items[sKey];
+			}
+
+			node.File = dcm;
+			return Items.Count;
+		}
+	}
+	#endregion "cDicomPatientBase"
 }
