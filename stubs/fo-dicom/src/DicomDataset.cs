@@ -40,7 +40,7 @@ namespace Dicom
             return Add(CreateElement(tag.DictionaryEntry.VR, tag, values));
         }
 
-        public DicomDataset AddOrUpdate(params DicomItem[] items)
+        internal DicomDataset AddOrUpdate(params DicomItem[] items)
         {
             foreach (DicomItem item in items)
                 m_Items[item.Tag] = item;

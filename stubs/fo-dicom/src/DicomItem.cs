@@ -33,7 +33,7 @@ namespace Dicom
         }
 
         public override DicomVR ValueRepresentation => m_VR;
-        public IByteBuffer Buffer { get; }
+        internal IByteBuffer Buffer { get; }
         internal Encoding Encoding { get; }
 
         public long Length => Buffer.Data.Length;

@@ -15,24 +15,21 @@ namespace Dicom
     {
         private static readonly Dictionary<string, DicomUID> Known = new Dictionary<string, DicomUID>();
 
+        /// <summary>Type and retired state are taken but not kept: nothing here asks for them.</summary>
         public DicomUID(string uid, string name, DicomUidType type, bool retired = false)
         {
             UID = uid;
             Name = name;
-            Type = type;
-            IsRetired = retired;
         }
 
         public string UID { get; }
         public string Name { get; }
-        public DicomUidType Type { get; }
-        public bool IsRetired { get; }
 
         public override string ToString() => UID;
 
-        private static DicomUID Register(string uid, string name, DicomUidType type, bool retired = false)
+        private static DicomUID Register(string uid, string name, DicomUidType type)
         {
-            var known = new DicomUID(uid, name, type, retired);
+            var known = new DicomUID(uid, name, type);
             Known.Add(uid, known);
             return known;
         }
@@ -46,7 +43,7 @@ namespace Dicom
 
         public static readonly DicomUID ImplicitVRLittleEndian = Register("1.2.840.10008.1.2", "Implicit VR Little Endian", DicomUidType.TransferSyntax);
         public static readonly DicomUID ExplicitVRLittleEndian = Register("1.2.840.10008.1.2.1", "Explicit VR Little Endian", DicomUidType.TransferSyntax);
-        public static readonly DicomUID ExplicitVRBigEndian = Register("1.2.840.10008.1.2.2", "Explicit VR Big Endian", DicomUidType.TransferSyntax, true);
+        public static readonly DicomUID ExplicitVRBigEndian = Register("1.2.840.10008.1.2.2", "Explicit VR Big Endian", DicomUidType.TransferSyntax);
         public static readonly DicomUID DeflatedExplicitVRLittleEndian = Register("1.2.840.10008.1.2.1.99", "Deflated Explicit VR Little Endian", DicomUidType.TransferSyntax);
         public static readonly DicomUID JPEGProcess14 = Register("1.2.840.10008.1.2.4.57", "JPEG Lossless, Non-Hierarchical (Process 14)", DicomUidType.TransferSyntax);
         public static readonly DicomUID JPEGProcess14SV1 = Register("1.2.840.10008.1.2.4.70", "JPEG Lossless, Non-Hierarchical, First-Order Prediction (Process 14 [Selection Value 1])", DicomUidType.TransferSyntax);

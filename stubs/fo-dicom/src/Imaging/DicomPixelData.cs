@@ -38,7 +38,7 @@ namespace Dicom.Imaging
         public ushort Width => Dataset.GetValueOrDefault<ushort>(DicomTag.Columns, 0, 0);
         public ushort Height => Dataset.GetValueOrDefault<ushort>(DicomTag.Rows, 0, 0);
         public ushort BitsAllocated => Dataset.GetValueOrDefault<ushort>(DicomTag.BitsAllocated, 0, 0);
-        public int NumberOfFrames => Dataset.GetValueOrDefault(DicomTag.NumberOfFrames, 0, 1);
+        private int NumberOfFrames => Dataset.GetValueOrDefault(DicomTag.NumberOfFrames, 0, 1);
 
         public ushort BitsStored
         {
@@ -119,7 +119,7 @@ namespace Dicom.Imaging
             Value = value;
         }
 
-        public string Value { get; }
+        internal string Value { get; }
 
         public override string ToString() => Value;
 
