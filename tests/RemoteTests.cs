@@ -10,6 +10,9 @@ using dorvevia.basic.Data.MySQL;
 using dorvevia.remote;
 using Xunit;
 
+// Mono's loader has crashed when test classes load assemblies on parallel threads: run tests one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class RemoteTests
 {
     static void UseMariaDb()
