@@ -62,8 +62,7 @@ namespace DicomSharp
         {
             CResult oResult = new CResult();
 
-            this.Server1 = null;
-            this.Server1 = new DicomServer();
+            this.Server1.Close();
 
             return oResult;
         }

@@ -357,6 +357,7 @@ namespace DicomSharp
 					}
 					else
 		            {
+                        pc.Result = 0; // the RQ's reserved byte was read into Result; 0 accepts
                         for (int i = 0; i < pc.TransferSyntaxes.Count; i++)
                         {
                             if ((String)pc.TransferSyntaxes[i] == "1.2.840.10008.1.2")

@@ -33,7 +33,7 @@ namespace DicomSharp {
             Length = length;
         }
         //---------------------------------------------------------------------------
-        public byte[] GetValue(int index, int count, int order) {
+        public byte[] GetValue(int index, int count, int order = 0) {
             byte[] bytes = null;
             if (valueBuffer != null) {
                 if (valueBuffer.Length >= index + count) {

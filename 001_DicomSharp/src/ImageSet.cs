@@ -163,7 +163,7 @@ namespace DicomSharp
                         case 0x280030:
                             if (dr.ToString() != "")
                             {
-                                string[] ims = dr.ToString().Split('\\');
+                                ims = dr.ToString().Split('\\');
                                 if (ims.Length == 2)
                                 {
                                     image.PixelSpacing = new double[2];
