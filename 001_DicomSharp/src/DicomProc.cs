@@ -41,7 +41,9 @@ namespace DicomSharp
             None = 0,
             Getting = 20,
             Timeout = 21,
-            Completed = 22
+            Completed = 22,
+            Finish = Completed,
+            Succeed = Completed
         }
 
         /// <summary>

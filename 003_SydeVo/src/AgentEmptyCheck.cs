@@ -13,7 +13,6 @@ using System.Data;
 using Npgsql;
 using Oracle.ManagedDataAccess.Client;
 
-using H2Remote;
 using RemoteClass;
 
 using System.Runtime.Remoting;
@@ -21,6 +20,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 
 using DORVEVIA.Cysania;
+using CResult = RemoteClass.CResult;
 
 namespace SydeVo
 {

@@ -13,6 +13,7 @@ using Dicom;
 using Dicom.IO.Buffer;
 using Dicom.Imaging;
 using Dicom.Imaging.Render;
+using Dicom.Imaging.Codec;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Oracle.ManagedDataAccess;
@@ -98,6 +99,12 @@ namespace SydeVo
             Ray = 21,
             SCH = 22,
             ELTERA = 23,
+            Wellazo = 24,
+            NCC = 25,
+            KAHP = 26,
+            KCCH = 27,
+            AsanYD = 28,
+            BRASADEX = 29,
         }
         #endregion
 
@@ -582,6 +589,24 @@ namespace SydeVo
                     break;
                 case "ELTERA":
                     m_eTarget = enTarget.ELTERA;
+                    break;
+                case "WELLAZO":
+                    m_eTarget = enTarget.Wellazo;
+                    break;
+                case "NCC":
+                    m_eTarget = enTarget.NCC;
+                    break;
+                case "KAHP":
+                    m_eTarget = enTarget.KAHP;
+                    break;
+                case "KCCH":
+                    m_eTarget = enTarget.KCCH;
+                    break;
+                case "ASANYD":
+                    m_eTarget = enTarget.AsanYD;
+                    break;
+                case "BRASADEX":
+                    m_eTarget = enTarget.BRASADEX;
                     break;
                 default:
                     m_eTarget = enTarget.None;
@@ -1805,6 +1830,10 @@ namespace SydeVo
             oElement.IsShowBox = showBox;
             ret.Messages.Add(oElement);
             ShowResult(ret);
+        }
+        public static void ShowResult(string subject, string title)
+        {
+            ShowResult(subject, title, false);
         }
         public static void ShowResult(CResult ret)
         {

@@ -12,9 +12,9 @@ using Dicom.IO;
 using Dicom.Serialization;
 using Dicom.Network;
 using DicomSharp;
-using Telerad.Dicom;
 using DORVEVIA.Cysania;
 using RemoteClass;
+using CResult = RemoteClass.CResult;
 using System.IO;
 #region Loacl
 using System.Data.Common;

@@ -1,10 +1,9 @@
-using DicomSharp.Data;
 using DORVEVIA.Cysania;
-using H2Remote;
 using Newtonsoft.Json;
 using Npgsql;
 using Oracle.ManagedDataAccess.Client;
 using RemoteClass;
+using CResult = RemoteClass.CResult;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

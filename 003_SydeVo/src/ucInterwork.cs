@@ -7,10 +7,6 @@ using System.IO;
 
 using RemoteClass;
 
-using SydeVo.H2Service;
-using SydeVo.AgentService;
-using H2Comm;
-using ToolBox;
 
 namespace SydeVo
 {
@@ -34,7 +30,6 @@ namespace SydeVo
         public static extern int WNetCancelConnection2A(string lpName, int dwFlags, int fForce);
 
         //-- Event
-        public delegate void OnRunEventHandler( Boolean bRun );
         public event OnRunEventHandler OnRun;
 
         public void SetOnRun(Boolean bRun)

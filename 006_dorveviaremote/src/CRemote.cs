@@ -375,6 +375,7 @@ namespace dorvevia.remote
 		public enum RequestState : int
 		{
 			none = 0,
+			Requesting = 1,
 			makeFile = 11,
 			sendFile = 21,
 			parseFile = 31,

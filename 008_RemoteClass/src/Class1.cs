@@ -84,7 +84,16 @@ namespace RemoteClass
             JsonArrayCollection,
             Hashtable,
             StringList,
-            Int
+            Int,
+            empty,
+            // Callers read and set the same styles under these names too.
+            text = Text, String = Text,
+            table = DataTable, Table = DataTable,
+            json = JsonCollection, JSON = JsonCollection,
+            jsonarr = JsonArrayCollection, JObject = JsonArrayCollection,
+            hashtable = Hashtable,
+            list = StringList, List = StringList, ListString = StringList, List_string = StringList,
+            execute = Int
         }
 
         
@@ -314,7 +323,8 @@ namespace RemoteClass
             Error = 0x10,
             Question = 0x20,
             Warning = 0x30,
-            Information = 0x40
+            Information = 0x40,
+            Receive = 0x50
         };
 
         public enum enButtons
@@ -592,7 +602,9 @@ namespace RemoteClass
             /// ReceiveClient is the only state that SetMessage delivers to.
             /// </summary>
             ReceiveClient = 2, //可接收可發送
-            ServerClient = 3
+            ServerClient = 3,
+            ConnAccept = ServerClient,
+            Linked = SendClient
         };
 
         #region 建構函式與解構函式
