@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
@@ -14,6 +15,8 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using Dicom;
 using Dicom.Network;
+using Npgsql;
+using Oracle.ManagedDataAccess.Client;
 
 namespace SydeVo
 {
@@ -643,6 +646,154 @@ namespace SydeVo
                 }
                 JobAssist.ShowResult(Result);
 
+            }
+        }
+
+        /// <summary>
+        /// Takes the request ids the agent handed back (WM_COPYDATA, or req.txt when the agent
+        /// died) for the study waiting in SendID. A good id is kept in the wait list with the
+        /// study keys, so LoadResult and the cancel lookup find the study again, the source is
+        /// marked as sent and the transfer is logged; "X" means the agent failed. Either way
+        /// SendID is cleared so the next study can go out.
+        /// </summary>
+        private void SetSendUID()
+        {
+            if (this.cbReturnUID.Checked)
+            {
+                CResult Result = new CResult();
+
+                while (JobAssist.SendReturns.Count > 0)
+                {
+                    string sUID = JobAssist.SendReturns[0].Trim();
+                    JobAssist.SendReturns.RemoveAt(0);
+
+                    if (JobAssist.SendID.IsEmpty())
+                    {
+                        Result.AddWarning("전송대기 자료가 없습니다.", "uid:" + sUID);
+                        continue;
+                    }
+
+                    if (sUID.Equals("") || sUID.Equals("X"))
+                    {
+                        Result.AddWarning("Agent 전송 실패", JobAssist.SendID.Folder);
+                    }
+                    else
+                    {
+                        #region 대기리스트 : uid -> Key1___Key2 (Synergy : Key1___Folder)
+                        CResult rsWait = JobAssist.LoadLocalWaitList();
+                        if (rsWait.IsSucceed)
+                        {
+                            Hashtable ht = rsWait.Data as Hashtable;
+                            string sKeys = string.Format("{0}___{1}", JobAssist.SendID.Key1, JobAssist.SendID.Key2);
+                            if (JobAssist.GetTarget() == JobAssist.enTarget.SynergyMedical || JobAssist.GetTarget() == JobAssist.enTarget.SynergyDental)
+                            {
+                                sKeys = string.Format("{0}___{1}", JobAssist.SendID.Key1, JobAssist.SendID.Folder);
+                            }
+                            ht[sUID] = sKeys;
+                            Result.AddResult(JobAssist.SaveLocalWaitList(ht));
+                        }
+                        else
+                        {
+                            Result.AddResult(rsWait);
+                        }
+                        #endregion
+
+                        #region 원본 전송상태 갱신
+                        switch (JobAssist.GetTarget())
+                        {
+                            case JobAssist.enTarget.Ray:
+                                using (NpgsqlConnection conn = new NpgsqlConnection(Properties.Settings.Default.DB_ConnectionString))
+                                {
+                                    try
+                                    {
+                                        conn.Open();
+                                        string sql = string.Format(Properties.Settings.Default.SQL_UpdSend, sUID.Replace("'", "''"), JobAssist.SendID.Key1.Replace("'", "''"));
+                                        NpgsqlCommand cmd = new NpgsqlCommand(sql, conn);
+                                        cmd.ExecuteNonQuery();
+                                        cmd.Dispose();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        Result.AddError("Error[SetSendUID]", ex.ToString());
+                                    }
+                                }
+                                break;
+                            case JobAssist.enTarget.SCH:
+                                using (OracleConnection conn = new OracleConnection(Properties.Settings.Default.DB_ConnectionString))
+                                {
+                                    try
+                                    {
+                                        conn.Open();
+                                        OracleCommand cmd = new OracleCommand();
+                                        cmd.Connection = conn;
+                                        cmd.CommandText = "UDP_SET_OUTREQUEST_ACCEPT";
+                                        cmd.CommandType = CommandType.StoredProcedure;
+
+                                        string sOrderFlag = "";
+                                        if (JobAssist.SendID.Key9 == "1" || JobAssist.SendID.Key9 == "P")
+                                        {
+                                            sOrderFlag = "2";
+                                        }
+                                        else if (JobAssist.SendID.Key9 == "R")
+                                        {
+                                            sOrderFlag = "R";
+                                        }
+
+                                        cmd.Parameters.Add(new OracleParameter("IN_FROM_ORDER_FLAG", OracleDbType.Varchar2, JobAssist.SendID.Key9, ParameterDirection.Input));
+                                        cmd.Parameters.Add(new OracleParameter("IN_PATIENTID", OracleDbType.Varchar2, JobAssist.SendID.Key2, ParameterDirection.Input));
+                                        cmd.Parameters.Add(new OracleParameter("IN_FKOCS", OracleDbType.Varchar2, JobAssist.SendID.Key3, ParameterDirection.Input));
+                                        cmd.Parameters.Add(new OracleParameter("IN_STUDYINSTANCEUID", OracleDbType.Varchar2, JobAssist.SendID.Key4, ParameterDirection.Input));
+                                        cmd.Parameters.Add(new OracleParameter("IN_TO_ORDER_FLAG", OracleDbType.Varchar2, sOrderFlag, ParameterDirection.Input));
+                                        cmd.Parameters.Add(new OracleParameter("IN_OUTUID", OracleDbType.Varchar2, sUID, ParameterDirection.Input));
+                                        cmd.Parameters.Add(new OracleParameter("OUT_RESULT", OracleDbType.Varchar2, 128, new object(), ParameterDirection.Output));
+                                        cmd.ExecuteNonQuery();
+                                        cmd.Dispose();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        Result.AddError("Error[SetSendUID]", ex.ToString());
+                                    }
+                                }
+                                break;
+                            case JobAssist.enTarget.PacsPlus:
+                            case JobAssist.enTarget.SView:
+                            case JobAssist.enTarget.Vatech:
+                            case JobAssist.enTarget.PacsPlusV5141:
+                            case JobAssist.enTarget.UBCare:
+                            case JobAssist.enTarget.GePacs:
+                                Result.AddResult(JobAssist.SaveAccDB("SQL_UpdSend", sUID, JobAssist.SendID.Key1, JobAssist.SendID.Key2));
+                                break;
+                            case JobAssist.enTarget.KCCH:
+                            case JobAssist.enTarget.BRASADEX:
+                            case JobAssist.enTarget.HDXMSSQL:
+                            case JobAssist.enTarget.AsanYD:
+                                Result.AddResult(JobAssist.SaveLocalDB("SQL_UpdSend", sUID, JobAssist.SendID.Key1, JobAssist.SendID.Key2));
+                                break;
+                        }
+                        #endregion
+
+                        #region 전송로그
+                        string sPatientName = "-";
+                        string sInfo = string.Format("{0}\\info.txt", JobAssist.SendID.Folder);
+                        if (File.Exists(sInfo))
+                        {
+                            string sLine = File.ReadAllLines(sInfo, Encoding.Default).FirstOrDefault(x => x.StartsWith("PatientName="));
+                            if (sLine != null && sLine.Length > "PatientName=".Length)
+                            {
+                                sPatientName = sLine.Substring("PatientName=".Length);
+                            }
+                        }
+                        int nFiles = Directory.Exists(JobAssist.SendID.Folder) ? Directory.GetFiles(JobAssist.SendID.Folder).Length : 0;
+                        CLogFile.SetTransferLog(sUID, JobAssist.SendID.Key2, sPatientName, JobAssist.AgentCallTime, DateTime.Now, nFiles);
+                        #endregion
+
+                        Result.AddInformation("SetSendUID", string.Format("uid:{0} Key1:{1}", sUID, JobAssist.SendID.Key1));
+                    }
+
+                    JobAssist.SendID.Clear();
+                }
+
+                JobAssist.ShowResult(Result);
             }
         }
 

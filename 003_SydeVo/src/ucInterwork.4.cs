@@ -27,7 +27,7 @@ namespace SydeVo
         /// nested call passes false, so recursion never goes deeper than one level. Errors are
         /// collected into the returned CResult rather than thrown.
         /// </summary>
-        CResult LoadSendList_TechheimOracle2(bool bRequestFilm, string sRequestPatientID, string sRequestModality, string sRequestBodyPart, string sRequestStudyDate, string sRequestPacsKeyCode)
+        CResult LoadSendList_GalroviaOracle2(bool bRequestFilm, string sRequestPatientID, string sRequestModality, string sRequestBodyPart, string sRequestStudyDate, string sRequestPacsKeyCode)
         {
             CResult rst = new CResult();
             DataTable dt = new DataTable();
@@ -634,7 +634,7 @@ namespace SydeVo
                                                 // The request study's values are passed on, so
                                                 // history matching uses its modality, body part,
                                                 // date and key.
-                                                rst.AddResult(LoadSendList_TechheimOracle2(false, sPatID, modality, bodyPart, strStudyDt, key1));
+                                                rst.AddResult(LoadSendList_GalroviaOracle2(false, sPatID, modality, bodyPart, strStudyDt, key1));
                                             }                                            
                                         }
                                     }

@@ -196,7 +196,7 @@ namespace SydeVo
         /// Class Entry Point
         /// </summary>
         /// <returns></returns>
-        private CResult LoadSendList_GalroviaMssql()
+        private CResult LoadSendList_TechheimMssql()
         {
             CResult cResult = new CResult();
             string[] arrHeader = null;
@@ -676,7 +676,7 @@ namespace SydeVo
         }
         #endregion
         #region Old
-        private CResult LoadSendList_GalroviaMssqlOld()
+        private CResult LoadSendList_TechheimMssqlOld()
         {
             CResult cResult = new CResult();
             string[] arrHeader = null;

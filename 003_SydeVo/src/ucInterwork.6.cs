@@ -29,7 +29,7 @@ namespace SydeVo
         /// loads the history of sRequestPatientID and keeps only earlier studies of the same
         /// modality and body part. Errors are collected in the returned CResult rather than thrown.
         /// </summary>
-        private CResult LoadSendList_TechheimMssqlOld2(bool bRequestFilm, string sRequestPatientID, string sRequestModality, string sRequestBodyPart, string sRequestStudyDate, string sRequestPacsKeyCode)
+        private CResult LoadSendList_GalroviaMssqlOld2(bool bRequestFilm, string sRequestPatientID, string sRequestModality, string sRequestBodyPart, string sRequestStudyDate, string sRequestPacsKeyCode)
         {
             CResult oResult = new CResult();
             DataTable oTable = new DataTable();
@@ -301,7 +301,7 @@ namespace SydeVo
                                                     // The recursive call passes false, so it only
                                                     // filters and queues history and never recurses
                                                     // further. Its errors are merged into this result.
-                                                    oResult.AddResult(LoadSendList_TechheimMssqlOld2(false, strKey2, strModalityCode, strBodyPartName, strStudyDatetime, strKey1));
+                                                    oResult.AddResult(LoadSendList_GalroviaMssqlOld2(false, strKey2, strModalityCode, strBodyPartName, strStudyDatetime, strKey1));
                                                 }
                                             }
                                         }

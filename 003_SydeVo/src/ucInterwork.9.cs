@@ -126,7 +126,7 @@ namespace SydeVo
         /// Returns the diagnosis text in the result on success. A connection that does not reach
         /// Open gives warning -3, and a connect failure gives error -2.
         /// </summary>
-        private CResult GetDiagnosisMILARIX(string sPatNo, string sAccNo, string sStudyDate)
+        private CResult GetDiagnosisWSCH(string sPatNo, string sAccNo, string sStudyDate)
         {
             CResult rst = new CResult();
             string sRst = "";

@@ -465,7 +465,7 @@ namespace SydeVo {
             return sFull;
         }
 
-        private RemoteClass.CResult LoadSendList_TormeVex() {
+        private RemoteClass.CResult LoadSendList_DongEunIT() {
             RemoteClass.CResult cResult = LoadSendList_TormeVex2(new string[] { "R", "1", "P" });
 
             if (cResult.IsSucceed) {
@@ -566,7 +566,7 @@ namespace SydeVo {
             return cResult;
         }
 
-        private RemoteClass.CResult LoadSendList_GalroviaOracle() {
+        private RemoteClass.CResult LoadSendList_TechheimOracle() {
 	        RemoteClass.CResult cResult = new RemoteClass.CResult();
 
 	        string[] strFieldArr = null;
