@@ -10,7 +10,6 @@ using System.Diagnostics;
 using Npgsql;
 using Oracle.ManagedDataAccess.Client;
 using System.Xml;
-using Oracle.ManagedDataAccess.Types;
 using System.Collections.Specialized;
 using System.Net.Http;
 using Newtonsoft.Json;
