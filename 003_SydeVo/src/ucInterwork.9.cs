@@ -9,20 +9,12 @@ using System.IO;
 using RemoteClass;
 using System.Security.Principal;
 using System.Data;
-using H2.Imaging.Dicom;
 using Newtonsoft.Json;
 using System.Net.NetworkInformation;
 using Microsoft.Win32;
 using System.ServiceProcess;
 using System.IO.Compression;
-using DicomSharp.Common;
-using DicomSharp.Dictionary;
 using System.Collections;
-using DicomSharp.Dictionary.Exceptions;
-using DicomSharp.Encoding;
-using DicomSharp.Model;
-using DicomSharp.Network;
-using DicomSharp.Network.Exceptions;
 using System.Net.Http;
 using System.Net.Mail;
 using System.Security.Authentication;
@@ -134,7 +126,7 @@ namespace SydeVo
         /// Returns the diagnosis text in the result on success. A connection that does not reach
         /// Open gives warning -3, and a connect failure gives error -2.
         /// </summary>
-        private CResult GetDiagnosisMILARIX(string sPatNo, string sAccNo, string sStudyDate)
+        private CResult GetDiagnosisWSCH(string sPatNo, string sAccNo, string sStudyDate)
         {
             CResult rst = new CResult();
             string sRst = "";
