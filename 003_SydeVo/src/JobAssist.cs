@@ -34,7 +34,7 @@ using Newtonsoft.Json.Schema;
 
 namespace SydeVo
 {
-    public class JobAssist
+    public partial class JobAssist
     {
         #region [SendMessage]
         public const int WM_COPYDATA = 0x004A;
