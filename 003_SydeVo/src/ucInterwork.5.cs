@@ -12,9 +12,9 @@ using Dicom.IO;
 using Dicom.Serialization;
 using Dicom.Network;
 using DicomSharp;
-using Telerad.Dicom;
 using DORVEVIA.Cysania;
 using RemoteClass;
+using CResult = RemoteClass.CResult;
 using System.IO;
 #region Loacl
 using System.Data.Common;
@@ -196,7 +196,7 @@ namespace SydeVo
         /// Class Entry Point
         /// </summary>
         /// <returns></returns>
-        private CResult LoadSendList_GalroviaMssql()
+        private CResult LoadSendList_TechheimMssql()
         {
             CResult cResult = new CResult();
             string[] arrHeader = null;
@@ -676,7 +676,7 @@ namespace SydeVo
         }
         #endregion
         #region Old
-        private CResult LoadSendList_GalroviaMssqlOld()
+        private CResult LoadSendList_TechheimMssqlOld()
         {
             CResult cResult = new CResult();
             string[] arrHeader = null;
