@@ -12,7 +12,7 @@ namespace dorvevia.remote
 	/// <summary>Hosts CRemote where SydeVo's RemoteUrl/RemotePort/RemoteUri settings reach it.</summary>
 	static class Program
 	{
-		public const int RemotePort = 8090;
+		public const int RemotePort = 8091;
 		public const string RemoteUri = "CRemote";
 
 		static void Main()
