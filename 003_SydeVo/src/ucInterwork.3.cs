@@ -1572,8 +1572,8 @@ namespace SydeVo
 															NpgsqlCommand _ncomm = new NpgsqlCommand(sql, npgsqlConn1);
 															int _iResult = _ncomm.ExecuteNonQuery();
 
-															isSucceed = true;
-															_sendCount++;
+															isSucceed = _iResult > 0;
+															if (isSucceed) _sendCount++;
 														}
 														else
 														{

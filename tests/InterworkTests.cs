@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Dicom;
+using Newtonsoft.Json.Linq;
+using Npgsql;
+using RemoteClass;
+using SydeVo;
+using Xunit;
+
+// Interwork run loop (job 3) on the Ray target: ucInterwork made as frmMain makes it, the settings of the shipped
+// Agent_Setting.ini applied as frmMain applies them, the PostgreSQL schema of db/postgresql, the reading server
+// and agent stand-ins; each pass is one tick of its loop timer.
+public class InterworkTests : IClassFixture<ReadingServerFixture>
+{
+    readonly ReadingServerFixture rs;
+    readonly string study = Path.Combine(Path.GetTempPath(), "iw" + Guid.NewGuid().ToString("N"));
+    readonly string bin = AppDomain.CurrentDomain.BaseDirectory;
+    readonly List<string> messages = new List<string>();
+
+    public InterworkTests(ReadingServerFixture fixture) { rs = fixture; }
+
+    static SettingsBase Settings => (SettingsBase)typeof(frmMain).Assembly.GetType("SydeVo.Properties.Settings").GetProperty("Default").GetValue(null);
+
+    static void Set(string name, string value)
+    {
+        Type type = Settings.GetType().GetProperty(name).PropertyType;
+        Settings[name] = type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type);
+    }
+
+    static string Sql(string sql)
+    {
+        using (NpgsqlConnection conn = new NpgsqlConnection(Settings["DB_ConnectionString"].ToString()))
+        {
+            conn.Open();
+            return new NpgsqlCommand(sql, conn).ExecuteScalar()?.ToString();
+        }
+    }
+
+    string Call(string method, string path, JObject body = null)
+    {
+        using (WebClient web = new WebClient())
+        {
+            web.Headers[HttpRequestHeader.ContentType] = "application/json";
+            return web.UploadString(rs.Url + path, method, body == null ? "" : body.ToString());
+        }
+    }
+
+    // Runs the passes on an STA thread with the control shown in a form; its start timer checks the stages.
+    void Run(Action<Action> passes)
+    {
+        foreach (string line in File.ReadAllLines(Path.Combine(bin, "Agent_Setting.ini")))
+            Set(line.Substring(0, line.IndexOf(',')), line.Substring(line.IndexOf(',') + 1));
+        Set("ServerURL", rs.Url);
+        Set("Agent_Args", Settings["Agent_Args"].ToString().Replace("http://127.0.0.1:8080", rs.Url));
+        Set("Agent_Path", bin.TrimEnd('/') + "/");                   // the agent runs from (and writes req.txt to) the folder before the last '/'
+        Set("StudyFolder", study);
+        Set("InterworkCheck", "1,2,3,4");
+        Set("InterworkRun", "False");
+        Set("UTC", ((int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalHours).ToString());
+        Set("Result_Date", DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss"));
+        foreach (string time in new[] { "Time_SendList", "Time_Receive", "Time_LiveAgent" }) Set(time, "1");
+        Sql("DELETE FROM ray_study WHERE request_id IS NULL");           // rows of earlier tries that were never sent
+        JobAssist.SetTarget("Ray");
+        JobAssist.Init();
+        JobAssist.SendID.Clear();
+        JobAssist.SendReturns.Clear();
+        JobAssist.SendList = new DataTable();
+        JobAssist.IsErrorLoadResult = false;
+        JobAssist.ServerToken = rs.Login("hospital", "pw");
+        File.Delete(Path.Combine(Application.StartupPath, "WaitList.txt"));
+        Directory.CreateDirectory(study);
+        JobAssist.OnMessageEventHandler onMessage = (m, s) => messages.Add(s + ":" + m);
+        JobAssist.OnMessage += onMessage;
+        Exception error = null;
+        Thread thread = new Thread(() =>
+        {
+            try
+            {
+                using (Form form = new Form())
+                {
+                    ucInterwork uc = new ucInterwork();
+                    form.Controls.Add(uc);
+                    form.Show();
+                    CheckBox stage = (CheckBox)uc.Controls.Find("cbReturnUID", true)[0];
+                    for (int i = 0; i < 100 && !stage.Checked; i++) { Application.DoEvents(); Thread.Sleep(20); }
+                    MethodInfo tick = typeof(ucInterwork).GetMethod("timLoop_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+                    passes(() => tick.Invoke(uc, new object[] { null, EventArgs.Empty }));
+                }
+            }
+            catch (Exception ex) { error = ex; }
+        });
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        thread.Join();
+        JobAssist.OnMessage -= onMessage;
+        ((ApplicationSettingsBase)Settings).Reset();
+        File.Delete(Path.Combine(Application.StartupPath, "WaitList.txt"));
+        Directory.Delete(study, true);
+        Assert.Null(error);
+    }
+
+    [Fact]
+    public void XmlWorkItemIsSentAndGetsItsOpinionAndCancellation()
+    {
+        string xml = Guid.NewGuid().ToString("N") + ".xml", where = " FROM ray_study WHERE xml_file = '" + xml + "'";
+        Run(pass =>
+        {
+            new DicomFile(new DicomDataset().Add(DicomTag.PatientID, "P7").Add(DicomTag.StudyInstanceUID, "1.2.3.7")).Save(Path.Combine(study, "1.dcm"));
+            File.WriteAllText(Path.Combine(study, xml), "<HealthHub><FileCount>1</FileCount><SendDate>" + DateTime.Now.ToString("yyyyMMddHHmmss")
+                + "</SendDate><ClinicalInfo>Pain at 36</ClinicalInfo><FilePath>1.dcm</FilePath></HealthHub>");
+            pass();                                                     // the XML becomes a row, the row the send list
+            Assert.Equal("Pain at 36", Sql("SELECT clinical_info" + where));
+            Assert.False(File.Exists(Path.Combine(study, xml)));
+            pass();                                                     // the agent is started for it
+            string req = Path.Combine(bin, "req.txt");
+            for (int i = 0; i < 600 && !File.Exists(req); i++) Thread.Sleep(100);
+            string id = File.ReadAllText(req);
+            pass();                                                     // the agent is gone: its req.txt is taken
+            pass();                                                     // SetSendUID keeps the request id
+            Assert.Equal(id, Sql("SELECT request_id" + where));
+            Assert.True(JobAssist.SendID.IsEmpty());
+
+            string reader = rs.Login("reader1", "1234");
+            Call("POST", "/api/opinion", new JObject { { "token", reader }, { "isApproved", "true" },
+                { "opinion", new JObject { { "caseId", id }, { "finding", "Radiolucency" }, { "conclusion", "Apical periodontitis" }, { "recommendation", "" } } } });
+            pass();                                                     // the opinion is written back
+            Assert.Equal("Radiolucency|Apical periodontitis|Reader One|10001", Sql("SELECT concat_ws('|', finding, conclusion, approver, approver_license)" + where));
+            Assert.False(JobAssist.IsErrorLoadResult);
+
+            // Later results are searched from a second after the last saved approval.
+            Thread.Sleep(1100);
+            Call("DELETE", "/api/request/" + id + "?token=" + reader + "&memo=Duplicate");
+            pass();                                                     // the cancellation is applied
+            Assert.Equal("Duplicate", Sql("SELECT cancel_reason" + where));
+        });
+    }
+
+    [Fact]
+    public void EmptyLoadsChangeNothingAndARefusedTokenIsReported()
+    {
+        Run(pass =>
+        {
+            string since = Settings["Result_Date"].ToString();
+            pass();                                                     // no XML, no opinion, no cancellation
+            Assert.Equal(0, JobAssist.SendListCount);
+            Assert.DoesNotContain(messages, m => m.StartsWith("Error") || m.StartsWith("Warning"));
+            JobAssist.ServerToken = "refused";
+            pass();
+            Assert.Contains(messages, m => m.StartsWith("Error") && m.Contains("401"));
+            Assert.Equal(since, Settings["Result_Date"].ToString());
+            Assert.False(JobAssist.IsErrorLoadResult);
+        });
+    }
+}
