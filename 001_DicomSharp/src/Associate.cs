@@ -11,6 +11,7 @@ namespace DicomSharp {
         public string ImplementationVersionName;
         public uint MaximumLength;
         public ArrayList PresentationContexts;
+        public ArrayList ScpRoles = new ArrayList();
         public ushort ProtocolVersion;
         public byte Type;
 
@@ -183,6 +184,15 @@ namespace DicomSharp {
             bytes[i + 3] = (byte)(ImplementationClassUID.Length % 256);
             Encoding.ASCII.GetBytes(ImplementationClassUID).CopyTo(bytes, i + 4);
             i += 4 + ImplementationClassUID.Length;
+            // Role selection: SCU role 0, SCP role 1 for each SOP class in ScpRoles.
+            foreach (string sUid in ScpRoles) {
+                bytes[i] = 84;
+                bytes[i + 3] = (byte)(sUid.Length + 4);
+                bytes[i + 5] = (byte)sUid.Length;
+                Encoding.ASCII.GetBytes(sUid).CopyTo(bytes, i + 6);
+                bytes[i + 7 + sUid.Length] = 1;
+                i += 8 + sUid.Length;
+            }
             if (!(ImplementationVersionName == null || ImplementationVersionName == "")) {
                 bytes[i] = 85;
                 bytes[i + 2] = (byte)(ImplementationVersionName.Length / 256);
@@ -217,6 +227,9 @@ namespace DicomSharp {
                 }
                 length += 12;
                 length += 4 + ImplementationClassUID.Length;
+                foreach (string sUid in ScpRoles) {
+                    length += 8 + sUid.Length;
+                }
                 if (!(ImplementationVersionName == null || ImplementationVersionName == "")) {
                     length += 4 + ImplementationVersionName.Length;
                 }

@@ -226,6 +226,17 @@ namespace DicomSharp
                 assoicate.PresentationContexts.Add(pc);
             }
 
+            // A C-GET requester takes the SCP role for the storage classes, or the archive sends
+            // no images back on this association.
+            string sFirstClass = dataList.Count > 0 ? ((DicomSet)dataList[0]).SOPClassUID : "";
+            if (sFirstClass == "1.2.840.10008.5.1.4.1.2.1.3" || sFirstClass == "1.2.840.10008.5.1.4.1.2.2.3")
+            {
+                foreach (PresentationContext rq in assoicate.PresentationContexts)
+                {
+                    if (rq.AbstractSyntax.StartsWith("1.2.840.10008.5.1.4.1.1.")) assoicate.ScpRoles.Add(rq.AbstractSyntax);
+                }
+            }
+
 			assoicate.ImplementationClassUID = "82.31.715.4551";
 
             SendAssociateRQ(assoicate);
@@ -321,6 +332,9 @@ namespace DicomSharp
             base.OnReceiveAssociateRJ(result, source, reason);
 
             LogMessage("Rejected: " + result + ", " + source + ", " + reason);
+
+            // The request was never sent, so it is not read back as a response.
+            dataList.Clear();
 
             Close();
         }

@@ -698,7 +698,8 @@ namespace DicomSharp
                     if (OnStateMessage != null) OnStateMessage(string.Format("Rows.{0}", Client.DataCount));
 
                     DataTable rtnTable = null;
-                    if (Client.DataCount > 0)
+                    // After a failed connect the list still holds the query, not a result.
+                    if (Client.DataCount > 0 && !Network.IsConnectionError)
                     {
                         rtnTable = new DataTable();
 
