@@ -1,0 +1,292 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DicomSharp;
+using SydeVo;
+using Xunit;
+
+public class DicomJobsTests
+{
+    static string NewDir()
+    {
+        Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+        string dir = Path.Combine(Path.GetTempPath(), "dj" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    // A free port on 127.0.0.1 at or below nMax.
+    static int FreePort(int nMax = 65535)
+    {
+        for (int port = nMax == 65535 ? 0 : 9000 + new Random().Next(900); ; port++)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, port);
+            try { probe.Start(); } catch (SocketException) { continue; }
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+    }
+
+    static Process Start(string exe, string args)
+    {
+        return Process.Start(new ProcessStartInfo(exe, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+    }
+
+    // Waits for a dcmtk tool; with bPump the window thread keeps pumping, since the gateway calls back into it.
+    static string Finish(Process p, bool bPump = false)
+    {
+        var output = p.StandardOutput.ReadToEndAsync();
+        var error = p.StandardError.ReadToEndAsync();
+        PumpUntil(() => p.HasExited, 60, bPump);
+        Assert.True(p.HasExited && p.ExitCode == 0, p.StartInfo.FileName + ": " + output.Result + error.Result);
+        return output.Result + error.Result;
+    }
+
+    static string Run(string exe, string args) => Finish(Start(exe, args));
+
+    static void PumpUntil(Func<bool> done, int nSeconds = 30, bool bPump = true)
+    {
+        for (DateTime until = DateTime.Now.AddSeconds(nSeconds); !done() && DateTime.Now < until; Thread.Sleep(20))
+        {
+            if (bPump) Application.DoEvents();
+        }
+    }
+
+    // Window work runs on an STA thread, as Program.Main runs frmMain; a hang (a message box waiting) fails the test.
+    static void OnUiThread(Action action)
+    {
+        Exception error = null;
+        var thread = new Thread(() => { try { action(); } catch (Exception ex) { error = ex; } }) { IsBackground = true };
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        Assert.True(thread.Join(TimeSpan.FromSeconds(120)), "the window did not finish (a message box may be waiting)");
+        if (error != null) throw new Exception("window thread", error);
+    }
+
+    static T Find<T>(Control parent, string sName) where T : Control => parent.Controls.Find(sName, true).OfType<T>().Single();
+
+    // A secondary capture image of patient P001, study 1.2.3.4 (accession ACC1), written by dcmtk.
+    static string MakeFile(string dir)
+    {
+        string dump = Path.Combine(dir, "a.txt"), file = Path.Combine(dir, "a.dcm");
+        File.WriteAllText(dump, "(0008,0016) UI =SecondaryCaptureImageStorage\n(0008,0018) UI [1.2.3.4.5]\n(0008,0020) DA [20240102]\n"
+            + "(0008,0050) SH [ACC1]\n(0008,0060) CS [OT]\n(0010,0010) PN [Hong^Gildong]\n(0010,0020) LO [P001]\n(0020,000d) UI [1.2.3.4]\n"
+            + "(0020,000e) UI [1.2.3.4.1]\n(0028,0002) US 1\n(0028,0004) CS [MONOCHROME2]\n(0028,0010) US 2\n(0028,0011) US 2\n(0028,0100) US 16\n"
+            + "(0028,0101) US 16\n(0028,0102) US 15\n(0028,0103) US 0\n(7fe0,0010) OW 0001\\0200\\0300\\0fff\n");
+        Run("dump2dcm", "+ti " + dump + " " + file);
+        return file;
+    }
+
+    // dcmqrscp with its own config in a temp folder, holding the study that storescu stored in it.
+    sealed class Archive : IDisposable
+    {
+        public readonly int Port = FreePort();
+        readonly Process m_proc;
+
+        public Archive(string dir, string file)
+        {
+            string db = Path.Combine(dir, "db"), cfg = Path.Combine(dir, "qr.cfg");
+            Directory.CreateDirectory(db);
+            File.WriteAllText(cfg, $"NetworkTCPPort = {Port}\nMaxPDUSize = 16384\nMaxAssociations = 16\nHostTable BEGIN\nHostTable END\n"
+                + $"VendorTable BEGIN\nVendorTable END\nAETable BEGIN\nQRSCP {db} RW (10, 100mb) ANY\nAETable END\n");
+            m_proc = Start("dcmqrscp", "-c " + cfg);
+            for (int i = 0; i < 50 && !Listening(Port); i++) Thread.Sleep(100);
+            Run("storescu", "-aec QRSCP 127.0.0.1 " + Port + " " + file);
+        }
+
+        static bool Listening(int nPort)
+        {
+            try { using (new TcpClient("127.0.0.1", nPort)) return true; } catch (SocketException) { return false; }
+        }
+
+        public void Dispose()
+        {
+            m_proc.Kill();
+            m_proc.WaitForExit();
+        }
+    }
+
+    // Set up as ucInterwork sets JobAssist.DicomConn up for KAHP (HostIP, HostPort and the AE titles).
+    static DicomProc NewProc(int nPort, string sCalled)
+    {
+        return new DicomProc { ServerIp = "127.0.0.1", ServerPort = nPort, CalledAETitle = sCalled, CallingAETitle = "SYDEVO", MaximumPDU = 1024 };
+    }
+
+    // Gateway (job 4): the tab's Run button starts the C-STORE receiver on the tab's port and folder.
+    [Fact]
+    public void GatewayTabReceivesStorescuShowsTheClientAnswersEchoscuAndRunsAgainOnTheSamePort()
+    {
+        string dir = NewDir(), src = MakeFile(dir), inbox = Path.Combine(dir, "inbox");
+        int port = FreePort(10000); // the tab's port box stops at 10000
+        string sClient = null, sFolder = null;
+        int nAfterClose = -1;
+        OnUiThread(() =>
+        {
+            using (var form = new Form())
+            {
+                var uc = new CStoreControl { Dock = DockStyle.Fill };
+                form.Controls.Add(uc);
+                form.Show();
+                Find<NumericUpDown>(uc, "nudPort").Value = port;
+                Find<TextBox>(uc, "tbDowoloadFolder").Text = inbox; // what the Select button's folder dialog fills in
+                CheckBox cbRun = Find<CheckBox>(uc, "cbRun");
+                TreeView tvwClient = Find<TreeView>(uc, "tvwClient");
+                cbRun.Checked = true;
+
+                Process store = Start("storescu", $"127.0.0.1 {port} {src}");
+                PumpUntil(() => tvwClient.Nodes.Count > 0);
+                sClient = tvwClient.Nodes[0].Text;
+                sFolder = tvwClient.Nodes[0].Nodes[0].Text;
+                Finish(store, true);
+                PumpUntil(() => tvwClient.Nodes.Count == 0);
+                nAfterClose = tvwClient.Nodes.Count;
+
+                cbRun.Checked = false;
+                cbRun.Checked = true;
+                Finish(Start("echoscu", $"127.0.0.1 {port}"), true);
+                cbRun.Checked = false;
+                form.Close();
+            }
+        });
+
+        Assert.Equal("Client[1]", sClient);
+        Assert.StartsWith("Folder:" + inbox, sFolder);
+        Assert.Equal(0, nAfterClose);
+        string dump = Run("dcmdump", Directory.GetFiles(inbox, "*", SearchOption.AllDirectories).Single());
+        Assert.Contains("(0008,0018) UI [1.2.3.4.5]", dump);
+        Assert.Contains("(0010,0010) PN [Hong^Gildong]", dump);
+    }
+
+    // Request list (job 8), PacsPlus: the search reads pacs_study through unixODBC; the menu's requests run up to
+    // the Access step, whose SQL the example ini leaves out (Mono has no OleDb). Cancel is disabled in the menu.
+    [Fact]
+    public void RequestListSearchesThePacsThroughOdbcAndItsCommandsRunUpToTheAccessStep()
+    {
+        string sIni = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Agent_Setting.ini");
+        Assert.False(File.Exists(sIni), "an Agent_Setting.ini is already beside the test host");
+        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Agent_Setting.PacsPlus.ini"), sIni);
+        var messages = new List<string>();
+        JobAssist.OnMessageEventHandler onMessage = (sMessage, eStatus) => messages.Add(sMessage);
+        string[] asKeys = null;
+        var commands = new Dictionary<string, string>();
+        try
+        {
+            OnUiThread(() =>
+            {
+                using (var form = new frmMain())
+                {
+                    form.Show();
+                    TabControl tabMain = Find<TabControl>(form, "tabMain");
+                    PumpUntil(() => tabMain.TabPages.Count > 0);
+                    JobAssist.OnMessage += onMessage;
+                    // The button shows after a login; its command opens the tab (ButtonsRun does the same).
+                    Find<ToolStrip>(form, "toolStrip1").Items["tbarbRequestList"].PerformClick();
+                    ucRequestList uc = tabMain.SelectedTab.Controls.OfType<ucRequestList>().Single();
+                    PumpUntil(() => Find<ComboBox>(uc, "cbo_state").Items.Count > 0);
+                    Find<DateTimePicker>(uc, "dttpStudyDate2").Value = new DateTime(2024, 12, 31);
+                    Find<DateTimePicker>(uc, "dttpStudyDate1").Value = new DateTime(2023, 1, 1);
+                    Find<TextBox>(uc, "tbPatientID").Text = "P001";
+                    Find<Button>(uc, "btnSearch").PerformClick();
+                    DataGridView grd1 = Find<DataGridView>(uc, "grd1");
+                    asKeys = grd1.Rows.Cast<DataGridViewRow>().Select(x => x.Cells["STUDYKEY"].Value.ToString()).ToArray();
+
+                    grd1.ClearSelection();
+                    grd1.Rows[1].Selected = true;
+                    foreach (string sItem in new[] { "cmsRequestNormal", "cmsRequestEmergency", "cmsRequestOldfilm" })
+                    {
+                        var item = (ToolStripItem)typeof(ucRequestList).GetField(sItem, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(uc);
+                        messages.Clear();
+                        item.PerformClick();
+                        commands[item.Tag.ToString()] = string.Join("\n", messages);
+                    }
+                    JobAssist.OnMessage -= onMessage;
+                    form.Close();
+                }
+            });
+        }
+        finally
+        {
+            JobAssist.OnMessage -= onMessage;
+            File.Delete(sIni);
+        }
+
+        Assert.Equal(new[] { "S1002", "S1001" }, asKeys);
+        // Each looks up the patient's other study (SQL_SelPacsList2) and reaches the Access table for it.
+        Assert.All(commands.Values, x => Assert.Contains("SQL Code : SQL_DelUnique", x));
+        Assert.Equal(3, commands.Count);
+    }
+
+    // Query and retrieve: C-FIND lists the study, C-GET brings its image into a folder under TargetFolder.
+    [Fact]
+    public void FindListsTheArchivedStudyAndGetStudyRetrievesItsImage()
+    {
+        string dir = NewDir();
+        using (var archive = new Archive(dir, MakeFile(dir)))
+        {
+            DicomProc proc = NewProc(archive.Port, "QRSCP");
+            var dt = proc.Find("P001", "", "", "", "");
+            Assert.Equal(DicomProc.enFindState.Completed, proc.FindState);
+            System.Data.DataRow row = dt.Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal("1.2.3.4", row["0020,000D"]);
+            Assert.Equal("ACC1", row["0008,0050"]);
+
+            proc.TargetFolder = Path.Combine(dir, "get");
+            string sFolder = proc.GetStudy("1.2.3.4", "ACC1");
+            Assert.Equal(DicomProc.enGetState.Completed, proc.GetState);
+            Assert.StartsWith(proc.TargetFolder, sFolder);
+            string dump = Run("dcmdump", Directory.GetFiles(proc.TargetFolder, "*", SearchOption.AllDirectories).Single());
+            Assert.Contains("(0008,0018) UI [1.2.3.4.5]", dump);
+            Assert.Contains("(7fe0,0010) OW 0001\\0200\\0300\\0fff", dump);
+        }
+    }
+
+    // The archive rejects a wrong called AE title: the search ends at once with no rows (the query itself was
+    // read back as a row), not at its 60-second limit. On a port nobody listens on the search has no rows and
+    // the retrieve ends as ErrorConnect.
+    [Fact]
+    public void RejectedOrRefusedAssociationEndsTheSearchWithNoRowsAndTheRetrieveAsConnectError()
+    {
+        string dir = NewDir();
+        using (var archive = new Archive(dir, MakeFile(dir)))
+        {
+            DicomProc proc = NewProc(archive.Port, "WRONG");
+            DateTime dtStart = DateTime.Now;
+            Assert.Empty(proc.Find("P001", "", "", "", "").Rows);
+            Assert.Equal(DicomProc.enFindState.Completed, proc.FindState);
+            Assert.True(DateTime.Now - dtStart < TimeSpan.FromSeconds(10));
+        }
+
+        DicomProc closed = NewProc(FreePort(), "QRSCP");
+        Assert.Empty(closed.Find("P001", "", "", "", "").Rows);
+        closed.TargetFolder = Path.Combine(dir, "get");
+        closed.GetStudy("1.2.3.4", "ACC1");
+        Assert.Equal(DicomProc.enGetState.ErrorConnect, closed.GetState);
+        Assert.Equal("Connection error", closed.ErrorDesc);
+    }
+
+    // JobAssist's image step on a JPEG lossless (process 14) file: the backup is made and the file is read, its
+    // frame taken and the dataset cloned; the raw pixels come from the Windows-only jpeg2raw.dll, where it stops here.
+    [Fact]
+    public void JpegProcess14FileIsBackedUpAndOpenedUpToTheNativeCodec()
+    {
+        string dir = NewDir(), jpeg = Path.Combine(dir, "j.dcm"), backup = Path.Combine(dir, "backup", "j.dcm");
+        Run("dcmcjpeg", "+el " + MakeFile(dir) + " " + jpeg);
+        byte[] abBefore = File.ReadAllBytes(jpeg);
+
+        var ret = JobAssist.JpegLs14Transcode(jpeg, backup);
+
+        Assert.True(ret.IsFailed);
+        Assert.Contains("jpeg2raw", ret.Messages[0].Subject);
+        Assert.Equal(abBefore, File.ReadAllBytes(jpeg));
+        Assert.Contains("Process 14", Run("dcmdump", backup));
+        Assert.Equal(abBefore, File.ReadAllBytes(backup));
+    }
+}
