@@ -635,13 +635,21 @@ namespace SydeVo
 
             while (m_bActive)
             {
-                TcpClient socket = m_Listener.AcceptTcpClient();
+                TcpClient socket = null;
+                try { socket = m_Listener.AcceptTcpClient(); }
+                catch (Exception) when (!m_bActive) { break; } // Stop closed the listener
                 CHttpProcessor p = new CHttpProcessor(socket, this);
                     
                 Thread thread = new Thread(new ThreadStart(p.Process));
                 thread.Start();
                 Thread.Sleep(1);
             }
+        }
+
+        public void Stop()
+        {
+            m_bActive = false;
+            m_Listener.Stop();
         }
 
         private string GetLocalIp()

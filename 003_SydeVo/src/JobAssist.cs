@@ -18,6 +18,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Oracle.ManagedDataAccess;
 using Oracle.ManagedDataAccess.Client;
+using Npgsql;
 using System.Collections.Generic;
 using RemoteClass;
 using System.Windows.Forms;
@@ -1120,6 +1121,22 @@ namespace SydeVo
                         }
                     }
                     break;
+                case enTarget.Ray:
+                    using (NpgsqlConnection conn = new NpgsqlConnection(Properties.Settings.Default.DB_ConnectionString))
+                    {
+                        try
+                        {
+                            DataTable dt = new DataTable();
+                            new NpgsqlDataAdapter(sSql, conn).Fill(dt);
+                            cReturn.Data = dt;
+                            cReturn.DataStyle = CResult.enDataStyle.table;
+                        }
+                        catch (Exception ex)
+                        {
+                            cReturn.AddError("[오류1]GetData2", String.Format("{0}\n[{1}]", ex.Message, sSql));
+                        }
+                    }
+                    break;
             }
 
             return cReturn;
@@ -1187,6 +1204,21 @@ namespace SydeVo
                             dbConn.Close();
                             dbConn.Dispose();
                             dbConn = null;
+                        }
+                    }
+                    break;
+                case enTarget.Ray:
+                    using (NpgsqlConnection conn = new NpgsqlConnection(Properties.Settings.Default.DB_ConnectionString))
+                    {
+                        try
+                        {
+                            conn.Open();
+                            cReturn.Data = new NpgsqlCommand(sSql, conn).ExecuteNonQuery();
+                            cReturn.DataStyle = CResult.enDataStyle.execute;
+                        }
+                        catch (Exception ex)
+                        {
+                            cReturn.AddError("[오류]SetData2", String.Format("{0}\n[{1}]", ex.Message, sSql));
                         }
                     }
                     break;

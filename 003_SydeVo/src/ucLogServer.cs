@@ -55,6 +55,7 @@ namespace SydeVo
             {
                 tbHostPort.Enabled = true;
 
+                m_LogServer.Stop();
                 m_Thread = null;
                 m_LogServer = null;
             }
@@ -66,6 +67,7 @@ namespace SydeVo
             {
                 components.Dispose();
             }
+            if (disposing && m_LogServer != null) { m_LogServer.Stop(); } // the listener thread would keep the program alive
             base.Dispose(disposing);
         }
 

@@ -15,17 +15,18 @@ namespace dorvevia.remote
 		public const int RemotePort = 8091;
 		public const string RemoteUri = "CRemote";
 
-		static void Main()
+		static void Main(string[] args)
 		{
 			CMySQL.InitializeMember(new Dictionary<CMySQL.enDatas, string>
 			{
 				{ CMySQL.enDatas.Jenny, "Server=127.0.0.1;Database=sydevo;Uid=sydevo;Pwd=sydevo;SslMode=None" }
 			});
 
-			ChannelServices.RegisterChannel(new TcpChannel(RemotePort), false);
+			int nPort = args.Length > 0 ? int.Parse(args[0]) : RemotePort; // a free port for the tests
+			ChannelServices.RegisterChannel(new TcpChannel(nPort), false);
 			RemotingConfiguration.RegisterWellKnownServiceType(typeof(CRemote), RemoteUri, WellKnownObjectMode.Singleton);
 
-			Console.WriteLine("CRemote at tcp://127.0.0.1:{0}/{1}", RemotePort, RemoteUri);
+			Console.WriteLine("CRemote at tcp://127.0.0.1:{0}/{1}", nPort, RemoteUri);
 			Thread.Sleep(Timeout.Infinite);
 		}
 	}
