@@ -44,12 +44,14 @@ public class ToolsTests
             }
             catch (Exception ex) { error = ex; }
         });
+        thread.IsBackground = true;
         thread.SetApartmentState(ApartmentState.STA);
         thread.Start();
-        thread.Join();
+        bool bJoined = thread.Join(TimeSpan.FromSeconds(90));
         foreach (string sName in asLent) File.Delete(Path.Combine(sDir, sName));
         foreach (var pair in saved) Settings[pair.Key] = pair.Value;
         Settings.Save();
+        Assert.True(bJoined, "the window's thread did not finish (a message box may be waiting)");
         if (error != null) throw new Exception("on the window's thread", error);
     }
 
@@ -150,6 +152,7 @@ public class ToolsTests
         {
             Settings["HostPort"] = nPort.ToString();
             ucNoticeServer uc = Open<ucNoticeServer>(form, "NOTICESERVER");
+            Activator.GetObject(typeof(CRMClass), "tcp://127.0.0.1:1/x"); // registers the client channel "tcp", as the remote link does
             Click(uc, "btnHost");
             try
             {
@@ -166,7 +169,7 @@ public class ToolsTests
             }
             finally
             {
-                ChannelServices.UnregisterChannel(ChannelServices.GetChannel("tcp"));
+                ChannelServices.UnregisterChannel(ChannelServices.GetChannel("Notice"));
             }
         });
     }

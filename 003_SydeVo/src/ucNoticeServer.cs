@@ -82,7 +82,8 @@ namespace SydeVo
 
             try
             {
-                TcpChannel oChannel = new TcpChannel(port);
+                // Named, so it does not clash with the client channel "tcp" the remote link registers.
+                TcpChannel oChannel = new TcpChannel(new System.Collections.Hashtable { { "name", "Notice" }, { "port", port } }, null, null);
 
                 ChannelServices.RegisterChannel(oChannel, false);
 
