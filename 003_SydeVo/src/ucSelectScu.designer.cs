@@ -170,6 +170,7 @@ namespace SydeVo
 
                 foreach (JObject item in json_users)
                 {
+                    dt.Rows.Add(new object[] { item["name"].ToString(), item["id"].ToString() });
                 }
 
                 dgv_scu.DataSource = dt;

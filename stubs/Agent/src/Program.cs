@@ -5,8 +5,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
 using System.Net.Http;
-using Newtonsoft.Json.Linq;
+using System.Reflection;
+using System.Web.Script.Serialization;
 
 namespace Agent
 {
@@ -14,7 +16,9 @@ namespace Agent
     {
         static int Main(string[] args)
         {
-            string req = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "req.txt");
+            // SydeVo starts it as Agent_Path\Agent_File; under Mono that backslash stays in the path of the
+            // program, so its folder is taken after turning it into '/' (which Windows reads as well).
+            string req = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location.Replace('\\', '/')), "req.txt");
             string[] fields = { "clinicalInfo", "inOutCode", "emergencyCode", "hospitalKey" };
             using (MultipartFormDataContent form = new MultipartFormDataContent())
             using (HttpClient client = new HttpClient())
@@ -30,7 +34,7 @@ namespace Agent
                 string text = response.Content.ReadAsStringAsync().Result;
                 Console.WriteLine(text);
                 if (response.IsSuccessStatusCode)
-                    File.WriteAllText(req, (string)JObject.Parse(text)["data"]["id"]);
+                    File.WriteAllText(req, (string)((Dictionary<string, object>)new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(text)["data"])["id"]);
                 else if ((int)response.StatusCode == 400)
                     File.WriteAllText(req, "X");
                 return response.IsSuccessStatusCode ? 0 : 1;

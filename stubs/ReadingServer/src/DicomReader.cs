@@ -95,7 +95,8 @@ namespace ReadingServer
         {
             DicomReader d = Read(file);
             Bitmap image;
-            if (d.encapsulated) image = new Bitmap(new MemoryStream(d.pixels));
+            // SydeVo's image request stores a JPEG file as it is in native pixel data.
+            if (d.encapsulated || d.pixels[0] == 0xFF && d.pixels[1] == 0xD8) image = new Bitmap(new MemoryStream(d.pixels));
             else
             {
                 int rows = d.Number(0x00280010), cols = d.Number(0x00280011), n = rows * cols;

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using SydeVo;
+using Xunit;
+
+// Login, image request, send result and read list through SydeVo's own screens, against the reading
+// server and agent stand-ins (ReadingServerFixture in RestFullTests.cs).
+public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
+{
+    readonly ReadingServerFixture rs;
+    public ReadingJobsTests(ReadingServerFixture fixture) { rs = fixture; }
+
+    // Starts frmMain as its user does, with an Agent_Setting.ini beside the program that points it at the stand-ins.
+    void RunMain(Action<frmMain> body)
+    {
+        string ini = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Agent_Setting.ini");
+        string saved = File.Exists(ini) ? File.ReadAllText(ini) : null;
+        File.WriteAllLines(ini, new[] { "Language,English", "Target,Ray", "ServerURL," + rs.Url, "ButtonsUse,CREATEDCM:1,READLIST:1,SELECTSCU:1",
+            "ButtonsRun,READLIST", "Login_Auto,False", "RemoteUse,0", "UTC," + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Hours,
+            "Agent_Path," + AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'), "Agent_File,Agent.exe",
+            "Agent_Args," + rs.Url + " \"{0}\" \"{1}\" \"{2}\" {3} {4} \"{5}\"" });
+        JobAssist.ServerToken = ""; // as at a fresh start of the program
+        JobAssist.SendReturns.Clear();
+        Exception error = null;
+        Thread thread = new Thread(() =>
+        {
+            try
+            {
+                using (frmMain form = new frmMain())
+                {
+                    form.Show();
+                    Until(() => Tab<ucLogin>(form) != null);
+                    body(form);
+                    form.Close();
+                }
+            }
+            catch (Exception ex) { error = ex; }
+        });
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.IsBackground = true;
+        thread.Start();
+        bool joined = thread.Join(TimeSpan.FromSeconds(90));
+        if (saved != null) File.WriteAllText(ini, saved); else File.Delete(ini);
+        Assert.True(joined, "frmMain did not finish (a message box may be waiting)");
+        if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+    }
+
+    // Mono's WindowsFormsSynchronizationContext posts to the first thread that ever made a window; each test
+    // starts its window on a thread of its own, so a BackgroundWorker's completion is posted to that window
+    // (set just before the worker starts: Mono installs its own context again with each new control).
+    class FormContext : SynchronizationContext
+    {
+        readonly Control form;
+        public FormContext(Control form) { this.form = form; }
+        public override void Post(SendOrPostCallback d, object state) { form.BeginInvoke(d, state); }
+    }
+
+    static void Until(Func<bool> done)
+    {
+        DateTime end = DateTime.Now.AddSeconds(30);
+        while (!done() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(20); }
+    }
+
+    static T Tab<T>(frmMain form) where T : Control
+    {
+        TabControl tabs = Find<TabControl>(form, "tabMain");
+        return tabs.TabPages.Cast<TabPage>().Where(p => p.Controls.Count > 0).Select(p => p.Controls[0]).OfType<T>().FirstOrDefault();
+    }
+
+    static T Find<T>(Control parent, string name) where T : Control { return (T)parent.Controls.Find(name, true).Single(); }
+
+    static ToolStripItem Tool(frmMain form, string name) { return Find<ToolStrip>(form, "toolStrip1").Items[name]; }
+
+    static void Login(frmMain form, string id, string pwd)
+    {
+        ucLogin login = Tab<ucLogin>(form);
+        Find<TextBox>(login, "tbID").Text = id;
+        Find<TextBox>(login, "tbPwd").Text = pwd;
+        Find<Button>(login, "btnLogin").PerformClick();
+    }
+
+    JToken Get(string pathAndQuery)
+    {
+        using (WebClient web = new WebClient()) return JToken.Parse(web.DownloadString(rs.Url + "/" + pathAndQuery));
+    }
+
+    [Fact]
+    public void LoginRefusesAWrongPasswordShowsTheUsedButtonsAndLogoutHidesThem()
+    {
+        RunMain(form =>
+        {
+            Login(form, "hospital", "wrong");
+            Assert.Equal("", JobAssist.ServerToken);
+            Assert.NotNull(Tab<ucLogin>(form));
+
+            Login(form, "hospital", "pw");
+            Assert.NotEqual("", JobAssist.ServerToken);
+            Assert.Null(Tab<ucLogin>(form));
+            Assert.True(Tool(form, "tbarbSelectScu").Available);
+            Assert.False(Tool(form, "tbarbInterwork").Available);
+            Assert.NotNull(Tab<ucReadList>(form));
+
+            Tool(form, "tbarbLogout").PerformClick();
+            Assert.Equal("", JobAssist.ServerToken);
+            Assert.NotNull(Tab<ucLogin>(form));
+            Assert.False(Tool(form, "tbarbSelectScu").Available);
+        });
+    }
+
+    [Fact]
+    public void ImageRequestMakesDicomFilesTheAgentUploadsThenSendsTheAttachments()
+    {
+        RunMain(form =>
+        {
+            Login(form, "hospital", "pw");
+            Tool(form, "tbarbCreateDcm").PerformClick();
+            ucCreateDcm uc = Tab<ucCreateDcm>(form);
+            string image = Path.Combine(rs.Dir, "chest.jpg"), note = Path.Combine(rs.Dir, "note.txt");
+            using (Bitmap bitmap = new Bitmap(16, 8)) bitmap.Save(image, ImageFormat.Jpeg);
+            File.WriteAllText(note, "referral");
+            MethodInfo drop = typeof(Control).GetMethod("OnDragDrop", BindingFlags.Instance | BindingFlags.NonPublic);
+            drop.Invoke(Find<ListView>(uc, "listFiles"), new object[] { new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { image }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+            drop.Invoke(Find<ListView>(uc, "lv_attach"), new object[] { new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { note }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+            Find<TextBox>(uc, "tbPatientID").Text = "P400";
+            Find<TextBox>(uc, "tbPatientName").Text = "Test^Image";
+            Find<MaskedTextBox>(uc, "tbPatientBirthDate").Text = "1980-01-02";
+            Find<RadioButton>(uc, "rdPatientSexMan").Checked = true;
+            Find<MaskedTextBox>(uc, "tbStudyDate").Text = "2024-05-06 07:08";
+            Find<ComboBox>(uc, "cboStudyDesc").Text = "CHEST";
+            Find<TextBox>(uc, "tbChiefComplaint").Text = "cough";
+            string req = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "req.txt");
+            File.Delete(req);
+            string[] folders = Directory.GetDirectories(Application.StartupPath);
+
+            Find<Button>(uc, "btnRequest").PerformClick();
+            Until(() => File.Exists(req));
+            string caseId = File.ReadAllText(req);
+            JobAssist.SendReturns.Add(caseId); // the agent's answer, which reaches frmMain by WM_COPYDATA on Windows
+            Until(() => Find<ListView>(uc, "listFiles").Items.Count == 0);
+            foreach (string folder in Directory.GetDirectories(Application.StartupPath).Except(folders)) Directory.Delete(folder, true);
+
+            JToken request = Get("api/request/" + caseId + "?token=" + JobAssist.ServerToken);
+            Assert.Equal("P400", (string)request["exam"][0]["patientID"]);
+            Assert.Equal("20240506", (string)request["exam"][0]["studyDate"]);
+            Assert.Equal("cough", (string)request["clinicalInfo"]);
+            Assert.Equal(new[] { "note.txt" }, request["attachment"].Select(x => (string)x));
+        });
+    }
+
+    [Fact]
+    public void SendResultPostsTheReportAsTheChosenReader()
+    {
+        RunMain(form =>
+        {
+            Login(form, "hospital", "pw");
+            string caseId = rs.Upload(JobAssist.ServerToken, "1.2.3.300", "P300");
+            Tool(form, "tbarbSelectScu").PerformClick();
+            ucSelectScu uc = Tab<ucSelectScu>(form);
+            Find<Button>(uc, "btn_refresh").PerformClick();
+            DataGridView readers = Find<DataGridView>(uc, "dgv_scu");
+            readers.CurrentCell = readers.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["MANAGER"].Value == "reader1").Cells["NAME"];
+            Find<TextBox>(uc, "tb_report").Text = "No acute finding.";
+            uc.StudyInfo = "CT P300";
+            JobAssist.SendReturns.Add(caseId); // the agent's answer, which reaches frmMain by WM_COPYDATA on Windows
+
+            SynchronizationContext.SetSynchronizationContext(new FormContext(form));
+            Find<Button>(uc, "btn_send").PerformClick();
+            Until(() => JobAssist.SendReturns.Count == 0);
+
+            JToken reading = Get("api/opinion?starttime=0&endtime=" + long.MaxValue + "&token=" + JobAssist.ServerToken).Single(x => (string)x["requestId"] == caseId);
+            Assert.Equal("No acute finding.", (string)reading["opinionList"].Last["conclusion"]);
+            Assert.Equal("Reader One", (string)reading["opinionList"].Last["approver"]);
+        });
+    }
+
+    [Fact]
+    public void ReadListShowsTheReadingsApprovedInTheDateRange()
+    {
+        RunMain(form =>
+        {
+            Login(form, "hospital", "pw");
+            string caseId = rs.Upload(JobAssist.ServerToken, "1.2.3.200", "P200");
+            using (WebClient web = new WebClient())
+            {
+                web.Headers[HttpRequestHeader.ContentType] = "application/json";
+                web.UploadString(rs.Url + "/api/opinion", new JObject { { "token", rs.Login("reader1", "1234") }, { "isApproved", true },
+                    { "opinion", new JObject { { "caseId", caseId }, { "finding", "f" }, { "conclusion", "Normal chest." }, { "recommendation", "" } } } }.ToString());
+            }
+
+            ucReadList list = Tab<ucReadList>(form);
+            DataRow today = ((DataTable)list.LoadReadList(DateTime.Today, DateTime.Today).Data).Select("REQUESTID = '" + caseId + "'").Single();
+            Assert.Equal("Normal chest.", today["CONCLUSION"]);
+            Assert.Equal("10001", today["APPROVERLICENSENO"]);
+            Assert.Empty(((DataTable)list.LoadReadList(DateTime.Today.AddDays(-3), DateTime.Today.AddDays(-1)).Data).Rows);
+        });
+    }
+}
