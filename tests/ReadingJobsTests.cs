@@ -29,7 +29,7 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
         File.WriteAllLines(ini, new[] { "Language,English", "Target,Ray", "ServerURL," + rs.Url, "ButtonsUse,CREATEDCM:1,READLIST:1,SELECTSCU:1",
             "ButtonsRun,READLIST", "Login_Auto,False", "RemoteUse,0", "UTC," + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Hours,
             "Agent_Path," + AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'), "Agent_File,Agent.exe",
-            "Agent_Args," + rs.Url + " \"{0}\" \"{1}\" \"{2}\" {3} {4} \"{5}\"" });
+            "Agent_Args," + rs.Url + " \"{0}\" \"{1}\" \"{2}\" \"{3}\" \"{4}\" \"{5}\"" });
         JobAssist.ServerToken = ""; // as at a fresh start of the program
         JobAssist.SendReturns.Clear();
         Exception error = null;
