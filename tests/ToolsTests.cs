@@ -103,6 +103,7 @@ public class ToolsTests
             Assert.True(Pump(() => paths().Contains(sOld)));
 
             Directory.CreateDirectory(sNew);
+            Pump(() => false, 1); // Mono's inotify watcher watches a new folder a moment after it appears
             File.WriteAllText(Path.Combine(sNew, "1.dcm"), "1");
             File.WriteAllText(Path.Combine(sNew, "2.dcm"), "2");
             DateTime dtCopied = DateTime.Now;
