@@ -180,6 +180,8 @@ public class DicomJobsTests
         string sIni = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Agent_Setting.ini");
         PumpUntil(() => !File.Exists(sIni), 60, false);
         File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Agent_Setting.PacsPlus.ini"), sIni);
+        var settings = (System.Configuration.SettingsBase)typeof(frmMain).Assembly.GetType("SydeVo.Properties.Settings").GetProperty("Default").GetValue(null);
+        var saved = settings.Properties.Cast<System.Configuration.SettingsProperty>().ToDictionary(x => x.Name, x => settings[x.Name]);
         var messages = new List<string>();
         JobAssist.OnMessageEventHandler onMessage = (sMessage, eStatus) => messages.Add(sMessage);
         string[] asKeys = null;
@@ -223,6 +225,7 @@ public class DicomJobsTests
         {
             JobAssist.OnMessage -= onMessage;
             File.Delete(sIni);
+            foreach (var pair in saved) settings[pair.Key] = pair.Value; // the next window starts from the same settings
         }
 
         Assert.Equal(new[] { "S1002", "S1001" }, asKeys);
