@@ -265,20 +265,28 @@ public class DicomJobsTests
     [Fact]
     public void RejectedOrRefusedAssociationEndsTheSearchWithNoRowsAndTheRetrieveAsConnectError()
     {
-        string dir = NewDir();
-        using (var archive = new Archive(dir, MakeFile(dir)))
+        // The search's timer ticks, as in ucRequestList, on a thread that holds a window (Mono ticks no other).
+        OnUiThread(() =>
         {
-            DicomProc proc = NewProc(archive.Port, "WRONG");
-            Assert.Empty(proc.Find("P001", "", "", "", "").Rows);
-            Assert.Equal(DicomProc.enFindState.Completed, proc.FindState);
-        }
+            using (var form = new Form())
+            {
+                form.Show();
+                string dir = NewDir();
+                using (var archive = new Archive(dir, MakeFile(dir)))
+                {
+                    DicomProc proc = NewProc(archive.Port, "WRONG");
+                    Assert.Empty(proc.Find("P001", "", "", "", "").Rows);
+                    Assert.Equal(DicomProc.enFindState.Completed, proc.FindState);
+                }
 
-        DicomProc closed = NewProc(FreePort(), "QRSCP");
-        Assert.Empty(closed.Find("P001", "", "", "", "").Rows);
-        closed.TargetFolder = Path.Combine(dir, "get");
-        closed.GetStudy("1.2.3.4", "ACC1");
-        Assert.Equal(DicomProc.enGetState.ErrorConnect, closed.GetState);
-        Assert.Equal("Connection error", closed.ErrorDesc);
+                DicomProc closed = NewProc(FreePort(), "QRSCP");
+                Assert.Empty(closed.Find("P001", "", "", "", "").Rows);
+                closed.TargetFolder = Path.Combine(dir, "get");
+                closed.GetStudy("1.2.3.4", "ACC1");
+                Assert.Equal(DicomProc.enGetState.ErrorConnect, closed.GetState);
+                Assert.Equal("Connection error", closed.ErrorDesc);
+            }
+        });
     }
 
     // JobAssist's image step on a JPEG lossless (process 14) file: the backup is made and the file is read, its
