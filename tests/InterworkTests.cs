@@ -60,7 +60,7 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
             Set(line.Substring(0, line.IndexOf(',')), line.Substring(line.IndexOf(',') + 1));
         Set("ServerURL", rs.Url);
         Set("Agent_Args", Settings["Agent_Args"].ToString().Replace("http://127.0.0.1:8080", rs.Url));
-        Set("Agent_Path", bin.TrimEnd('/') + "/");                   // the agent runs from (and writes req.txt to) the folder before the last '/'
+        Set("Agent_Path", bin);
         Set("StudyFolder", study);
         Set("InterworkCheck", "1,2,3,4");
         Set("InterworkRun", "False");
