@@ -239,24 +239,31 @@ public class DicomJobsTests
     [Fact]
     public void FindListsTheArchivedStudyAndGetStudyRetrievesItsImage()
     {
-        string dir = NewDir();
-        using (var archive = new Archive(dir, MakeFile(dir)))
+        OnUiThread(() =>
         {
-            DicomProc proc = NewProc(archive.Port, "QRSCP");
-            var dt = proc.Find("P001", "", "", "", "");
-            Assert.Equal(DicomProc.enFindState.Completed, proc.FindState);
-            System.Data.DataRow row = dt.Rows.Cast<System.Data.DataRow>().Single();
-            Assert.Equal("1.2.3.4", row["0020,000D"]);
-            Assert.Equal("ACC1", row["0008,0050"]);
+            using (var form = new Form())
+            {
+                form.Show();
+                string dir = NewDir();
+                using (var archive = new Archive(dir, MakeFile(dir)))
+                {
+                    DicomProc proc = NewProc(archive.Port, "QRSCP");
+                    var dt = proc.Find("P001", "", "", "", "");
+                    Assert.Equal(DicomProc.enFindState.Completed, proc.FindState);
+                    System.Data.DataRow row = dt.Rows.Cast<System.Data.DataRow>().Single();
+                    Assert.Equal("1.2.3.4", row["0020,000D"]);
+                    Assert.Equal("ACC1", row["0008,0050"]);
 
-            proc.TargetFolder = Path.Combine(dir, "get");
-            string sFolder = proc.GetStudy("1.2.3.4", "ACC1");
-            Assert.Equal(DicomProc.enGetState.Completed, proc.GetState);
-            Assert.StartsWith(proc.TargetFolder, sFolder);
-            string dump = Run("dcmdump", Directory.GetFiles(proc.TargetFolder, "*", SearchOption.AllDirectories).Single());
-            Assert.Contains("(0008,0018) UI [1.2.3.4.5]", dump);
-            Assert.Contains("(7fe0,0010) OW 0001\\0200\\0300\\0fff", dump);
-        }
+                    proc.TargetFolder = Path.Combine(dir, "get");
+                    string sFolder = proc.GetStudy("1.2.3.4", "ACC1");
+                    Assert.Equal(DicomProc.enGetState.Completed, proc.GetState);
+                    Assert.StartsWith(proc.TargetFolder, sFolder);
+                    string dump = Run("dcmdump", Directory.GetFiles(proc.TargetFolder, "*", SearchOption.AllDirectories).Single());
+                    Assert.Contains("(0008,0018) UI [1.2.3.4.5]", dump);
+                    Assert.Contains("(7fe0,0010) OW 0001\\0200\\0300\\0fff", dump);
+                }
+            }
+        });
     }
 
     // The archive rejects a wrong called AE title: the search ends with no rows (the query itself was read back

@@ -784,7 +784,7 @@ namespace SydeVo
                             }
                         }
                         int nFiles = Directory.Exists(JobAssist.SendID.Folder) ? Directory.GetFiles(JobAssist.SendID.Folder).Length : 0;
-                        CLogFile.SetTransferLog(sUID, JobAssist.SendID.Key2, sPatientName, JobAssist.AgentCallTime, DateTime.Now, nFiles);
+                        CLogFile.SetTransferLog(sUID, string.IsNullOrEmpty(JobAssist.SendID.Key2) ? "-" : JobAssist.SendID.Key2, sPatientName, JobAssist.AgentCallTime, DateTime.Now, nFiles);
                         #endregion
 
                         Result.AddInformation("SetSendUID", string.Format("uid:{0} Key1:{1}", sUID, JobAssist.SendID.Key1));
