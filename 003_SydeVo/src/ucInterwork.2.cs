@@ -15,7 +15,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using Dicom;
 using Dicom.Network;
-using Npgsql;
 using Oracle.ManagedDataAccess.Client;
 
 namespace SydeVo
@@ -702,21 +701,7 @@ namespace SydeVo
                         switch (JobAssist.GetTarget())
                         {
                             case JobAssist.enTarget.Ray:
-                                using (NpgsqlConnection conn = new NpgsqlConnection(Properties.Settings.Default.DB_ConnectionString))
-                                {
-                                    try
-                                    {
-                                        conn.Open();
-                                        string sql = string.Format(Properties.Settings.Default.SQL_UpdSend, sUID.Replace("'", "''"), JobAssist.SendID.Key1.Replace("'", "''"));
-                                        NpgsqlCommand cmd = new NpgsqlCommand(sql, conn);
-                                        cmd.ExecuteNonQuery();
-                                        cmd.Dispose();
-                                    }
-                                    catch (Exception ex)
-                                    {
-                                        Result.AddError("Error[SetSendUID]", ex.ToString());
-                                    }
-                                }
+                                Result.AddResult(JobAssist.SetData("SQL_UpdSend", sUID.Replace("'", "''"), JobAssist.SendID.Key1.Replace("'", "''")));
                                 break;
                             case JobAssist.enTarget.SCH:
                                 using (OracleConnection conn = new OracleConnection(Properties.Settings.Default.DB_ConnectionString))
