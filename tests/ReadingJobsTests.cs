@@ -22,12 +22,12 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
     public ReadingJobsTests(ReadingServerFixture fixture) { rs = fixture; }
 
     // Starts frmMain as its user does, with an Agent_Setting.ini beside the program that points it at the stand-ins.
-    void RunMain(Action<frmMain> body)
+    void RunMain(Action<frmMain> body, bool autoLogin = false)
     {
         string ini = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Agent_Setting.ini");
         string saved = File.Exists(ini) ? File.ReadAllText(ini) : null;
         File.WriteAllLines(ini, new[] { "Language,English", "Target,Ray", "ServerURL," + rs.Url, "ButtonsUse,CREATEDCM:1,READLIST:1,SELECTSCU:1",
-            "ButtonsRun,READLIST", "Login_Auto,False", "RemoteUse,0", "UTC," + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Hours,
+            "ButtonsRun,READLIST", "Login_Auto," + autoLogin, "Login_ID,hospital", "Login_PWD,pw", "RemoteUse,0", "UTC," + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Hours,
             "Agent_Path," + AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'), "Agent_File,Agent.exe",
             "Agent_Args," + rs.Url + " \"{0}\" \"{1}\" \"{2}\" \"{3}\" \"{4}\" \"{5}\"" });
         JobAssist.ServerToken = ""; // as at a fresh start of the program
@@ -40,7 +40,7 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
                 using (frmMain form = new frmMain())
                 {
                     form.Show();
-                    Until(() => Tab<ucLogin>(form) != null);
+                    Until(() => Tab<ucLogin>(form) != null || JobAssist.ServerToken != "");
                     body(form);
                     form.Close();
                 }
@@ -103,6 +103,7 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
             Login(form, "hospital", "wrong");
             Assert.Equal("", JobAssist.ServerToken);
             Assert.NotNull(Tab<ucLogin>(form));
+            Assert.Contains("Failed Login", Find<RichTextBox>(form, "rtbMessage").Text);
 
             Login(form, "hospital", "pw");
             Assert.NotEqual("", JobAssist.ServerToken);
@@ -115,6 +116,37 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
             Assert.Equal("", JobAssist.ServerToken);
             Assert.NotNull(Tab<ucLogin>(form));
             Assert.False(Tool(form, "tbarbSelectScu").Available);
+        });
+    }
+
+    [Fact]
+    public void AutoLoginAtStartSkipsTheLoginTab()
+    {
+        RunMain(form =>
+        {
+            Assert.NotEqual("", JobAssist.ServerToken);
+            Assert.Null(Tab<ucLogin>(form));
+            Assert.NotNull(Tab<ucReadList>(form));
+        }, autoLogin: true);
+    }
+
+    [Fact]
+    public void ImageRequestWithAnEmptyRequiredFieldIsRefused()
+    {
+        RunMain(form =>
+        {
+            Login(form, "hospital", "pw");
+            Tool(form, "tbarbCreateDcm").PerformClick();
+            ucCreateDcm uc = Tab<ucCreateDcm>(form);
+            string[] folders = Directory.GetDirectories(Application.StartupPath);
+            using (System.Windows.Forms.Timer closeBox = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                closeBox.Tick += (s, e) => { foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList()) box.Close(); };
+                closeBox.Start();
+                Find<Button>(uc, "btnRequest").PerformClick();
+            }
+            Assert.Contains("- Clinical Information (Other)", Find<RichTextBox>(form, "rtbMessage").Text);
+            Assert.Equal(folders, Directory.GetDirectories(Application.StartupPath));
         });
     }
 
