@@ -24,7 +24,7 @@ public class DicomJobsTests
     }
 
     // A free port on 127.0.0.1: any one, or the first free one from nFrom up.
-    static int FreePort(int nFrom = 0)
+    internal static int FreePort(int nFrom = 0)
     {
         for (int port = nFrom; ; port++)
         {

@@ -1,9 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using DicomSharp;
 using Xunit;
 
@@ -69,28 +66,5 @@ public class DicomSharpTests
         Assert.Contains("(0010,0010) PN [-]", dump);
         Assert.Contains("(0008,0080) LO [-]", dump);
         Assert.Contains("(0010,0020) LO [P001]", dump);
-    }
-
-    [Fact]
-    public void CStoreServerSavesWhatStorescuSendsAndStopFreesThePort()
-    {
-        string dir = NewDir(), src = MakeFile(dir), inbox = Path.Combine(dir, "inbox");
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-
-        var server = new CStoreServerClass();
-        Assert.True(server.Start("127.0.0.1", port, inbox).IsSucceed);
-        Run("storescu", "127.0.0.1 " + port + " " + src);
-        DicomSet got = DicomSet.FromFile(Directory.GetFiles(inbox, "*", SearchOption.AllDirectories).Single());
-        Assert.Equal("1.2.3.4.5", got.SOPInstanceUID);
-        Assert.Equal("Hong^Gildong", got.GetString(0x00100010));
-        got.Dispose();
-
-        // The Run button toggles Stop and Start on the same port.
-        server.Stop();
-        Assert.True(server.Start("127.0.0.1", port, inbox).IsSucceed);
-        server.Stop();
     }
 }

@@ -26,7 +26,7 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
     {
         string ini = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Agent_Setting.ini");
         string saved = File.Exists(ini) ? File.ReadAllText(ini) : null;
-        File.WriteAllLines(ini, new[] { "Language,English", "Target,Ray", "ServerURL," + rs.Url, "ButtonsUse,CREATEDCM:1,READLIST:1,SELECTSCU:1",
+        File.WriteAllLines(ini, new[] { "Language,English", "Target,Ray", "ServerURL," + rs.Url, "ButtonsUse,CREATEDCM:1,READLIST:1,SELECTSCU:1,GATEWAY:1",
             "ButtonsRun,READLIST", "Login_Auto," + autoLogin, "Login_ID,hospital", "Login_PWD,pw", "RemoteUse,0", "UTC," + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Hours,
             "Agent_Path," + AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'), "Agent_File,Agent.exe",
             "Agent_Args," + rs.Url + " \"{0}\" \"{1}\" \"{2}\" \"{3}\" \"{4}\" \"{5}\"" });
@@ -109,6 +109,7 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
             Assert.NotEqual("", JobAssist.ServerToken);
             Assert.Null(Tab<ucLogin>(form));
             Assert.True(Tool(form, "tbarbSelectScu").Available);
+            Assert.True(Tool(form, "tbarbCStore").Available);
             Assert.False(Tool(form, "tbarbInterwork").Available);
             Assert.NotNull(Tab<ucReadList>(form));
 
@@ -116,6 +117,7 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
             Assert.Equal("", JobAssist.ServerToken);
             Assert.NotNull(Tab<ucLogin>(form));
             Assert.False(Tool(form, "tbarbSelectScu").Available);
+            Assert.False(Tool(form, "tbarbCStore").Available);
         });
     }
 
@@ -231,7 +233,12 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
             }
 
             ucReadList list = Tab<ucReadList>(form);
-            DataRow today = ((DataTable)list.LoadReadList(DateTime.Today, DateTime.Today).Data).Select("REQUESTID = '" + caseId + "'").Single();
+            list.Parent.Show(); // Mono's TabControl keeps a page hidden that is added once the selected page is removed
+            Find<DateTimePicker>(list, "dttpFrom").Value = Find<DateTimePicker>(list, "dttpTo").Value = DateTime.Today;
+            Find<Button>(list, "btnSearch").PerformClick();
+            DataTable shown = (DataTable)Find<DataGridView>(list, "dgvReadList").DataSource;
+            Assert.Contains("[conclusion]\r\n" + shown.Rows[0]["CONCLUSION"], Find<TextBox>(list, "tbReport").Text); // the first row's report
+            DataRow today = shown.Select("REQUESTID = '" + caseId + "'").Single();
             Assert.Equal("Normal chest.", today["CONCLUSION"]);
             Assert.Equal("10001", today["APPROVERLICENSENO"]);
             Assert.Empty(((DataTable)list.LoadReadList(DateTime.Today.AddDays(-3), DateTime.Today.AddDays(-1)).Data).Rows);

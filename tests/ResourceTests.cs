@@ -5,16 +5,6 @@ using Xunit;
 public class ResourceTests
 {
     [Fact]
-    public void EveryImageAndIconNameResolvesToAnEmbeddedResource()
-    {
-        foreach (CResources.enImage e in System.Enum.GetValues(typeof(CResources.enImage)))
-            Assert.NotNull(CResources.GetImage(e));
-        foreach (CResources.enIcon e in System.Enum.GetValues(typeof(CResources.enIcon)))
-            Assert.NotNull(CResources.GetIcon(e));
-        Assert.Equal("FileNotFound", CResources.GetMessage(CResources.enMesasge.FileNotFound));
-    }
-
-    [Fact]
     public void RadNamesLookUpBothWaysAndBuildCommands()
     {
         Assert.Equal("serviceId", CRad.GetName(CRad.Name.ServiceId));

@@ -115,7 +115,8 @@ public class ToolsTests
     }
 
     // Log server: started from its tab it answers a GET with Log.htm, a row for each transfer-log line; it has
-    // one page, so a path it does not serve gets the same; stopped from the tab it frees the port.
+    // one page, so a path it does not serve gets the same; a connection that ends with no request is closed;
+    // stopped from the tab it frees the port.
     [Fact]
     public void LogServerServesTheTransferLogUntilStopped()
     {
@@ -135,6 +136,11 @@ public class ToolsTests
             Assert.Contains(string.Format("<tr><td>P77</td><td>Hong</td><td>3</td><td>{0:yyyy-MM-dd}", DateTime.Now), sPage);
             Assert.Contains(string.Format("<td>{0}</td></tr>", sRequest), sPage);
             Assert.Equal(sPage, new WebClient().DownloadString(sUrl + "favicon.ico"));
+            using (TcpClient empty = new TcpClient(ip.ToString(), nPort) { ReceiveTimeout = 5000 })
+            {
+                empty.Client.Shutdown(SocketShutdown.Send); // a port check: no request, then the end of the stream
+                Assert.Equal(0, empty.GetStream().Read(new byte[1], 0, 1)); // the server ends its read and closes
+            }
 
             Click(uc, "btnHost");
             TcpListener again = new TcpListener(ip, nPort);
@@ -145,6 +151,7 @@ public class ToolsTests
 
     // Notice server: the tab hosts CRMClass on a TcpChannel at HostPort and joins it; a second client joins
     // over TCP, shows in the tab and receives the message sent from the tab; a message of only spaces is not sent.
+    // The tab closed frees its channel and port, so the tab opened again runs on the same port.
     [Fact]
     public void NoticeServerPassesTheTabsMessageToASecondClient()
     {
@@ -155,7 +162,6 @@ public class ToolsTests
             ucNoticeServer uc = Open<ucNoticeServer>(form, "NOTICESERVER");
             Activator.GetObject(typeof(CRMClass), "tcp://127.0.0.1:1/x"); // registers the client channel "tcp", as the remote link does
             Click(uc, "btnHost");
-            try
             {
                 CRMClass second = (CRMClass)Activator.GetObject(typeof(CRMClass), string.Format("tcp://127.0.0.1:{0}/Agent", nPort));
                 string sKey = second.ClientAdd(CRMClient.enState.ReceiveClient, "Second");
@@ -168,15 +174,38 @@ public class ToolsTests
                 Assert.Equal("New study", second.GetMessage(sKey));
                 Assert.Equal("", second.GetMessage(sKey));
             }
-            finally
-            {
-                ChannelServices.UnregisterChannel(ChannelServices.GetChannel("Notice"));
-            }
+            Run(form, "CLOSE");
+            uc = Open<ucNoticeServer>(form, "NOTICESERVER");
+            Click(uc, "btnHost");
+            Assert.True(Get<TextBox>(uc, "tbHostPort").ReadOnly);
+            Assert.True(Pump(() => Get<TextBox>(uc, "tbClientConn").Text == "접속 중"));
+            Run(form, "CLOSE");
         });
     }
 
+    // Gateway: the tab closed while its receiver runs frees the port, so the tab opened again runs on it.
+    [Fact]
+    public void GatewayTabClosedWhileRunningFreesItsPort()
+    {
+        int nPort = DicomJobsTests.FreePort(9000 + new Random().Next(900)); // the tab's port box stops at 10000
+        OnMainForm(form =>
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                CStoreControl uc = Open<CStoreControl>(form, "GATEWAY");
+                Get<NumericUpDown>(uc, "nudPort").Value = nPort;
+                Get<CheckBox>(uc, "cbRun").Checked = true;
+                Assert.False(Get<GroupBox>(uc, "gbCondition").Enabled);
+                Run(form, "CLOSE");
+            }
+        });
+        TcpListener again = new TcpListener(IPAddress.Loopback, nPort);
+        again.Start();
+        again.Stop();
+    }
+
     // Remote link: with RemoteUse set, logging in on the reading server links to the CRemote host, run as its
-    // own program, and GetDateTime answers.
+    // own program, and GetDateTime answers; an upgrade file is read from the Upgrade folder beside the host.
     [Fact]
     public void LoginWithRemoteUseLinksToTheCRemoteHost()
     {
@@ -196,6 +225,18 @@ public class ToolsTests
                     Assert.True(form.SetLogin("hospital", "pw", false, false).IsSucceed);
                     Assert.True(Math.Abs((JobAssist.RemoteObject.GetDateTime() - DateTime.Now).TotalMinutes) < 1);
                 });
+                string sFile = "t" + Guid.NewGuid().ToString("N") + ".bin";
+                Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Upgrade"));
+                File.WriteAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Upgrade", sFile), new byte[] { 1, 2, 3 });
+                using (var db = new MySql.Data.MySqlClient.MySqlConnection("Server=127.0.0.1;Database=sydevo;Uid=sydevo;Pwd=sydevo;SslMode=None"))
+                {
+                    db.Open();
+                    var cmd = new MySql.Data.MySqlClient.MySqlCommand("REPLACE INTO jtupglsta VALUES ('U1', @sub, 'SYDEVO', @file, @file, Now())", db);
+                    cmd.Parameters.AddWithValue("@sub", sFile.Substring(1, 8));
+                    cmd.Parameters.AddWithValue("@file", sFile);
+                    cmd.ExecuteNonQuery();
+                }
+                Assert.Equal(new byte[] { 1, 2, 3 }, (byte[])JobAssist.RemoteObject.GetUpgradeFile("U1", sFile.Substring(1, 8)).Value);
             }
             finally
             {

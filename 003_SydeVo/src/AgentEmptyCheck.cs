@@ -458,11 +458,7 @@ namespace SydeVo
                 if (next_char == '\n') { break; }
                 if (next_char == '\r') { continue; }
 
-                if (next_char == -1)
-				{ 
-					System.Threading.Thread.Sleep(1);
-					continue;
-				};
+                if (next_char == -1) { break; }
                 
                 data += Convert.ToChar(next_char);
             }            

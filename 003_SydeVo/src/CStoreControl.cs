@@ -129,6 +129,7 @@ namespace SydeVo
             {
                 components.Dispose();
             }
+            if (disposing && cbRun.Checked) { CStoreServer.Stop(); } // a closed tab would keep the port
             base.Dispose(disposing);
         }
 

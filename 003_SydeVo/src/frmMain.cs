@@ -728,6 +728,7 @@ namespace SydeVo
                                     case "NOTICESERVER": this.tbarbFolderReceive.Visible = true; break;
                                     case "READLIST": this.tbarbReadList.Visible = true; break;
                                     case "SELECTSCU": this.tbarbSelectScu.Visible = true; break;
+                                    case "GATEWAY": this.tbarbCStore.Visible = true; break;
                                 }
                             }
                         }
@@ -749,6 +750,7 @@ namespace SydeVo
                     tbarbInterwork.Visible = false; // 연동
                     tbarbReadList.Visible = false;
                     tbarbSelectScu.Visible = false;
+                    tbarbCStore.Visible = false;
 
                     HideInterwork();
                     HideFileWatcher();

@@ -20,6 +20,7 @@ namespace SydeVo
             set { m_oRemoteClient = value; }
         }
         private CRMClass m_oRemoteClient;
+        private TcpChannel m_oChannel;
 
         private GroupBox groupBox1;
         private TextBox tbHostPort;
@@ -86,8 +87,10 @@ namespace SydeVo
                 TcpChannel oChannel = new TcpChannel(new System.Collections.Hashtable { { "name", "Notice" }, { "port", port } }, null, null);
 
                 ChannelServices.RegisterChannel(oChannel, false);
+                m_oChannel = oChannel;
 
-                RemotingConfiguration.RegisterWellKnownServiceType(typeof(CRMClass), "Agent", WellKnownObjectMode.Singleton);
+                if (!Array.Exists(RemotingConfiguration.GetRegisteredWellKnownServiceTypes(), x => x.ObjectUri == "Agent")) // once a process: a tab opened again reuses it
+                    RemotingConfiguration.RegisterWellKnownServiceType(typeof(CRMClass), "Agent", WellKnownObjectMode.Singleton);
 
                 JobAssist.ShowResult("HOST : 정상가동", "", false);
 
@@ -182,6 +185,7 @@ namespace SydeVo
             {
                 components.Dispose();
             }
+            if (disposing && m_oChannel != null) { ChannelServices.UnregisterChannel(m_oChannel); } // frees the port
             base.Dispose(disposing);
         }
 

@@ -104,9 +104,9 @@ namespace SydeVo
             CResult cr = LoadReadList(dttpFrom.Value, dttpTo.Value);
 
             DataTable dt = cr.Data as DataTable;
+            tbReport.Text = "";
             dgvReadList.DataSource = dt;
             lblCount.Text = dt == null ? "" : string.Format("Count : {0}", dt.Rows.Count);
-            tbReport.Text = "";
 
             JobAssist.ShowResult(cr);
         }

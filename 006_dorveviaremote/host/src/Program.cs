@@ -6,6 +6,7 @@ using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
 
 using dorvevia.basic.Data.MySQL;
+using dorvevia.basic.SharedData;
 
 namespace dorvevia.remote
 {
@@ -21,6 +22,8 @@ namespace dorvevia.remote
 			{
 				{ CMySQL.enDatas.Jenny, "Server=127.0.0.1;Database=sydevo;Uid=sydevo;Pwd=sydevo;SslMode=None" }
 			});
+
+			CServerSharedData.UpgradeFolder = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Upgrade"); // GetUpgradeFile reads its files here
 
 			int nPort = args.Length > 0 ? int.Parse(args[0]) : RemotePort; // a free port for the tests
 			ChannelServices.RegisterChannel(new TcpChannel(nPort), false);
