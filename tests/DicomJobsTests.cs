@@ -15,7 +15,7 @@ using Xunit;
 public class DicomJobsTests
 {
     // DicomSharp reads DICOM.tag from the working directory; the build copies it to the test output.
-    static string NewDir()
+    internal static string NewDir()
     {
         Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
         string dir = Path.Combine(Path.GetTempPath(), "dj" + Guid.NewGuid().ToString("N"));
@@ -75,7 +75,7 @@ public class DicomJobsTests
     static T Find<T>(Control parent, string sName) where T : Control => parent.Controls.Find(sName, true).OfType<T>().Single();
 
     // A secondary capture image of patient P001, study 1.2.3.4 (accession ACC1), written by dcmtk.
-    static string MakeFile(string dir)
+    internal static string MakeFile(string dir)
     {
         string dump = Path.Combine(dir, "a.txt"), file = Path.Combine(dir, "a.dcm");
         File.WriteAllText(dump, "(0008,0016) UI =SecondaryCaptureImageStorage\n(0008,0018) UI [1.2.3.4.5]\n(0008,0020) DA [20240102]\n"
@@ -87,7 +87,7 @@ public class DicomJobsTests
     }
 
     // dcmqrscp with its own config in a temp folder, holding the study that storescu stored in it.
-    sealed class Archive : IDisposable
+    internal sealed class Archive : IDisposable
     {
         public readonly int Port = FreePort();
         readonly Process m_proc;
@@ -233,37 +233,6 @@ public class DicomJobsTests
         // patient's other study.
         Assert.All(commands.Values, x => Assert.Contains("SQL Code : SQL_DelUnique", x));
         Assert.Equal(3, commands.Count);
-    }
-
-    // Query and retrieve: C-FIND lists the study, C-GET brings its image into a folder under TargetFolder.
-    [Fact]
-    public void FindListsTheArchivedStudyAndGetStudyRetrievesItsImage()
-    {
-        OnUiThread(() =>
-        {
-            using (var form = new Form())
-            {
-                form.Show();
-                string dir = NewDir();
-                using (var archive = new Archive(dir, MakeFile(dir)))
-                {
-                    DicomProc proc = NewProc(archive.Port, "QRSCP");
-                    var dt = proc.Find("P001", "", "", "", "");
-                    Assert.Equal(DicomProc.enFindState.Completed, proc.FindState);
-                    System.Data.DataRow row = dt.Rows.Cast<System.Data.DataRow>().Single();
-                    Assert.Equal("1.2.3.4", row["0020,000D"]);
-                    Assert.Equal("ACC1", row["0008,0050"]);
-
-                    proc.TargetFolder = Path.Combine(dir, "get");
-                    string sFolder = proc.GetStudy("1.2.3.4", "ACC1");
-                    Assert.Equal(DicomProc.enGetState.Completed, proc.GetState);
-                    Assert.StartsWith(proc.TargetFolder, sFolder);
-                    string dump = Run("dcmdump", Directory.GetFiles(proc.TargetFolder, "*", SearchOption.AllDirectories).Single());
-                    Assert.Contains("(0008,0018) UI [1.2.3.4.5]", dump);
-                    Assert.Contains("(7fe0,0010) OW 0001\\0200\\0300\\0fff", dump);
-                }
-            }
-        });
     }
 
     // The archive rejects a wrong called AE title: the search ends with no rows (the query itself was read back

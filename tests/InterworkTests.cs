@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
@@ -15,12 +16,12 @@ using RemoteClass;
 using SydeVo;
 using Xunit;
 
-// Interwork run loop (job 3) on the Ray target: ucInterwork made as frmMain makes it, the settings of the shipped
-// Agent_Setting.ini applied as frmMain applies them, the PostgreSQL schema of db/postgresql, the reading server
-// and agent stand-ins; each pass is one tick of its loop timer.
+// Interwork run loop (job 3) on the Ray target and, with the request list (job 8), on ELTERA: ucInterwork made as
+// frmMain makes it, the settings of the example ini applied as frmMain applies them, the PostgreSQL schema of
+// db/postgresql, the reading server and agent stand-ins; each pass is one tick of its loop timer.
 public class InterworkTests : IClassFixture<ReadingServerFixture>
 {
-    readonly ReadingServerFixture rs;
+    ReadingServerFixture rs;
     readonly string study = Path.Combine(Path.GetTempPath(), "iw" + Guid.NewGuid().ToString("N"));
     readonly string bin = AppDomain.CurrentDomain.BaseDirectory;
     readonly List<string> messages = new List<string>();
@@ -37,7 +38,7 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
 
     static string Sql(string sql)
     {
-        using (NpgsqlConnection conn = new NpgsqlConnection(Settings["DB_ConnectionString"].ToString()))
+        using (NpgsqlConnection conn = new NpgsqlConnection("Host=127.0.0.1;Username=sydevo;Password=sydevo;Database=sydevo"))
         {
             conn.Open();
             return new NpgsqlCommand(sql, conn).ExecuteScalar()?.ToString();
@@ -54,10 +55,11 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
     }
 
     // Runs the passes on an STA thread with the control shown in a form; its start timer checks the stages.
-    void Run(Action<Action> passes)
+    void Run(Action<Action> passes, string ini = "Agent_Setting.ini", Action settings = null)
     {
-        foreach (string line in File.ReadAllLines(Path.Combine(bin, "Agent_Setting.ini")))
+        foreach (string line in File.ReadAllLines(Path.Combine(bin, ini)))
             Set(line.Substring(0, line.IndexOf(',')), line.Substring(line.IndexOf(',') + 1));
+        settings?.Invoke();
         Set("ServerURL", rs.Url);
         Set("Agent_Args", Settings["Agent_Args"].ToString().Replace("http://127.0.0.1:8080", rs.Url));
         Set("Agent_Path", bin);
@@ -68,11 +70,11 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
         Set("Result_Date", DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss"));
         foreach (string time in new[] { "Time_SendList", "Time_Receive", "Time_LiveAgent" }) Set(time, "1");
         Sql("DELETE FROM ray_study WHERE request_id IS NULL");           // rows of earlier tries that were never sent
-        JobAssist.SetTarget("Ray");
+        JobAssist.SetTarget(Settings["Target"].ToString());
         JobAssist.Init();
         JobAssist.SendID.Clear();
         JobAssist.SendReturns.Clear();
-        JobAssist.SendList = new DataTable();
+        JobAssist.SendList = JobAssist.SendListInit(Settings["Test_SendListField"].ToString().Split(','));
         JobAssist.IsErrorLoadResult = false;
         JobAssist.ServerToken = rs.Login("hospital", "pw");
         File.Delete(Path.Combine(Application.StartupPath, "WaitList.txt"));
@@ -158,5 +160,60 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
             Assert.Equal(since, Settings["Result_Date"].ToString());
             Assert.False(JobAssist.IsErrorLoadResult);
         });
+    }
+
+    // ELTERA (also named KAHP): the request list finds the study in dcmqrscp by C-FIND and requests it normal and
+    // emergency; each run fetches it by C-GET for the agent, and the approved opinion replaces the exam's earlier
+    // result lines through the Oracle stand-in.
+    [Fact]
+    public void EltEraStudyIsFoundFetchedSentAndGetsItsOpinion()
+    {
+        string dir = DicomJobsTests.NewDir(), exam = " FROM eltera_result WHERE jdate = '2024-01-02' AND corpcode = 'C01' AND seqno = '1'";
+        using (rs = new ReadingServerFixture())                         // its own: the Ray tests take every opinion of the last minute
+        using (var archive = new DicomJobsTests.Archive(dir, DicomJobsTests.MakeFile(dir)))
+            Run(pass =>
+            {
+                JobAssist.DicomConn.TargetFolder = study;
+                using (Form form = new Form())
+                {
+                    ucRequestList list = new ucRequestList();
+                    form.Controls.Add(list);
+                    form.Show();
+                    ComboBox state = (ComboBox)list.Controls.Find("cbo_state", true)[0];
+                    for (int i = 0; i < 100 && state.Items.Count == 0; i++) { Application.DoEvents(); Thread.Sleep(20); }
+                    ((DateTimePicker)list.Controls.Find("dttpStudyDate1", true)[0]).Value = new DateTime(2024, 1, 2);
+                    ((Button)list.Controls.Find("btnSearch", true)[0]).PerformClick();
+                    DataGridView grd = (DataGridView)list.Controls.Find("grd1", true)[0];
+                    Assert.Equal("1.2.3.4", grd.Rows.Cast<DataGridViewRow>().Single().Cells["0020,000D"].Value);
+                    grd.Rows[0].Selected = true;
+                    foreach (string item in new[] { "cmsRequestNormal", "cmsRequestEmergency" })
+                        ((ToolStripItem)typeof(ucRequestList).GetField(item, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list)).PerformClick();
+                }
+                Assert.Equal(new[] { "N|ACC1|P001|ACC1|1.2.3.4|", "E|ACC1|P001|ACC1|1.2.3.4|" }, JobAssist.SendList.Rows.Cast<DataRow>()
+                    .Select(r => string.Join("|", r["H2PTNE"], r["H2KEY1"], r["H2KEY2"], r["H2KEY3"], r["H2KEY4"], r["H2PATH"])).ToArray());
+
+                string req = Path.Combine(bin, "req.txt"), reader = rs.Login("reader1", "1234");
+                List<string> ids = new List<string>();
+                for (int n = 0; n < 2; n++)
+                {
+                    pass();                                                 // C-GET into a folder, the agent started for it
+                    for (int i = 0; i < 600 && !File.Exists(req); i++) Thread.Sleep(100);
+                    ids.Add(File.ReadAllText(req));
+                    for (int i = 0; i < 50 && JobAssist.SendReturns.Count == 0; i++) { Thread.Sleep(100); pass(); } // its req.txt taken
+                }
+                pass();                                                     // SetSendUID keeps the second request id
+                Hashtable wait = (Hashtable)JobAssist.LoadLocalWaitList().Data;
+                Assert.All(ids, id => Assert.Equal("ACC1___P001", wait[id]));
+                using (WebClient web = new WebClient())
+                    Assert.Equal(new[] { "N P001", "E P001" }, ids.Select(id => JObject.Parse(web.DownloadString(rs.Url + "/api/request/" + id + "?token=" + reader)))
+                        .Select(r => r["emergencyCode"] + " " + r["exam"][0]["patientID"]).ToArray());
+
+                Sql("DELETE" + exam + "; INSERT INTO eltera_result VALUES ('2024-01-02', '1', 'C01', '09', 'An earlier result')");
+                Call("POST", "/api/opinion", new JObject { { "token", reader }, { "isApproved", "true" },
+                    { "opinion", new JObject { { "caseId", ids[1] }, { "finding", "Nodule" }, { "conclusion", "Follow up" }, { "recommendation", "CT" } } } });
+                pass();                                                     // the opinion is written back
+                Assert.Equal("[finding]|Nodule|[conclusion]|Follow up|[recommendation]|CT|영상의학과 전문의 Reader One", Sql("SELECT string_agg(line, '|' ORDER BY lineno)" + exam));
+                Assert.False(JobAssist.IsErrorLoadResult);
+            }, "Agent_Setting.ELTERA.ini", () => Set("HostPort", archive.Port.ToString()));
     }
 }

@@ -102,7 +102,7 @@ namespace SydeVo
             ELTERA = 23,
             Wellazo = 24,
             NCC = 25,
-            KAHP = 26,
+            KAHP = ELTERA,
             KCCH = 27,
             AsanYD = 28,
             BRASADEX = 29,

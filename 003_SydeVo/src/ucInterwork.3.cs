@@ -936,6 +936,7 @@ namespace SydeVo
 																						sSql = string.Format(Settings.Default.SQL_DelPacsList1, sJDate, sCorp, sSeq);
 																						JobAssist.ShowResult(sSql, "SQL:SQL_DelPacsList1", false);
 																						comm = new OracleCommand(sSql, oracleConnection1);
+																						iDel = comm.ExecuteNonQuery();
 																						JobAssist.ShowResult("Deleted rows : " + iDel, "SQL:SQL_DelPacsList1", false);
 																					}
 																					catch (Exception ex)
@@ -979,6 +980,7 @@ namespace SydeVo
 																							JobAssist.ShowResult(sSql, "SQL:SQL_InsPacsList1", false);
 
 																							commIns.CommandText = sSql;
+																							iIns += commIns.ExecuteNonQuery();
 																						}
 
 																						JobAssist.ShowResult("Inserted row : " + iIns, "SQL:SQL_InsPacsList1", false);
