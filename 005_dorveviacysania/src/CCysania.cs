@@ -14,7 +14,7 @@ namespace dorvevia.cysania
     public class CCysania
     {
         #region 변수
-        private static string MongoDbConnString { get; set; } = "mongodb://<user>:<password>@203.0.113.10:27017/hie";
+        private static string MongoDbConnString { get; set; } = Properties.Settings.Default.MongoDbConnString;
         private static string MongoDataBasName { get; set; } = "hie";
         private static string[] MongoCollectionArray { get; set; } = new[] { "c_request", "c_user", "c_facility" };
         #endregion

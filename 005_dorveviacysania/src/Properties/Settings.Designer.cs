@@ -125,6 +125,15 @@ namespace dorvevia.cysania.Properties {
                 this["structureRequest"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("mongodb://<user>:<password>@203.0.113.10:27017/hie")]
+        public string MongoDbConnString {
+            get {
+                return ((string)(this["MongoDbConnString"]));
+            }
+        }
     }
 }
 
