@@ -10,7 +10,7 @@ using Xunit;
 
 public class CysaniaTests
 {
-    const string MariaDb = "Server=127.0.0.1;Database=sydevo;Uid=sydevo;Pwd=sydevo;SslMode=None";
+    internal const string MariaDb = "Server=127.0.0.1;Database=sydevo;Uid=sydevo;Pwd=sydevo;SslMode=None";
 
     [Fact]
     public void DBClassWritesAndReadsBackOnMariaDb()

@@ -19,7 +19,7 @@ public class RemoteTests
     {
         CMySQL.InitializeMember(new Dictionary<CMySQL.enDatas, string>
         {
-            { CMySQL.enDatas.Jenny, "Server=127.0.0.1;Database=sydevo;Uid=sydevo;Pwd=sydevo;SslMode=None" }
+            { CMySQL.enDatas.Jenny, CysaniaTests.MariaDb }
         });
     }
 

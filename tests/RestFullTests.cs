@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using DORVEVIA.Cysania;
 using DORVEVIA.Cysania.Net;
@@ -20,10 +19,7 @@ public class ReadingServerFixture : IDisposable
     {
         Directory.CreateDirectory(Dir);
         File.WriteAllText(Path.Combine(Dir, "users.txt"), "hospital,pw,Test Hospital,requestor,\nreader1,1234,Reader One,radiologist,10001\n");
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = DicomJobsTests.FreePort();
         Url = "http://127.0.0.1:" + port;
         server = new ReadingServer.Server(port, Path.Combine(Dir, "users.txt"));
         server.Start();

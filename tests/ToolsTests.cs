@@ -9,7 +9,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Runtime.Remoting.Channels;
 using System.Threading;
 using System.Windows.Forms;
 using RemoteClass;
@@ -75,15 +74,6 @@ public class ToolsTests
 
     static void Click(Control parent, string sButton) => Get<Button>(parent, sButton).PerformClick();
 
-    static int FreePort()
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int nPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return nPort;
-    }
-
     // File watcher, Agent mode: with the start-up folder check a case folder already there is queued when the
     // watch starts; one copied in later once its files have stayed the same for WatcherTime (5) seconds.
     [Fact]
@@ -122,7 +112,7 @@ public class ToolsTests
     {
         string sRequest = "R" + DateTime.Now.Ticks;
         CLogFile.SetTransferLog(sRequest, "P77", "Hong", DateTime.Now, DateTime.Now, 3);
-        int nPort = FreePort();
+        int nPort = DicomJobsTests.FreePort();
         // The server listens on the host's first IPv4 address, as a browser elsewhere on the network reaches it.
         IPAddress ip = Dns.GetHostEntry(Dns.GetHostName()).AddressList.FirstOrDefault(x => x.AddressFamily == AddressFamily.InterNetwork) ?? IPAddress.Loopback;
         string sUrl = string.Format("http://{0}:{1}/", ip, nPort);
@@ -155,25 +145,23 @@ public class ToolsTests
     [Fact]
     public void NoticeServerPassesTheTabsMessageToASecondClient()
     {
-        int nPort = FreePort();
+        int nPort = DicomJobsTests.FreePort();
         OnMainForm(form =>
         {
             Settings["HostPort"] = nPort.ToString();
             ucNoticeServer uc = Open<ucNoticeServer>(form, "NOTICESERVER");
             Activator.GetObject(typeof(CRMClass), "tcp://127.0.0.1:1/x"); // registers the client channel "tcp", as the remote link does
             Click(uc, "btnHost");
-            {
-                CRMClass second = (CRMClass)Activator.GetObject(typeof(CRMClass), string.Format("tcp://127.0.0.1:{0}/Agent", nPort));
-                string sKey = second.ClientAdd(CRMClient.enState.ReceiveClient, "Second");
-                Assert.True(Pump(() => Get<TextBox>(uc, "tbClientState").Text.Contains("[Second]")));
+            CRMClass second = (CRMClass)Activator.GetObject(typeof(CRMClass), string.Format("tcp://127.0.0.1:{0}/Agent", nPort));
+            string sKey = second.ClientAdd(CRMClient.enState.ReceiveClient, "Second");
+            Assert.True(Pump(() => Get<TextBox>(uc, "tbClientState").Text.Contains("[Second]")));
 
-                Get<TextBox>(uc, "tbSendMsg").Text = "   ";
-                Click(uc, "btnSendMsg");
-                Get<TextBox>(uc, "tbSendMsg").Text = "New study";
-                Click(uc, "btnSendMsg");
-                Assert.Equal("New study", second.GetMessage(sKey));
-                Assert.Equal("", second.GetMessage(sKey));
-            }
+            Get<TextBox>(uc, "tbSendMsg").Text = "   ";
+            Click(uc, "btnSendMsg");
+            Get<TextBox>(uc, "tbSendMsg").Text = "New study";
+            Click(uc, "btnSendMsg");
+            Assert.Equal("New study", second.GetMessage(sKey));
+            Assert.Equal("", second.GetMessage(sKey));
             Run(form, "CLOSE");
             uc = Open<ucNoticeServer>(form, "NOTICESERVER");
             Click(uc, "btnHost");
@@ -209,7 +197,7 @@ public class ToolsTests
     [Fact]
     public void LoginWithRemoteUseLinksToTheCRemoteHost()
     {
-        int nPort = FreePort();
+        int nPort = DicomJobsTests.FreePort();
         ProcessStartInfo start = new ProcessStartInfo("mono", "RemoteHost.exe " + nPort) { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true };
         using (ReadingServerFixture server = new ReadingServerFixture())
         using (Process host = Process.Start(start))
@@ -228,7 +216,7 @@ public class ToolsTests
                 string sFile = "t" + Guid.NewGuid().ToString("N") + ".bin";
                 Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Upgrade"));
                 File.WriteAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Upgrade", sFile), new byte[] { 1, 2, 3 });
-                using (var db = new MySql.Data.MySqlClient.MySqlConnection("Server=127.0.0.1;Database=sydevo;Uid=sydevo;Pwd=sydevo;SslMode=None"))
+                using (var db = new MySql.Data.MySqlClient.MySqlConnection(CysaniaTests.MariaDb))
                 {
                     db.Open();
                     var cmd = new MySql.Data.MySqlClient.MySqlCommand("REPLACE INTO jtupglsta VALUES ('U1', @sub, 'SYDEVO', @file, @file, Now())", db);
