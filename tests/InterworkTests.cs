@@ -123,7 +123,7 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
             Assert.False(File.Exists(Path.Combine(study, xml)));
             pass();                                                     // the agent is started for it
             string req = Path.Combine(bin, "req.txt");
-            for (int i = 0; i < 600 && !File.Exists(req); i++) Thread.Sleep(100);
+            for (int i = 0; i < 600 && !(File.Exists(req) && new FileInfo(req).Length > 0); i++) Thread.Sleep(100);
             string id = File.ReadAllText(req);
             pass();                                                     // the agent is gone: its req.txt is taken
             pass();                                                     // SetSendUID keeps the request id
@@ -197,7 +197,7 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
                 for (int n = 0; n < 2; n++)
                 {
                     pass();                                                 // C-GET into a folder, the agent started for it
-                    for (int i = 0; i < 600 && !File.Exists(req); i++) Thread.Sleep(100);
+                    for (int i = 0; i < 600 && !(File.Exists(req) && new FileInfo(req).Length > 0); i++) Thread.Sleep(100);
                     ids.Add(File.ReadAllText(req));
                     for (int i = 0; i < 50 && JobAssist.SendReturns.Count == 0; i++) { Thread.Sleep(100); pass(); } // its req.txt taken
                 }

@@ -178,7 +178,7 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
             string[] folders = Directory.GetDirectories(Application.StartupPath);
 
             Find<Button>(uc, "btnRequest").PerformClick();
-            Until(() => File.Exists(req));
+            Until(() => File.Exists(req) && new FileInfo(req).Length > 0);
             string caseId = File.ReadAllText(req);
             JobAssist.SendReturns.Add(caseId); // the agent's answer, which reaches frmMain by WM_COPYDATA on Windows
             Until(() => Find<ListView>(uc, "listFiles").Items.Count == 0);
