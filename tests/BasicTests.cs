@@ -28,6 +28,19 @@ public class BasicTests
         Assert.Null(classify.MatchItem);
     }
 
+    // Each message keeps the query and display time it was given, whichever Add call records it.
+    [Fact]
+    public void ResultKeepsEachMessagesQueryAndDisplayTime()
+    {
+        var ret = new CResult();
+        ret.AddInformation("Saved", "", "", 3000);
+        ret.AddWarning2(dorvevia.resource.CResources.enMesasge.NoResult, "here", "", "select 1", 2000);
+        Assert.Equal(3000, ret.GetItem(0).LifeTime);
+        Assert.Equal(2000, ret.GetItem(1).LifeTime);
+        Assert.Equal("select 1", ret.GetItem(1).Query);
+        Assert.Equal("select 1", ret.LastQuery);
+    }
+
     [Fact]
     public void MessageBoxShowsEachMessageAndClosesOnItsLastButton()
     {

@@ -81,6 +81,10 @@ public class MongoTests
             Assert.Equal(new[] { "Seoul Clinic", "Busan Clinic" }, ((List<BsonDocument>)bson.Value).Select(x => x["name"].AsString));
 
             Assert.False(mongo.GetData("hie", "c_facility", CMongoDB.enReturnStyle.Json, "{serviceId:").IsSucceed);
+
+            // Made without a connection string, it reaches the server once one is set.
+            var later = new CMongoDB { ConnectionString = "mongodb://127.0.0.1:" + server.Port };
+            Assert.Equal(2, ((List<JObject>)later.GetData("hie", "c_facility", CMongoDB.enReturnStyle.Json, "{serviceId: 'S01'}").Value).Count);
         }
         finally
         {

@@ -36,6 +36,22 @@ public class RemoteTests
         Assert.Equal("NOSUCHCODE", none.GetItem(0).SqlCode);
     }
 
+    // An argument holding a quote is a value like any other, for one row and for many.
+    [Fact]
+    public void ArgumentsHoldingAQuoteAreStoredAndFound()
+    {
+        UseMariaDb();
+        var nobody = CMySQL.GetData("USRINFINPS", "o'brien");
+        Assert.True(nobody.IsSucceed);
+        Assert.Empty(((DataTable)nobody.Value).Rows);
+
+        string a = "it's " + Guid.NewGuid(), b = "it's " + Guid.NewGuid();
+        Assert.Equal(2, CMySQL.SetDataMany("USRSESINPI", 0, new List<string[]> { new[] { "1", a }, new[] { "1", b } }).Value);
+        Assert.Equal(a, ((DataTable)CMySQL.GetData("USRSESCHKS", a).Value).Rows[0]["sescd"]);
+        Assert.Equal(1, CMySQL.SetData("USRSESOUTD", a).Value);
+        Assert.Equal(1, CMySQL.SetDataMany("USRSESOUTD", 0, new List<string[]> { new[] { b } }).Value);
+    }
+
     [Fact]
     public void ClientLogsInQueriesAndLogsOutOverTcp()
     {

@@ -345,7 +345,7 @@ namespace dorvevia.basic
         public int AddWarning2(CResources.enMesasge eMessage, string sLocation = "", string sDetail = "", string sQuery = "",int nLifetime = 0)
         {
             string sSubject = CResources.GetMessage(eMessage);
-            return AddWarning(sSubject, "", sDetail, 0, sLocation);
+            return AddWarning(sSubject, sQuery, sDetail, nLifetime, sLocation);
         }
         /// <summary>警告メッセージ（直接の文字列）</summary>
         /// <param name="sSubject">標準の警告メッセージ</param>
@@ -492,6 +492,7 @@ namespace dorvevia.basic
                 Location = item.Location,
                 Query = item.Query,
                 SqlCode = item.SqlCode,
+                LifeTime = item.LifeTime,
                 CreateTime = DateTime.Now
             };
             // Query must not be null. Only a non-blank query replaces LastQuery, so LastQuery

@@ -60,8 +60,9 @@ namespace dorvevia.basic {
       DevExpress.XtraLayout.ColumnDefinition columnDefinition4 = new DevExpress.XtraLayout.ColumnDefinition();
       DevExpress.XtraLayout.ColumnDefinition columnDefinition5 = new DevExpress.XtraLayout.ColumnDefinition();
       DevExpress.XtraLayout.RowDefinition rowDefinition1 = new DevExpress.XtraLayout.RowDefinition();
+      this.components = new System.ComponentModel.Container();
       System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FMessageBox));
-      this.barManager1 = new DevExpress.XtraBars.BarManager();
+      this.barManager1 = new DevExpress.XtraBars.BarManager(this.components);
       this.bar3 = new DevExpress.XtraBars.Bar();
       this.sbarMessage = new DevExpress.XtraBars.BarStaticItem();
       this.sbarbPrev = new DevExpress.XtraBars.BarButtonItem();

@@ -125,6 +125,10 @@ namespace dorvevia.basic {
             this.lbMessages.SelectedIndex = 0;
           } else {
             this.IsReady = true;
+            // The shown entry stays; its paging caption and buttons now count the appended items.
+            if (this.lbMessages.SelectedIndex >= 0) {
+              this.SetMessage(this.lbMessages.SelectedIndex, this.lbMessages.Items.Count);
+            }
           }
         }
       }

@@ -1,4 +1,4 @@
--- dorvevia.basic CMySQL reads its SQL by code from jtsqlsqla ({0}, {1} are its arguments);
+-- dorvevia.basic CMySQL reads its SQL by code from jtsqlsqla ({0}, {1}, quoted or not, are its arguments, run as parameters);
 -- dorvevia.remote CRemote keeps users, sessions and upgrade files in the tables below.
 CREATE TABLE IF NOT EXISTS jtsqlsqla (
   sqlcd VARCHAR(10) NOT NULL,

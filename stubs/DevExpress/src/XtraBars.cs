@@ -138,6 +138,8 @@ namespace DevExpress.XtraBars
         public int MaxItemId { get; set; }
         public Bar StatusBar { get; set; }
 
+        public BarManager(IContainer container) { container.Add(this); }
+
         public void BeginInit() { }
 
         public void EndInit()

@@ -42,6 +42,7 @@ namespace dorvevia.basic.Data.MongoDB
             set
             {
                 m_sConnectionString = value;
+                InitializeMember();
             }
         }
 
@@ -70,7 +71,11 @@ namespace dorvevia.basic.Data.MongoDB
                 DBClient = null;
             }
 
-            DBClient = new MongoClient(m_sConnectionString);
+            // The parameterless constructor has no connection string yet: the client is made when it is set.
+            if (!string.IsNullOrEmpty(m_sConnectionString))
+            {
+                DBClient = new MongoClient(m_sConnectionString);
+            }
         }
 
 

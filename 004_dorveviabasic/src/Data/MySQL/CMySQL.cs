@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Text.RegularExpressions;
 
 
 using dorvevia.resource;
@@ -82,7 +83,7 @@ namespace dorvevia.basic.Data.MySQL
 					{
 						if (asArgs != null && asArgs.Length > 0)
 						{
-							sQuery = string.Format(sQuery, asArgs);
+							sQuery = GetParameterQuery(sQuery, "", asArgs.Length);
 						}
 
 						ret.SetValue(CResult.enValueStyle.Text, sQuery);
@@ -157,7 +158,7 @@ namespace dorvevia.basic.Data.MySQL
 				string sSql = ret.Value.ToString();
 				enDatas eData = (enDatas)ret.Value2;
 
-				ret = GetData(eData, sSql);
+				ret = GetData(eData, sSql, GetParameters("", asArgs));
             }
 
 			ret.SqlCode = sCode;
@@ -217,7 +218,7 @@ namespace dorvevia.basic.Data.MySQL
 				string sSql = ret.Value.ToString();
 				enDatas eData = (enDatas)ret.Value2;
 
-				ret = SetData(eData, sSql);
+				ret = SetData(eData, sSql, GetParameters("", asArgs));
 			}
 
 			ret.SqlCode = sCode;
@@ -241,16 +242,18 @@ namespace dorvevia.basic.Data.MySQL
 				enDatas eData = (enDatas)ret.Value2;
 
 				string sQuery = "";
+				List<MySqlParameter> lstParams = new List<MySqlParameter>();
 				for(int i = 0; i < lstArgs.Count; i++ )
                 {
 					string[] asRow = lstArgs[i];
 
-					sQuery += string.Format(sSql, asRow);
+					sQuery += GetParameterQuery(sSql, "r" + i, asRow.Length);
+					lstParams.AddRange(GetParameters("r" + i, asRow));
 
 					sQuery += " \r\n ; \r\n ";
 				}
 
-				ret = SetData(eData, sQuery);
+				ret = SetData(eData, sQuery, lstParams.ToArray());
 			}
 
 			ret.SqlCode = sCode;
@@ -262,6 +265,31 @@ namespace dorvevia.basic.Data.MySQL
 			}
 
 			return ret;
+		}
+
+
+		// The template's arguments {0}, {1}, quoted ('{0}') or not, become the parameters @p0, @p1 (after sPrefix).
+		private static string GetParameterQuery(string sSql, string sPrefix, int nCount)
+		{
+			string[] asNames = new string[nCount];
+			for (int i = 0; i < nCount; i++)
+			{
+				asNames[i] = "@" + sPrefix + "p" + i;
+			}
+
+			return string.Format(Regex.Replace(sSql, @"'(\{\d+\})'", "$1"), asNames);
+		}
+
+
+		private static MySqlParameter[] GetParameters(string sPrefix, string[] asArgs)
+		{
+			MySqlParameter[] aParams = new MySqlParameter[asArgs.Length];
+			for (int i = 0; i < asArgs.Length; i++)
+			{
+				aParams[i] = new MySqlParameter("@" + sPrefix + "p" + i, asArgs[i] ?? "");
+			}
+
+			return aParams;
 		}
 
 
@@ -334,7 +362,7 @@ namespace dorvevia.basic.Data.MySQL
 
 
 
-		private static CResult SetData(enDatas eData, string sSql)
+		private static CResult SetData(enDatas eData, string sSql, params MySqlParameter[] aParams)
 		{
 			CResult ret = new CResult();
 
@@ -353,6 +381,10 @@ namespace dorvevia.basic.Data.MySQL
 					MySqlCommand cmd = new MySqlCommand(sSql, conn);
 					cmd.CommandTimeout = 1200;
 					cmd.Transaction = trans;
+					if (aParams != null && aParams.Length > 0)
+					{
+						cmd.Parameters.AddRange(aParams);
+					}
 
 					try
 					{
