@@ -257,9 +257,9 @@ namespace dorvevia.cysania
             IMongoCollection<BsonDocument> docs = GetCollection(MongoCollection.User);
 
             JObject jReq = new JObject();
-            // The filter is an exact-equality match on the user id field, copied as-is from the
+            // The filter is an exact-equality match on the user id field, taken as text from the
             // arguments. It is passed on as JSON text.
-            jReq.Add(resource.CRad.GetName(resource.CRad.Name.UserId), jArgs.GetValue(resource.CRad.GetName(resource.CRad.Name.UserId)));
+            jReq.Add(resource.CRad.GetName(resource.CRad.Name.UserId), jArgs.GetValue(resource.CRad.GetName(resource.CRad.Name.UserId))?.ToString());
             cr = GetMongoData(docs, jReq.ToString());
 
             return cr;
