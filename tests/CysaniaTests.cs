@@ -43,6 +43,38 @@ public class CysaniaTests
     class ClickableLattice : H2Lattice
     {
         public void ClickAt(int x, int y) { OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
+        public void MoveTo(int x, int y) { OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, x, y, 0)); }
+        public void PointerOut() { OnMouseLeave(System.EventArgs.Empty); }
+    }
+
+    [Fact]
+    public void InformationKeepsASucceededResult()
+    {
+        var cr = new CResult();
+        cr.AddInformation("saved", "");
+        Assert.True(cr.IsSucceed);
+    }
+
+    [Fact]
+    public void LatticeStartingRightLightsHoveredBoxesAndRepaintsWhenThePointerLeaves()
+    {
+        using (var form = new Form { Size = new Size(400, 400) })
+        {
+            var lattice = new ClickableLattice { BackColor = Color.White, StartPosition = H2Lattice.enStartPosition.Right };
+            form.Controls.Add(lattice);
+            form.Show();
+            lattice.MoveTo(100, 200);
+            using (var bmp = new Bitmap(lattice.Width, lattice.Height))
+            {
+                lattice.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+                Assert.Equal(Color.Black.ToArgb(), bmp.GetPixel(40, 40).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(230, 40).ToArgb());
+            }
+            bool repainted = false;
+            lattice.Invalidated += (s, e) => repainted = true;
+            lattice.PointerOut();
+            Assert.True(repainted);
+        }
     }
 
     [Fact]

@@ -135,8 +135,8 @@ namespace DORVEVIA.Cysania
 		}
 		public int AddMessage(bool bSuccess,string sTitle,string sSubject,string sDetail,enStatus eStatus,enButtons eButtons,enDefaultButton eDefault,enResult eResult)
 		{
-			// This overwrites the success flag, so the last message added decides it. Every helper
-			// below passes false, so even AddInformation marks the result failed.
+			// This overwrites the success flag, so the last message added decides it. The warning
+			// and error helpers below pass false; AddInformation passes the current flag on.
 			IsSucceed = bSuccess;
 			CResultItem oItem = new CResultItem(sTitle,sSubject,sDetail,eStatus,eButtons,eDefault,eResult);
 			Items.Add(oItem);
@@ -169,7 +169,7 @@ namespace DORVEVIA.Cysania
 		/// </summary>
 		public int AddInformation(string sSubject, string sDetail)
 		{
-			return AddMessage(false, "", sSubject, sDetail, enStatus.Information, enButtons.OK, enDefaultButton.Button1, enResult.None);
+			return AddMessage(IsSucceed, "", sSubject, sDetail, enStatus.Information, enButtons.OK, enDefaultButton.Button1, enResult.None);
 		}
 		/// <summary>
 		/// 결과를 표시한다.

@@ -51,7 +51,7 @@ namespace DORVEVIA.Cysania.Controls
                 if (OutBorderWidth != value)
                 {
                     m_nOutBorderWidth = value;
-                    Invalidate();
+                    SetXYLength(XLength, YLength);
                 }
             }
         }
@@ -64,7 +64,7 @@ namespace DORVEVIA.Cysania.Controls
                 if (m_nInBorderWidth != value)
                 {
                     m_nInBorderWidth = value;
-                    Invalidate();
+                    SetXYLength(XLength, YLength);
                 }
             }
         }
@@ -194,6 +194,7 @@ namespace DORVEVIA.Cysania.Controls
             // Point.Empty (0,0) means nothing is hovered. Painting and mouse moves both check for
             // it with IsEmpty.
             ActivedXY = Point.Empty;
+            Invalidate();
         }
         #endregion
 
@@ -223,7 +224,9 @@ namespace DORVEVIA.Cysania.Controls
                     for (int x = 0; x < XLength; x++)
                     {
                         Rectangle rcBox = BoxBounds[y, x];
-                        if (StartPosition.Equals(enStartPosition.Left))
+                        // Both start positions paint the boxes alike: the hit test and the label
+                        // count from the top-left box.
+                        if (StartPosition.Equals(enStartPosition.Left) || StartPosition.Equals(enStartPosition.Right))
                         {
                             Boolean isFillActivedBrush = false;
                             if (!ActivedXY.IsEmpty)
