@@ -189,6 +189,7 @@ namespace DORVEVIA.Cysania.Net
         private CResult GetWebPostJson(string sUrl, string sJsonArg)
         {
             CResult oResult = new CResult();
+            WebResponse webResponse = null;
 
             try
             {
@@ -208,7 +209,7 @@ namespace DORVEVIA.Cysania.Net
                 writer.Close();
 
                 // Get Response Result
-                WebResponse webResponse = webRequest.GetResponse();
+                webResponse = webRequest.GetResponse();
                 HttpWebResponse httpResponse = (HttpWebResponse)webResponse;
 
                 // Read Response Result
@@ -227,6 +228,10 @@ namespace DORVEVIA.Cysania.Net
             {
                 // GetResponse throws WebException for non-success status codes, so those end up
                 // here as errors as well.
+                // An error status brings its response in the WebException; it, or a response whose
+                // read failed, is closed here so its connection is freed.
+                if (webResponse == null && ex is WebException) webResponse = ((WebException)ex).Response;
+                if (webResponse != null) webResponse.Close();
                 oResult.AddError(ex.Message, ex.ToString());
             }
 
@@ -242,6 +247,7 @@ namespace DORVEVIA.Cysania.Net
         private CResult GetWebGet(string sUrl, string sArg)
         {
             CResult oResult = new CResult();
+            WebResponse webResponse = null;
 
             try
             {
@@ -258,7 +264,7 @@ namespace DORVEVIA.Cysania.Net
                 webRequest.KeepAlive = true;
 
                 // Get Response Result
-                WebResponse webResponse = webRequest.GetResponse();
+                webResponse = webRequest.GetResponse();
                 HttpWebResponse httpResponse = (HttpWebResponse)webResponse;
 
                 // Read Response Result
@@ -274,6 +280,10 @@ namespace DORVEVIA.Cysania.Net
             }
             catch (Exception ex)
             {
+                // An error status brings its response in the WebException; it, or a response whose
+                // read failed, is closed here so its connection is freed.
+                if (webResponse == null && ex is WebException) webResponse = ((WebException)ex).Response;
+                if (webResponse != null) webResponse.Close();
                 oResult.AddError(ex.Message, ex.ToString());
             }
 
@@ -418,7 +428,7 @@ namespace DORVEVIA.Cysania.Net
             CResult oResult = new CResult();
 
             // The case ID goes into the path and the token into the query string.
-            string sUrl = GetUrl(true, "/exchange/dicom/v1/request/" + sRequestId);
+            string sUrl = GetUrl(true, "exchange/dicom/v1/request/" + sRequestId);
             string sCmd = $"token={sToken}";
             oResult = GetWebGet(sUrl, sCmd);
             if (oResult.IsSucceed)
@@ -441,7 +451,7 @@ namespace DORVEVIA.Cysania.Net
         {
             CResult oResult = new CResult();
 
-            string sUrl = GetUrl(true, $"/exchange/dicom/v1/request/{sCaseId}/relatedcase");
+            string sUrl = GetUrl(true, $"exchange/dicom/v1/request/{sCaseId}/relatedcase");
             string sCmd = $"token={sToken}";
             oResult = GetWebGet(sUrl, sCmd);
             if (oResult.IsSucceed)

@@ -102,7 +102,7 @@ namespace ReadingServer
         {
             HttpListenerRequest q = c.Request;
             string method = q.HttpMethod.ToUpperInvariant();
-            // RestFull joins "/exchange/..." to its base URL with another '/', so empty segments are dropped.
+            // Empty segments are dropped, so a doubled '/' (a base URL given with a trailing '/') still matches.
             string[] p = q.Url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             string path = string.Join("/", p);
             // The program's URL_* resources put its calls under "api/"; RestFull's case calls and ucInterwork's
