@@ -265,6 +265,47 @@ public class DicomJobsTests
         });
     }
 
+    // An archive that takes the connection and then says nothing: the retrieve ends at its 30-second limit.
+    [Fact]
+    public void SilentArchiveEndsTheRetrieveAsTimeout()
+    {
+        var silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        try
+        {
+            OnUiThread(() =>
+            {
+                using (var form = new Form())
+                {
+                    form.Show();
+                    DicomProc proc = NewProc(((IPEndPoint)silent.LocalEndpoint).Port, "QRSCP");
+                    proc.TargetFolder = Path.Combine(NewDir(), "get");
+                    proc.GetStudy("1.2.3.4", "ACC1");
+                    Assert.Equal(DicomProc.enGetState.Timeout, proc.GetState);
+                }
+            });
+        }
+        finally { silent.Stop(); }
+    }
+
+    // Gateway: the receiver reports a stored file once it is written whole.
+    [Fact]
+    public void ReceivedFileIsReportedWhenItIsWhole()
+    {
+        string dir = NewDir(), src = MakeFile(dir), sPatient = null;
+        var server = new DicomServer { SaveFolder = Path.Combine(dir, "inbox") };
+        server.OnClientConnect += (sClientId, sFolder) => server.GetClient(server.ClientCount - 1).OnReceiveFile += sFile =>
+        {
+            try { DicomSet ds = DicomSet.FromFile(sFile); sPatient = ds.GetString(0x00100010); ds.Dispose(); }
+            catch (Exception ex) { sPatient = ex.Message; }
+        };
+        int port = FreePort();
+        server.Listen("127.0.0.1", port, 10);
+        Run("storescu", $"127.0.0.1 {port} {src}");
+        server.Close();
+        Assert.Equal("Hong^Gildong", sPatient);
+    }
+
     // JobAssist's image step on a JPEG lossless (process 14) file: the backup is made and the file is read, its
     // frame taken and the dataset cloned; the raw pixels come from the Windows-only jpeg2raw.dll, where it stops here.
     [Fact]

@@ -463,7 +463,6 @@ namespace DicomSharp
 		{
 			LogMessage("CMove Request: " + dest );
 			messageID = mid;
-			Destination = dest;
 			thread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(DoCMove));
 			thread.Start(ds);
 		}
@@ -692,6 +691,9 @@ namespace DicomSharp
                         case 0x8030:
                             OnReceiveCEchoRSP(pid, sopClass, messageId, status);
                             break;
+                        case 0x0FFF: //C-CANCEL-Request
+                            OnReceiveCCancelRQ(pid, messageId);
+                            break;
                         
                         default:
                             ProcLog.WriteLog("Unexpected Command:" + commandField);
@@ -809,7 +811,8 @@ namespace DicomSharp
                             }
 
                             if (tds == null)  tds = new DicomSet(sopClass, sopUID, "");
-                            String fn = Destination + "\\" + DateTime.Now.ToString("HHmmssfff") + sopUID;
+                            // The peer's UID names the file, so its separators are taken out to keep the file in Destination.
+                            String fn = Destination + "\\" + DateTime.Now.ToString("HHmmssfff") + String.Join("_", sopUID.Split('\\', '/'));
                             if (!Directory.Exists(Destination))
                             {
                                 Directory.CreateDirectory(Destination);
@@ -820,8 +823,6 @@ namespace DicomSharp
 
                             dataStream = new FileStream(fn, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
                             dataStream.Seek(0, SeekOrigin.End);
-
-                            OnReceiveFile?.Invoke( fn);
                         }
                     }
 
@@ -847,6 +848,7 @@ namespace DicomSharp
                         {
                             tfn = ((FileStream)dataStream).Name;
                             dataStream.Close();
+                            OnReceiveFile?.Invoke(tfn);
                             tds = DicomSet.FromFile(tfn);
                         }
                         else

@@ -120,14 +120,11 @@ namespace DicomSharp
             bool bRetry = true;
             if (GetState == enGetState.Getting)
             {
-                // A live connection counts as progress and pushes the deadline 30 seconds ahead on
-                // every tick. A retrieve that holds the association open with no data never times
-                // out.
+                // Only a received file pushes the deadline (Client_OnReceiveFile), so a retrieve that
+                // holds the association open with no data times out.
                 if (Client.Connected)
                 {
                     if (OnStateMessage != null) OnStateMessage("Getting...");
-
-                    CheckDate = DateTime.Now.AddSeconds(30);
                 }
                 else
                 {

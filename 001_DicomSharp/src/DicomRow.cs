@@ -245,6 +245,7 @@ namespace DicomSharp {
         //---------------------------------------------------------------------------
         public byte[] ToArray(int fromOrder, int toOrder) {
             byte[] bytes;
+            var oBytes = valueBuffer;
             var newOrder = toOrder;
             if (GroupNumber < 2) {
                 newOrder = 0;
@@ -252,7 +253,7 @@ namespace DicomSharp {
             else if (GroupNumber == 2) {
                 newOrder = 1;
             }
-            if (fromOrder != toOrder && (VR == "SQ" || Tag == 0xFFE00000) && Length >= 8 && Length < 0xFFFFFFFF) {
+            if (fromOrder != toOrder && (VR == "SQ" || Tag == 0xFFFEE000) && Length >= 8 && Length < 0xFFFFFFFF) {
                 var oStream = new MemoryStream(GetValue(0, (int)Length, 0));
                 var oDicomSet = DicomSet.FromStream(oStream, fromOrder);
                 if (oDicomSet != null) {
@@ -261,13 +262,12 @@ namespace DicomSharp {
                         bytes = oDicomRow.ToArray(fromOrder, toOrder);
                         oStream.Write(bytes, 0, bytes.Length);
                     }
-                    valueBuffer = oStream.ToArray();
+                    oBytes = oStream.ToArray();
                     oStream.Close();
                     oDicomSet.Dispose();
                 }
             }
             bytes = null;
-            var oBytes = valueBuffer;
             var valueSize = oBytes != null ? oBytes.Length : 0;
             var length = valueSize > 0 ? (uint)valueSize : Length;
             switch (newOrder) {

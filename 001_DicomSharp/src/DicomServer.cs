@@ -34,17 +34,20 @@ namespace DicomSharp
 		}
 
 		/// <summary>
-		/// Returns null while OnClose is pruning, so callers do not read the list while it changes.
-		/// The index is not range-checked.
+		/// Waits while OnAccept or OnClose changes the list (each holds its lock), so callers do not
+		/// read the list while it changes. The index is not range-checked.
 		/// </summary>
 		public DicomClient GetClient(int index)
 		{
+            lock (clients)
+            {
             if (canGet)
             {
                 return (DicomClient)clients[index];
             }
             else
                 return null;
+            }
 		}
 		public string AETitle="";
         bool canGet = true;
@@ -80,7 +83,7 @@ namespace DicomSharp
 			// Accept runs before the client is added to the list, so OnClose cannot see a
 			// half-registered client.
 			Accept(client);
-			clients.Add(client);
+			lock (clients) clients.Add(client);
 
 			if(OnClientConnect != null)
 			{
@@ -95,6 +98,8 @@ namespace DicomSharp
 		public override void OnClose(Network client)
 		{
 			base.OnClose(client);
+            lock (clients)
+            {
             canGet = false;
 			for(int i = 0 ; i < clients.Count; i++)
 			{
@@ -112,11 +117,12 @@ namespace DicomSharp
 				}
 			}
             canGet = true;
+            }
 		}
 
 		public void RemoveClient(DicomClient client)
 		{
-			clients.Remove(client);			
+			lock (clients) clients.Remove(client);			
 		}
 
 		public int ClientCount{

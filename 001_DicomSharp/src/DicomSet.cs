@@ -310,7 +310,7 @@ namespace DicomSharp
         public static DicomSet FromStream(System.IO.Stream input, string cuid, string tuid)
         {
             DicomSet set = FromStream(input, tuid);
-            set.sopClass = cuid;
+            if (set != null) set.sopClass = cuid;
             return set;
         }
 
@@ -554,10 +554,11 @@ namespace DicomSharp
                                 }
                                 else if (fragments == 0 && de.Tag == 0x7FE00010)
                                 {
-                                    uint length = (uint)columns * rows * (uint)framesCount * samplesPerPixel;
+                                    int bytes = (bitsAllocated + 7) / 8;
+                                    uint length = (uint)columns * rows * (uint)framesCount * samplesPerPixel * (uint)bytes;
                                     if ((length % 2) == 0)
                                     {
-                                        de = new DicomRow(0x7FE00010, "OB", length);
+                                        de = new DicomRow(0x7FE00010, bytes > 1 ? "OW" : "OB", length);
                                     }
                                     else
                                     {
@@ -569,8 +570,8 @@ namespace DicomSharp
                                     p++;
                                     fragments = 0;
                                     while (fragments < framesCount)
-                                    {	//	Decompress PackBit
-                                        byte[] buffer = new byte[columns * rows * samplesPerPixel];
+                                    {	//	Decompress PackBit: one segment per byte of each sample, most significant first, into interleaved samples
+                                        byte[] buffer = new byte[columns * rows * samplesPerPixel * bytes];
                                         if (++p < Count)
                                         {
                                             de = this[p];
@@ -578,8 +579,9 @@ namespace DicomSharp
                                             {
                                                 bt = de.GetValue(0, (int)de.Length, 0);
 
-                                                for (int x = 0; x < samplesPerPixel; x++)
+                                                for (int x = 0; x < samplesPerPixel * bytes; x++)
                                                 {
+                                                    int z = writeOrder == 2 ? x % bytes : bytes - 1 - x % bytes;
                                                     if ((x + 2) * 4 > bt.Length)
                                                     {
                                                         break;
@@ -590,16 +592,16 @@ namespace DicomSharp
                                                         sbyte count = (sbyte)bt[offset];
                                                         if (count >= 0 && count <= 127)
                                                         {
-                                                            for (; --count >= 0 && offset + 1 < bt.Length && y < columns * rows; )
+                                                            for (; count-- >= 0 && offset + 1 < bt.Length && y < columns * rows; )
                                                             {
-                                                                buffer[columns * rows * x + y++] = bt[++offset];
+                                                                buffer[(y++ * samplesPerPixel + x / bytes) * bytes + z] = bt[++offset];
                                                             }
                                                         }
                                                         else if (count >= -127 && count <= -1)
                                                         {
-                                                            for (count = (sbyte)-count, offset++; count > 0 && offset < bt.Length && y < columns * rows; count--)
+                                                            for (count = (sbyte)-count, offset++; count >= 0 && offset < bt.Length && y < columns * rows; count--)
                                                             {
-                                                                buffer[columns * rows * x + y++] = bt[offset];
+                                                                buffer[(y++ * samplesPerPixel + x / bytes) * bytes + z] = bt[offset];
                                                             }
                                                         }
                                                     }
@@ -657,9 +659,10 @@ namespace DicomSharp
                                     samplesPerPixel = de.ToUInt16();
                                 }
                                 else if (fragments == 0 && de.Tag == 0x00280004)
-                                {   //	PhotometricInterpretation
+                                {   //	PhotometricInterpretation, written from a copy so a failed save leaves this set as it was
                                     if (samplesPerPixel == 3)
                                     {
+                                        de = new DicomRow(de.Tag, de.VR, 0);
                                         de.SetValue("RGB");
                                     }
                                     photometricInterpretation = de.ToString();
@@ -741,7 +744,7 @@ namespace DicomSharp
                                                 {
                                                     pb = Marshal.AllocHGlobal(bt.Length);
                                                     Marshal.Copy(bt, 0, pb, bt.Length);
-                                                    p1 = GetRawData(pb, de.Length);
+                                                    p1 = GetRawData(pb, (uint)bt.Length);
                                                 }
                                                 catch (Exception e)
                                                 {
@@ -838,11 +841,13 @@ namespace DicomSharp
                             DicomRow de = this[p];
 
                             if (fragments == 0 && de.Tag == 0x00280002)
-                            {   //	SamplesPerPixel
+                            {   //	SamplesPerPixel, written from a copy so a failed save leaves this set as it was
+                                de = new DicomRow(de.Tag, de.VR, 0);
                                 de.SetValue((ushort)3);
                             }
                             else if (fragments == 0 && de.Tag == 0x00280004)
                             {   //	PhotometricInterpretation
+                                de = new DicomRow(de.Tag, de.VR, 0);
                                 de.SetValue("RGB");
                             }
                             else if (fragments == 0 && de.Tag == 0x00280008)

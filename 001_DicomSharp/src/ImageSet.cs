@@ -436,9 +436,11 @@ namespace DicomSharp
             }
             else if (TransferSyntax == "1.2.840.10008.1.2.5")
             {
-                data = new byte[Columns * Rows * SamplesPerPixel];
+                // One segment per byte of each sample, most significant first; samples stay in planes.
+                int bytes = (BitsAllocated + 7) / 8;
+                data = new byte[Columns * Rows * SamplesPerPixel * bytes];
                 byte[] buffer = pixelData[index].GetValue(0, (int)pixelData[index].Length, 1);
-                for (i = 0; i < SamplesPerPixel; i++)
+                for (i = 0; i < SamplesPerPixel * bytes; i++)
                 {
                     j = BitConverter.ToInt32(buffer, (i + 1) * 4);
                     for (k = 0; j < buffer.Length && k < Columns * Rows; j++)
@@ -446,17 +448,18 @@ namespace DicomSharp
                         sbyte count = (sbyte)buffer[j];
                         if (count >= 0 && count <= 127)
                         {
-                            while (--count >= 0)
-                                data[i * Columns * Rows + k++] = buffer[++j];
+                            while (count-- >= 0)
+                                data[((i / bytes) * Columns * Rows + k++) * bytes + bytes - 1 - i % bytes] = buffer[++j];
                         }
                         else if (count >= -127 && count <= -1)
                         {
                             j++;
-                            while (++count <= 0)
-                                data[i * Columns * Rows + k++] = buffer[j];
+                            while (count++ <= 0)
+                                data[((i / bytes) * Columns * Rows + k++) * bytes + bytes - 1 - i % bytes] = buffer[j];
                         }
                     }
                 }
+                PlanarConfiguration = 1;
             }
             if (OverlayData != null)
             {
@@ -666,7 +669,7 @@ namespace DicomSharp
 
                 if (name == null || value == null) continue;
 
-                buffer = name.Split(parser, 1)[0].ToUpper();
+                buffer = name.Split(parser, 2)[0].ToUpper();
                 if (buffer == "ANNOTATION")
                 {
                     sequence++;
@@ -748,11 +751,12 @@ namespace DicomSharp
                     {
                         bitmap = new Bitmap(Columns, Rows, PixelFormat.Format8bppIndexed);
                         if (Invert == true)
-                        {
+                        {   // Inverts once: the flag is taken, so the next frame or call keeps the interpretation
                             if (PhotometricInterpretation == "MONOCHROME1")
                                 PhotometricInterpretation = "MONOCHROME2";
                             else
                                 PhotometricInterpretation = "MONOCHROME1";
+                            Invert = false;
                         }
                         if (n < List.Count)
                         {
@@ -822,9 +826,9 @@ namespace DicomSharp
                                 for (i = 0; i < Columns; i++)
                                 {
                                     k = j * Columns + i;
-                                    buffer[j * Columns * 3 + i * 3] = data[k];
-                                    buffer[j * Columns * 3 + i * 3 + 1] = data[Columns * Rows + k];
-                                    buffer[j * Columns * 3 + i * 3 + 2] = data[Columns * Rows * 2 + k];
+                                    buffer[j * step + i * 3] = data[k];
+                                    buffer[j * step + i * 3 + 1] = data[Columns * Rows + k];
+                                    buffer[j * step + i * 3 + 2] = data[Columns * Rows * 2 + k];
                                 }
                             }
                             data = buffer;
@@ -885,9 +889,9 @@ namespace DicomSharp
                                 r = data[y++];
                                 g = data[u++];
                                 b = data[v++];
-                                buffer[j * step + i * 3] = (byte)(r + 1.402 * (b - 128));
-                                buffer[j * step + i * 3 + 1] = (byte)(r - 0.34414 * (g - 128) - 0.71414 * (b - 128));
-                                buffer[j * step + i * 3 + 2] = (byte)(r + 1.772 * (g - 128));
+                                buffer[j * step + i * 3] = (byte)Math.Max(0, Math.Min(255, r + 1.772 * (g - 128)));
+                                buffer[j * step + i * 3 + 1] = (byte)Math.Max(0, Math.Min(255, r - 0.34414 * (g - 128) - 0.71414 * (b - 128)));
+                                buffer[j * step + i * 3 + 2] = (byte)Math.Max(0, Math.Min(255, r + 1.402 * (b - 128)));
                             }
                         }
                         bitmap = new Bitmap(Columns, Rows, PixelFormat.Format24bppRgb);

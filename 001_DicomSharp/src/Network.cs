@@ -69,14 +69,15 @@ namespace DicomSharp
         /// <summary>
         /// Re-arms BeginAccept before serving the accepted socket, so more connections can arrive.
         /// The wait loop below then blocks this callback thread until the client disconnects. If
-        /// OnAccept picks no client, the accepted socket is left unused.
+        /// OnAccept picks no client or throws, the accepted socket is closed.
         /// </summary>
         private static void acceptCallback(IAsyncResult ar)
         {
             Network network = (Network)ar.AsyncState;
+            Socket connectSocket = null;
             try
             {
-                Socket connectSocket = network.m_socket.EndAccept(ar);
+                connectSocket = network.m_socket.EndAccept(ar);
                 network.m_child = null;
                 network.OnAccept();
                 Network client = network.m_child;
@@ -92,9 +93,11 @@ namespace DicomSharp
                     }
                     network.OnClose(client);
                 }
+                else connectSocket.Close();
             }
             catch (Exception ex)
             {
+                if (connectSocket != null) connectSocket.Close();
                 network.LogMessage(ex.ToString());
             }
         }
@@ -153,9 +156,9 @@ namespace DicomSharp
             IPEndPoint localEP;
             if (ip == null || ip == "")
             {
-                // With no IP given, it binds to the first address that the host lookup returns,
-                // not to every interface.
-                localEP = new IPEndPoint(Dns.GetHostEntry(IPAddress.Any.ToString()).AddressList[0], port);
+                // With no IP given, it binds to the first IPv4 address that the host lookup returns
+                // (the socket is IPv4), not to every interface.
+                localEP = new IPEndPoint(Array.Find(Dns.GetHostEntry(IPAddress.Any.ToString()).AddressList, x => x.AddressFamily == AddressFamily.InterNetwork), port);
             }
             else
             {

@@ -43,6 +43,7 @@ namespace DicomSharp
                             }
                         }
                     }
+                    sr.Close();
                 }
             }
 
