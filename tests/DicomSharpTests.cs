@@ -46,10 +46,10 @@ public class DicomSharpTests
         return file;
     }
 
-    // The image rows of a 2-row image, its pixel values given as dcmdump writes them.
-    static string Image(string sPhotometric, int nSamples, int nColumns, int nBits, string sPixels)
+    // The image rows, its pixel values given as dcmdump writes them.
+    static string Image(string sPhotometric, int nSamples, int nColumns, int nBits, string sPixels, int nRows = 2)
     {
-        return $"(0028,0002) US {nSamples}\n(0028,0004) CS [{sPhotometric}]\n(0028,0006) US {(sPhotometric == "YBR_FULL" ? 1 : 0)}\n(0028,0010) US 2\n"
+        return $"(0028,0002) US {nSamples}\n(0028,0004) CS [{sPhotometric}]\n(0028,0006) US {(sPhotometric == "YBR_FULL" ? 1 : 0)}\n(0028,0010) US {nRows}\n"
             + $"(0028,0011) US {nColumns}\n(0028,0100) US {nBits}\n(0028,0101) US {nBits}\n(0028,0102) US {nBits - 1}\n(0028,0103) US 0\n"
             + $"(7fe0,0010) {(nBits > 8 ? "OW" : "OB")} {sPixels}\n";
     }
@@ -106,6 +106,30 @@ public class DicomSharpTests
             if (i == 0) Assert.Equal(abPixels, ImageSet.FromDicomSet(ds).GetRawData(0));
             ds.Dispose();
         }
+    }
+
+    // A baseline JPEG image made by dcmtk in one fragment and in 1 KB fragments decodes, saved uncompressed and shown,
+    // to the same pixels.
+    [Fact]
+    public void FragmentedJpegSavesToTheSamePixelsAsWhole()
+    {
+        string dir = NewDir();
+        var random = new Random(1);
+        string sPixels = string.Join("\\", Enumerable.Range(0, 4096).Select(x => random.Next(256).ToString("x2")));
+        string src = Dump(dir, "a", Image("MONOCHROME2", 1, 64, 8, sPixels, 64), "+te +l 20000");
+        var pixels = new System.Collections.Generic.List<byte[]>();
+        foreach (string sFragments in new[] { "", "+fs 1 " })
+        {
+            string jpeg = Path.Combine(dir, "j" + pixels.Count + ".dcm"), dst = Path.Combine(dir, "b" + pixels.Count + ".dcm");
+            Run("dcmcjpeg", "+eb " + sFragments + src + " " + jpeg);
+            DicomSet ds = DicomSet.FromFile(jpeg);
+            ds.Save(dst, "1.2.840.10008.1.2.1");
+            pixels.Add(ImageSet.FromDicomSet(ds).GetRawData(0));
+            ds.Dispose();
+            pixels.Add(ImageSet.FromDicomSet(DicomSet.FromFile(dst)).GetRawData(0));
+        }
+        Assert.Equal(pixels[0], pixels[2]);
+        Assert.Equal(pixels[1], pixels[3]);
     }
 
     // An implicit file with a sequence, saved in two other encodings one after the other: each file holds the

@@ -892,6 +892,23 @@ namespace DicomSharp
                                         {
                                             bt = de.GetValue(0, (int)de.Length, 0);
 
+                                            if (framesCount == 1 && p + 2 < Count)
+                                            {   //  A single frame may come in several fragments
+                                                MemoryStream outs = new MemoryStream();
+                                                outs.Write(bt, 0, bt.Length);
+                                                while (++p < Count)
+                                                {
+                                                    de = this[p];
+                                                    if (de.Tag != 0xFFFEE000 || de.Length == 0 || de.Length == uint.MaxValue)
+                                                    {
+                                                        break;
+                                                    }
+                                                    bt = de.GetValue(0, (int)de.Length, 0);
+                                                    outs.Write(bt, 0, bt.Length);
+                                                }
+                                                bt = outs.ToArray();
+                                                outs.Close();
+                                            }
                                             Bitmap image;
                                             try
                                             {

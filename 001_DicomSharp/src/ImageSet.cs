@@ -385,7 +385,19 @@ namespace DicomSharp
                 data = pixelData[0].GetValue(index * size, size, 2);
             else if (TransferSyntax == "1.2.840.10008.1.2.4.50")
             {
-                Bitmap bitmap = new Bitmap(new MemoryStream(pixelData[index].GetValue(0, (int)pixelData[index].Length, 1)));
+                data = pixelData[index].GetValue(0, (int)pixelData[index].Length, 1);
+                if (NumberOfFrames == 1 && pixelData.Count > 1)
+                {   // A single frame may come in several fragments
+                    MemoryStream ms = new MemoryStream();
+                    for (i = 0; i < pixelData.Count; i++)
+                    {
+                        data = pixelData[i].GetValue(0, (int)pixelData[i].Length, 1);
+                        ms.Write(data, 0, data.Length);
+                    }
+                    data = ms.ToArray();
+                    ms.Close();
+                }
+                Bitmap bitmap = new Bitmap(new MemoryStream(data));
                 BitmapData bitmapData = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, (int)Columns, (int)Rows), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 
                 data = new byte[bitmapData.Stride * Rows];
