@@ -463,6 +463,8 @@ namespace DicomSharp
 		{
 			LogMessage("CMove Request: " + dest );
 			messageID = mid;
+			// The peer names the move destination; as a folder it is kept inside Destination.
+			Destination = Destination + "\\" + String.Join("_", dest.Trim().Split('\\', '/', '.'));
 			thread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(DoCMove));
 			thread.Start(ds);
 		}
