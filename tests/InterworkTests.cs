@@ -146,7 +146,7 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
     }
 
     [Fact]
-    public void EmptyLoadsChangeNothingAndARefusedTokenIsReported()
+    public void EmptyLoadsChangeNothingARefusedTokenIsReportedAndAnEmptiedWaitListStaysEmpty()
     {
         Run(pass =>
         {
@@ -159,6 +159,9 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
             Assert.Contains(messages, m => m.StartsWith("Error") && m.Contains("401"));
             Assert.Equal(since, Settings["Result_Date"].ToString());
             Assert.False(JobAssist.IsErrorLoadResult);
+            JobAssist.SaveLocalWaitList(new Hashtable { { "R1", "K1___P1" } });
+            JobAssist.SaveLocalWaitList(new Hashtable());                // its last entry removed
+            Assert.Empty((Hashtable)JobAssist.LoadLocalWaitList().Data);
         });
     }
 

@@ -107,6 +107,7 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
 
             Login(form, "hospital", "pw");
             Assert.NotEqual("", JobAssist.ServerToken);
+            Assert.Equal("", ((System.Configuration.SettingsBase)typeof(frmMain).Assembly.GetType("SydeVo.Properties.Settings").GetProperty("Default").GetValue(null))["Login_PWD"]); // the password is kept only for the automatic login
             Assert.Null(Tab<ucLogin>(form));
             Assert.True(Tool(form, "tbarbSelectScu").Available);
             Assert.True(Tool(form, "tbarbCStore").Available);
@@ -165,7 +166,11 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
             File.WriteAllText(note, "referral");
             MethodInfo drop = typeof(Control).GetMethod("OnDragDrop", BindingFlags.Instance | BindingFlags.NonPublic);
             drop.Invoke(Find<ListView>(uc, "listFiles"), new object[] { new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { image }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
-            drop.Invoke(Find<ListView>(uc, "lv_attach"), new object[] { new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { note }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+            ListView attach = Find<ListView>(uc, "lv_attach");
+            drop.Invoke(attach, new object[] { new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { image }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+            typeof(Control).GetMethod("OnEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(attach, new object[] { EventArgs.Empty });
+            Find<Button>(uc, "btnClear").PerformClick();                   // a cleared attachment is not sent
+            drop.Invoke(attach, new object[] { new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { note }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
             Find<TextBox>(uc, "tbPatientID").Text = "P400";
             Find<TextBox>(uc, "tbPatientName").Text = "Test^Image";
             Find<MaskedTextBox>(uc, "tbPatientBirthDate").Text = "1980-01-02";

@@ -140,7 +140,8 @@ public class ToolsTests
     }
 
     // Notice server: the tab hosts CRMClass on a TcpChannel at HostPort and joins it; a second client joins
-    // over TCP, shows in the tab and receives the message sent from the tab; a message of only spaces is not sent.
+    // over TCP, shows in the tab and receives the message sent from the tab; a message of only spaces is not sent;
+    // the hub takes no connection on the machine's network address.
     // The tab closed frees its channel and port, so the tab opened again runs on the same port.
     [Fact]
     public void NoticeServerPassesTheTabsMessageToASecondClient()
@@ -162,6 +163,9 @@ public class ToolsTests
             Click(uc, "btnSendMsg");
             Assert.Equal("New study", second.GetMessage(sKey));
             Assert.Equal("", second.GetMessage(sKey));
+            IPAddress other = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces().SelectMany(x => x.GetIPProperties().UnicastAddresses)
+                .Select(x => x.Address).First(x => x.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(x));
+            Assert.Throws<SocketException>(() => new TcpClient().Connect(other, nPort)); // the hub is for this machine's clients only
             Run(form, "CLOSE");
             uc = Open<ucNoticeServer>(form, "NOTICESERVER");
             Click(uc, "btnHost");

@@ -483,13 +483,14 @@ namespace SydeVo
                 {
                     HandlePostRequest();
                 }
+
+                OutputStream.Flush(); // a client gone before the answer makes it throw, here caught
             }
             catch (Exception e)
             {
                 Console.WriteLine("Exception: " + e.ToString());
             }
 
-            OutputStream.Flush();
             m_InputStream = null; OutputStream = null;
             m_Socket.Close();
         }

@@ -958,6 +958,11 @@ namespace SydeVo
                 {
                     ret.AddError("오류[LoadMdb]", ex.ToString());
                 }
+                finally
+                {
+                    adapter.Dispose();
+                    MdbClose(conn);
+                }
             }
 
             return ret;
@@ -1491,7 +1496,7 @@ namespace SydeVo
                 {
                     rows[i] = string.Format(sRowString, asKeys[i], ht[asKeys[i]].ToString());
                 }
-                if (rows.Length > 0)
+                if (rows.Length > 0 || File.Exists(fileWaitList))
                 {
                     while (true)
                     {

@@ -947,7 +947,7 @@ namespace SydeVo
                                 JobAssist.ServerToken = joUser.GetValue("token").ToString();
 
                                 Properties.Settings.Default.Login_ID = sUserID;
-                                Properties.Settings.Default.Login_PWD = sPwd;
+                                Properties.Settings.Default.Login_PWD = bAuto ? sPwd : ""; // kept only for the automatic login
                                 Properties.Settings.Default.Login_Auto = bAuto;
                                 Properties.Settings.Default.Save();
 

@@ -412,7 +412,10 @@ namespace SydeVo
         {
             if (lv_focusView == null) MessageBox.Show("Select a activation window");
             else
+            {
                 lv_focusView.Items.Clear();
+                if (lv_focusView.Equals(lv_attach)) ls_attach.Clear(); // ls_attach stays index-aligned with lv_attach
+            }
 
             // Clearing listFiles can remove the last image, so the patient fields are
             // re-evaluated.
@@ -428,7 +431,7 @@ namespace SydeVo
                 ControlEnableWhileRequest(false);   //컨트롤 비활성화
                 PlaySpinner(true);                  //Spinner 시작
                 //테스트 폴터명의 폴더 생성(중복폴더는 생성되지 않는다.)
-                string strFolderName = DateTime.Now.ToString("yyyyMMddhhmmss");
+                string strFolderName = DateTime.Now.ToString("yyyyMMddHHmmss");
                 string strFolder = String.Format("{0}\\{1}", Application.StartupPath, strFolderName);
 
                 if (CreateDirectory(strFolder))

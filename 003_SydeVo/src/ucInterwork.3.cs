@@ -413,7 +413,14 @@ namespace SydeVo
 																break;
 															}
 
-															isSucceed = true;
+															if (_pprs.IsSucceed)
+															{
+																isSucceed = true;
+															}
+															else
+															{
+																rs.AddResult(_pprs);
+															}
 														}
 													}
 													else
@@ -1297,6 +1304,9 @@ namespace SydeVo
 													_comm.CommandText = _sql;
 													_comm.Connection = OracleConnectionDirams;
 													_comm.ExecuteNonQuery();
+
+													isSucceed = true;
+													_sendCount++;
 												}
 												catch (Exception ex)
 												{
@@ -1306,9 +1316,6 @@ namespace SydeVo
 												{
 													_comm.Dispose();
 													_comm = null;
-
-													isSucceed = true;
-													_sendCount++;
 												}
 											}
 										}

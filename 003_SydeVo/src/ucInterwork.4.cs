@@ -452,6 +452,7 @@ namespace SydeVo
 
                                                             if (rr.IsSucceed)
                                                             {
+                                                                fi.Refresh();
                                                                 bFileExists = fi.Exists;
                                                             }
                                                             else
@@ -474,7 +475,8 @@ namespace SydeVo
 
                                                             // The old target is deleted and the copy is repeated
                                                             // until the local file exists and has a nonzero
-                                                            // length. Repeats after the second attempt are shown
+                                                            // length, or the source is empty itself. Repeats
+                                                            // after the second attempt are shown
                                                             // in the result view.
                                                             if (File.Exists(sTarget))
                                                             {
@@ -487,7 +489,7 @@ namespace SydeVo
                                                                 fi.CopyTo(sTarget, true);
 
                                                                 FileInfo fi3 = new FileInfo(sTarget);
-                                                                if (fi3.Exists && fi3.Length > 0)
+                                                                if (fi3.Exists && (fi3.Length > 0 || fi.Length == 0))
                                                                 {
                                                                     break;
                                                                 }

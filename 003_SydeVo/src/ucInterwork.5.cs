@@ -455,6 +455,7 @@ namespace SydeVo
                                                             CResult cResult3 = OpenNetworkFolder(networkPath.Directory.FullName, Properties.Settings.Default.NetworkPWD, Properties.Settings.Default.NetworkID, networkPath.Directory.FullName.Length);
                                                             if (cResult3.IsSucceed)
                                                             {
+                                                                networkPath.Refresh();
                                                                 bFileExist = networkPath.Exists;
                                                             }
                                                             else
@@ -486,7 +487,8 @@ namespace SydeVo
 
                                                             int iCount = 0;
                                                             // The copy is repeated until the destination exists
-                                                            // with a non-zero length. A warning is shown from
+                                                            // with a non-zero length, or the source is empty
+                                                            // itself. A warning is shown from
                                                             // the second retry onward.
                                                             while (true)
                                                             {
@@ -494,7 +496,7 @@ namespace SydeVo
 
                                                                 FileInfo copypath = new FileInfo(destFile);
 
-                                                                if (copypath.Exists && copypath.Length > 0)
+                                                                if (copypath.Exists && (copypath.Length > 0 || networkPath.Length == 0))
                                                                 {
                                                                     break;
                                                                 }
@@ -623,7 +625,7 @@ namespace SydeVo
                                             // Only a requested study looks up its references. The
                                             // nested call passes false, so it never recurses
                                             // further. That call reuses the same open connection.
-                                            cResult.AddResult(LoadSendList_GalroviaMssql2(false, sPatientID, sModalityCode, sBodyPartName, sStudyDate, sPacsKeyCode));
+                                            cResult.AddResult(LoadSendList_GalroviaMssql2(false, sPatientID, sModalityCode, sBodyPartName, sStudyDateTime, sPacsKeyCode));
                                         }
                                     }
                                 }

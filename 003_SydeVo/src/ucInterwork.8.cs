@@ -302,10 +302,9 @@ namespace SydeVo
                                                         }
                                                     }).ToArray();
 
-                                                    // More than one CT archive for a study is treated as
-                                                    // a data error. If none match, zipFiles[0] throws,
-                                                    // and the outer catch records it.
-                                                    if (zipFiles.Count() > 1)
+                                                    // More than one CT archive for a study, or none, is
+                                                    // treated as a data error.
+                                                    if (zipFiles.Count() != 1)
                                                     {
                                                         ret.AddError("DBError", "chart=" + sKey2 + ",filename(studydate)=" + sKey1);
                                                     }

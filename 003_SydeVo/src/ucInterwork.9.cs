@@ -130,7 +130,7 @@ namespace SydeVo
         {
             CResult rst = new CResult();
             string sRst = "";
-            string sConn = string.Format(@"Data Source='{0}';Port={1};Database={2};Uid={3};Pwd={4};", "203.0.113.21", "4100", "spo", "<user>", "<password>");
+            string sConn = string.Format(@"Data Source='{0}';Port={1};Database={2};Uid={3};Pwd={4};", "203.0.113.21", "4100", "spo", Properties.Settings.Default.WSCH_ID, Properties.Settings.Default.WSCH_PWD);
             Sybase.Data.AseClient.AseConnection conn = new Sybase.Data.AseClient.AseConnection(sConn);
             try
             {
@@ -267,7 +267,7 @@ namespace SydeVo
             dtCopy.Columns.Add("PATIENTID");
             dtCopy.AcceptChanges();
 
-            string sConn = "Data Source=VIEWREX;User Id=db;Password=<password>;";
+            string sConn = string.Format("Data Source=VIEWREX;User Id={0};Password={1};", Properties.Settings.Default.VIEWREX_ID, Properties.Settings.Default.VIEWREX_PWD);
             OracleConnection conn = new OracleConnection(sConn);
             try
             {
@@ -466,6 +466,7 @@ namespace SydeVo
                                                     CResult rst3 = OpenNetworkFolder(fii.Directory.FullName, Properties.Settings.Default.NetworkPWD, Properties.Settings.Default.NetworkID, 64);
                                                     if (rst3.IsSucceed)
                                                     {
+                                                        fii.Refresh();
                                                         bExists = fii.Exists;
                                                     }
                                                     else
@@ -491,7 +492,8 @@ namespace SydeVo
                                                     }
                                                     int nCheck = 0;
                                                     // The copy is repeated until the destination exists
-                                                    // with a non-zero length. A failed attempt is logged
+                                                    // with a non-zero length, or the source is empty
+                                                    // itself. A failed attempt is logged
                                                     // starting from the second failure.
                                                     while (true)
                                                     {
@@ -499,7 +501,7 @@ namespace SydeVo
 
 
                                                         FileInfo fii2 = new FileInfo(sToFile);
-                                                        if (fii2.Exists && fii2.Length > 0)
+                                                        if (fii2.Exists && (fii2.Length > 0 || fii.Length == 0))
                                                         {
                                                             break;
                                                         }

@@ -126,11 +126,10 @@ namespace SydeVo {
 	        if(cResult.IsSucceed) {
 		        Hashtable htData = cResult.Data as Hashtable;
 
-		        // A request id is returned when its wait-list value contains the PACS key anywhere
-		        // in its text, so a short key can also match longer keys that contain it.
+		        // A request id is returned when its wait-list value is the PACS key.
 		        lRequestId.AddRange( htData.Cast<DictionaryEntry>()
 										.ToDictionary( x => x.Key, x => x.Value)
-										.Where( x => x.Value.ToString().Contains( strPacsKeyCode))
+										.Where( x => x.Value.ToString().Equals( strPacsKeyCode))
 										.Select( x => x.Key.ToString())
 						);
 	        }

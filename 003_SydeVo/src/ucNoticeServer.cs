@@ -83,8 +83,9 @@ namespace SydeVo
 
             try
             {
-                // Named, so it does not clash with the client channel "tcp" the remote link registers.
-                TcpChannel oChannel = new TcpChannel(new System.Collections.Hashtable { { "name", "Notice" }, { "port", port } }, null, null);
+                // Named, so it does not clash with the client channel "tcp" the remote link registers;
+                // bound to this machine only, as its clients join at localhost.
+                TcpChannel oChannel = new TcpChannel(new System.Collections.Hashtable { { "name", "Notice" }, { "port", port }, { "bindTo", "127.0.0.1" } }, null, null);
 
                 ChannelServices.RegisterChannel(oChannel, false);
                 m_oChannel = oChannel;

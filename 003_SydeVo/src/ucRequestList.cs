@@ -1197,7 +1197,7 @@ namespace SydeVo
                             DataRow[] t10 = dt2.Rows.Cast<DataRow>().Where(x => x["UNIQUE_ID"].ToString().CompareTo(dgvr.Cells["STUDYKEY"].Value.ToString()).Equals(0)).ToArray();
                             if (t10.Count() > 0) dgvr.Cells["OPINION"].Value = t10[0]["RESULT_TEXT"];
                         }
-                    });
+                    }, System.Threading.CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
                     }
                 }
         }

@@ -79,7 +79,7 @@ namespace SydeVo
             btn_send.Tag = m_str_send;
             string str_id = btn_send.Tag.ToString();        // 서버 ID
 
-            CResult cResult = m_mainfrm.SetLogin(str_id, "1234", true, true);
+            CResult cResult = m_mainfrm.SetLogin(str_id, Properties.Settings.Default.SelectScu_PWD, true, true);
             if (cResult.IsSucceed)
             {
                 m_bComplete = false;

@@ -1089,5 +1089,65 @@ namespace SydeVo.Properties {
                 this["SQL_DelPacsList1"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("1234")]
+        public string SelectScu_PWD {
+            get {
+                return ((string)(this["SelectScu_PWD"]));
+            }
+            set {
+                this["SelectScu_PWD"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("<user>")]
+        public string WSCH_ID {
+            get {
+                return ((string)(this["WSCH_ID"]));
+            }
+            set {
+                this["WSCH_ID"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("<password>")]
+        public string WSCH_PWD {
+            get {
+                return ((string)(this["WSCH_PWD"]));
+            }
+            set {
+                this["WSCH_PWD"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("db")]
+        public string VIEWREX_ID {
+            get {
+                return ((string)(this["VIEWREX_ID"]));
+            }
+            set {
+                this["VIEWREX_ID"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("<password>")]
+        public string VIEWREX_PWD {
+            get {
+                return ((string)(this["VIEWREX_PWD"]));
+            }
+            set {
+                this["VIEWREX_PWD"] = value;
+            }
+        }
     }
 }
