@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -10,6 +11,7 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
+using Dicom;
 using Newtonsoft.Json.Linq;
 using SydeVo;
 using Xunit;
@@ -191,6 +193,86 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
             Assert.Equal(new[] { "note.txt" }, request["attachment"].Select(x => (string)x));
         });
     }
+
+    // A dropped folder with two DICOM files of one name and an image, with the agent missing: the request makes its
+    // files, says so and gives the form back with what was entered.
+    [Fact]
+    public void ImageRequestCopiesSameNamedDicomFilesAndWithoutTheAgentGivesTheFormBack()
+    {
+        RunMain(form =>
+        {
+            Login(form, "hospital", "pw");
+            Tool(form, "tbarbCreateDcm").PerformClick();
+            ucCreateDcm uc = Tab<ucCreateDcm>(form);
+            string drop = Path.Combine(rs.Dir, "drop" + Guid.NewGuid().ToString("N"));
+            foreach (string sub in new[] { "a", "b" })
+            {
+                Directory.CreateDirectory(Path.Combine(drop, sub));
+                new DicomFile(new DicomDataset().Add(DicomTag.PatientID, "P5" + sub)).Save(Path.Combine(drop, sub, "x.dcm"));
+            }
+            using (Bitmap bitmap = new Bitmap(16, 8)) bitmap.Save(Path.Combine(drop, "chest.jpg"), ImageFormat.Jpeg);
+            typeof(Control).GetMethod("OnDragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Find<ListView>(uc, "listFiles"),
+                new object[] { new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { drop }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+            Find<TextBox>(uc, "tbPatientID").Text = "P500";
+            Find<TextBox>(uc, "tbPatientName").Text = "Test^Image";
+            Find<MaskedTextBox>(uc, "tbPatientBirthDate").Text = "1980-01-02";
+            Find<RadioButton>(uc, "rdPatientSexMan").Checked = true;
+            Find<MaskedTextBox>(uc, "tbStudyDate").Text = "2024-05-06 07:08";
+            Find<ComboBox>(uc, "cboStudyDesc").Text = "CHEST";
+            Find<TextBox>(uc, "tbChiefComplaint").Text = "cough";
+            SettingsBase settings = (SettingsBase)typeof(frmMain).Assembly.GetType("SydeVo.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["Agent_File"] = "Missing.exe";
+            string[] folders = Directory.GetDirectories(Application.StartupPath);
+            try
+            {
+                using (System.Windows.Forms.Timer closeBox = new System.Windows.Forms.Timer { Interval = 200 })
+                {
+                    closeBox.Tick += (s, e) => { foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList()) box.Close(); };
+                    closeBox.Start();
+                    Find<Button>(uc, "btnRequest").PerformClick();
+                }
+                string made = Directory.GetDirectories(Application.StartupPath).Except(folders).Single();
+                Assert.Equal(3, Directory.GetFiles(made).Length);
+            }
+            finally
+            {
+                settings["Agent_File"] = "Agent.exe";
+                foreach (string folder in Directory.GetDirectories(Application.StartupPath).Except(folders)) Directory.Delete(folder, true);
+            }
+            Assert.Contains("Agent not found", Find<RichTextBox>(form, "rtbMessage").Text);
+            Assert.True(Find<Button>(uc, "btnRequest").Enabled);
+            Assert.Equal(3, Find<ListView>(uc, "listFiles").Items.Count);
+        });
+    }
+
+    // The converted images: each file holds its JPEG as JPEG Baseline pixel data and has a SOP instance UID of its own,
+    // one request's images share a study that another patient's request of the same minute does not, and the age
+    // counts completed years or months.
+    [Fact]
+    public void ImageRequestDicomFilesHoldTheirJpegOwnUidsAndTheCompletedAge()
+    {
+        string dir = Path.Combine(rs.Dir, "dcm" + Guid.NewGuid().ToString("N"));
+        List<DicomFile> files = new List<DicomFile>();
+        foreach (var made in new[] { new { Id = "P1", Name = "a", Folder = "1", Born = DateTime.Today.AddYears(-30).AddDays(-1) },
+            new { Id = "P1", Name = "b", Folder = "1", Born = DateTime.Today.AddYears(-30).AddDays(-1) }, new { Id = "P2", Name = "a", Folder = "2", Born = DateTime.Today.AddMonths(-7) } })
+        {
+            string image = Path.Combine(dir, made.Name + ".jpg");
+            Directory.CreateDirectory(Path.Combine(dir, made.Folder));
+            using (Bitmap bitmap = new Bitmap(16, 8)) bitmap.Save(image, ImageFormat.Jpeg);
+            ucCreateDcm.CreateDicomFile(Path.Combine(dir, made.Folder), image, (files.Count + 1).ToString(), "2024-05-06 07:08", "CHEST", "Test", made.Id, made.Born.ToString("yyyy-MM-dd"), true, false);
+            files.Add(DicomFile.Open(Path.Combine(dir, made.Folder, made.Name + ".dcm")));
+            byte[] jpeg = File.ReadAllBytes(image);
+            Assert.Equal("1.2.840.10008.1.2.4.50", Value(files.Last().FileMetaInfo, 0x0002, 0x0010));
+            Assert.Equal(jpeg, files.Last().Dataset.OfType<DicomFragmentSequence>().Single().Fragments.Single().Data.Take(jpeg.Length));
+            Assert.Equal(Value(files.Last().Dataset, 0x0008, 0x0018), Value(files.Last().FileMetaInfo, 0x0002, 0x0003));
+        }
+        Assert.Equal(3, files.Select(f => Value(f.Dataset, 0x0008, 0x0018)).Distinct().Count());
+        Assert.Equal(new[] { "0", "0", "1" }, files.Select(f => Value(f.Dataset, 0x0020, 0x000D)).Select(uid => uid == Value(files[0].Dataset, 0x0020, 0x000D) ? "0" : "1"));
+        Assert.Equal(new[] { "030Y", "030Y", "007M" }, files.Select(f => Value(f.Dataset, 0x0010, 0x1010)));
+        Directory.Delete(dir, true);
+    }
+
+    static string Value(DicomDataset dataset, ushort group, ushort element) => dataset.OfType<DicomElement>().Single(x => x.Tag == new DicomTag(group, element)).Get<string>();
 
     [Fact]
     public void SendResultPostsTheReportAsTheChosenReader()

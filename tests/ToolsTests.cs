@@ -249,6 +249,7 @@ public class ToolsTests
             Click(uc, "btnSave");
             Assert.Equal(25, Settings["Time_SendList"]);
             Assert.Equal("25", dgv.CurrentRow.Cells[1].Value);
+            Assert.Contains("Time_SendList|^@^|25\r\n", JobAssist.GetSettingText()); // the settings text gives each value
         });
     }
 

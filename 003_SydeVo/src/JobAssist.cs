@@ -1527,8 +1527,8 @@ namespace SydeVo
                 SettingsPropertyValue obj = Properties.Settings.Default.PropertyValues[sKey];
                 if (obj != null)
                 {
-                    string sValue2 = obj.ToString();
-                    sOut += String.Format("{0}|^@^|{1}", sKey, sValue2);
+                    string sValue2 = Convert.ToString(obj.PropertyValue);
+                    sOut += String.Format("{0}|^@^|{1}\r\n", sKey, sValue2);
                 }
             }
             return sOut;

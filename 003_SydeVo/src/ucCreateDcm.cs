@@ -139,6 +139,10 @@ namespace SydeVo
                 // finished only when JobAssist.SendReturns gets an entry.
                 timerConfirmAgent.Start();
             }
+            else
+            {
+                JobAssist.ShowResult("Agent not found : " + strAgentExe, "ExcuteAgent", true);
+            }
         }
         private void EndRequest()
         {
@@ -440,6 +444,14 @@ namespace SydeVo
                         ExcuteAgent(strFolder);
                     }
                 }
+
+                // Only the started agent's answer ends a request (EndRequest), so a request that
+                // stopped before it gives the controls back here and keeps what was entered.
+                if (!timerConfirmAgent.Enabled)
+                {
+                    ControlEnableWhileRequest(true);
+                    PlaySpinner(false);
+                }
             }
         }
 
@@ -578,9 +590,11 @@ namespace SydeVo
 
                     if (dicomType.Equals(enFileType.DICOM.ToString()))
                     {
-                        // File.Copy throws IOException if a file of that name is already in the
-                        // folder.
-                        File.Copy(dicampath, String.Format("{0}\\{1}", strFolder, fileName));
+                        // A name already in the folder (same-named files from different folders)
+                        // gets the list index in front, as File.Copy does not overwrite.
+                        string copyPath = String.Format("{0}\\{1}", strFolder, fileName);
+                        if (File.Exists(copyPath)) copyPath = String.Format("{0}\\{1}_{2}", strFolder, a, fileName);
+                        File.Copy(dicampath, copyPath);
                     }
                     else if (dicomType.Equals(enFileType.Image.ToString()))
                     {
@@ -618,9 +632,10 @@ namespace SydeVo
             // whenever an image is listed.
             string strPatientSex = "O";
 
-            // A fixed prefix plus study date and time. Every image converted in one request
-            // therefore gets the same study UID, and the series UID is that value plus ".1".
-            string strStudyInstanceUID = "1.2.410.0.0.0000000.0.000.00000000000000000000" + strStudyDate + strStudyTm;
+            // A fixed prefix plus study date and time and a number from the patient ID, so two
+            // patients' studies of the same minute stay apart. Every image converted in one
+            // request therefore gets the same study UID, and the series UID is that value plus ".1".
+            string strStudyInstanceUID = "1.2.410.0.0.0000000.0.000.00000000000000000000" + strStudyDate + strStudyTm + "." + (uint)sPatientID.GetHashCode();
             string strSeriesInstanceUID = strStudyInstanceUID + ".1";
 
             if (bMan) //man
@@ -636,39 +651,32 @@ namespace SydeVo
             TimeSpan tsDiff = DateTime.Now.Subtract(patientBirthDatetime);
 
             string sPatientAge = "";
-            // Each unit rounds up. 400 days is 400/365 = 1 remainder 35, giving "002Y". From 182
-            // to 364 days the count is in 182-day steps, so 200 days gives "002M". From 91 to 181
-            // days the count is in weeks: 100 days is 14 weeks remainder 2, giving "015W". Up to
-            // 90 days the day count is used, for example "045D". PadLeft keeps the three digits
-            // plus unit letter of the DICOM AS type.
+            // Each unit counts completed ones. 400 days is 1 year and 35 days, giving "001Y". From
+            // 182 to 364 days the count is in calendar months, so seven months gives "007M". From
+            // 91 to 181 days the count is in weeks: 100 days is 14 weeks remainder 2, giving
+            // "014W". Up to 90 days the day count is used, for example "045D". PadLeft keeps the
+            // three digits plus unit letter of the DICOM AS type.
             if (tsDiff.Days >= 365)
             {
-                int year = tsDiff.Days / 365;
-                int yearmod = tsDiff.Days % 365;
-                if (yearmod > 0)
+                int year = DateTime.Now.Year - patientBirthDatetime.Year;
+                if (DateTime.Now < patientBirthDatetime.AddYears(year))
                 {
-                    year += 1;
+                    year -= 1;
                 }
                 sPatientAge = year.ToString().PadLeft(3, '0') + "Y";
             }
             else if (tsDiff.Days >= 182)
             {
-                int month = tsDiff.Days / 182;
-                int monthmod = tsDiff.Days % 182;
-                if (monthmod > 0)
+                int month = (DateTime.Now.Year - patientBirthDatetime.Year) * 12 + DateTime.Now.Month - patientBirthDatetime.Month;
+                if (DateTime.Now < patientBirthDatetime.AddMonths(month))
                 {
-                    month += 1;
+                    month -= 1;
                 }
                 sPatientAge = month.ToString().PadLeft(3, '0') + "M";
             }
             else if (tsDiff.Days > 90)
             {
                 int week = tsDiff.Days / 7;
-                int weekmod = tsDiff.Days % 7;
-                if (weekmod > 0)
-                {
-                    week += 1;
-                }
                 sPatientAge = week.ToString().PadLeft(3, '0') + "W";
             }
             else
@@ -676,20 +684,23 @@ namespace SydeVo
                 sPatientAge = tsDiff.Days.ToString().PadLeft(3, '0') + "D";
             }
 
-            // The image file goes into pixel data byte for byte. For images listed through
-            // AddFileList this is a JPEG, since IsDicomFile converted other formats.
+            // The image file goes into pixel data byte for byte, as the one fragment of JPEG
+            // Baseline pixel data. For images listed through AddFileList this is a JPEG, since
+            // IsDicomFile converted other formats.
             byte[] imageData = File.ReadAllBytes(sImagePath);
             // Decoded only for its width and height.
             System.Drawing.Image ImgFile = Image.FromFile(sImagePath);
 
             string StandardExtendedSOPClassUID = "1.2.410.00000.0000.000.000000000000.00";
             string MediaStrorageSOPInstanceUID = "1.2.410.0.0.0000000.0.0000.000.000.000.000.0.0.0.000.000.000";
-            string SOPInstanceUID = "1.2.410.0.0.000000.0.0000.0000000000000000000000000000000000000";
+            // Each file's own, from the series UID, the instance number and the time of conversion;
+            // the file meta information's media storage SOP instance UID (0002,0003) is the same.
+            string SOPInstanceUID = strSeriesInstanceUID + "." + sInstanceNumber + "." + DateTime.Now.ToString("HHmmssfff");
 
             List<CDicomElement> lstDicomElements = new List<CDicomElement>();
             lstDicomElements.Add(new CDicomElement("0002", "0002", "UI", "1.2.840.10008.5.1.4.1.1.7"));
-            lstDicomElements.Add(new CDicomElement("0002", "0003", "UI", StandardExtendedSOPClassUID));
-            lstDicomElements.Add(new CDicomElement("0002", "0010", "UI", "1.2.840.10008.1.2.4.70"));
+            lstDicomElements.Add(new CDicomElement("0002", "0003", "UI", SOPInstanceUID));
+            lstDicomElements.Add(new CDicomElement("0002", "0010", "UI", "1.2.840.10008.1.2.4.50"));
             lstDicomElements.Add(new CDicomElement("0002", "0012", "UI", MediaStrorageSOPInstanceUID));
             lstDicomElements.Add(new CDicomElement("0002", "0013", "SH", "IMGAGENT 1.0"));
             lstDicomElements.Add(new CDicomElement("0002", "0016", "AE", "IMGAGENT"));
@@ -727,7 +738,7 @@ namespace SydeVo
             lstDicomElements.Add(new CDicomElement("0020", "0013", "IS", sInstanceNumber));
             lstDicomElements.Add(new CDicomElement("0020", "0032", "DS", "1\\1\\1"));
             lstDicomElements.Add(new CDicomElement("0028", "0002", "US", "3"));
-            lstDicomElements.Add(new CDicomElement("0028", "0004", "CS", "YBR"));
+            lstDicomElements.Add(new CDicomElement("0028", "0004", "CS", "YBR_FULL_422"));
             lstDicomElements.Add(new CDicomElement("0028", "0006", "US", "0"));
             lstDicomElements.Add(new CDicomElement("0028", "0010", "US", ImgFile.Height.ToString()));
             lstDicomElements.Add(new CDicomElement("0028", "0011", "US", ImgFile.Width.ToString()));
@@ -787,10 +798,16 @@ namespace SydeVo
                         // The length comes from imageData, not from Data.
                         DataLength = imageData.Length;
                         // GetBytes(0) gives 4 zero bytes, of which 2 are written as the reserved
-                        // field OB needs, followed by a 4-byte length.
+                        // field OB needs, followed by the undefined length of encapsulated data:
+                        // an empty offset table item, one item holding the JPEG (padded to an even
+                        // length) and the sequence delimiter.
                         fs.Write(BitConverter.GetBytes(0), 0, 2);
-                        fs.Write(BitConverter.GetBytes(DataLength), 0, 4);
+                        fs.Write(BitConverter.GetBytes(0xFFFFFFFF), 0, 4);
+                        fs.Write(new byte[] { 0xFE, 0xFF, 0x00, 0xE0, 0, 0, 0, 0, 0xFE, 0xFF, 0x00, 0xE0 }, 0, 12);
+                        fs.Write(BitConverter.GetBytes(DataLength + DataLength % 2), 0, 4);
                         fs.Write(imageData, 0, DataLength);
+                        if (DataLength % 2 == 1) fs.WriteByte(0);
+                        fs.Write(new byte[] { 0xFE, 0xFF, 0xDD, 0xE0, 0, 0, 0, 0 }, 0, 8);
                     }
                     else if (VR == "OB")
                     {

@@ -1116,6 +1116,7 @@ namespace SydeVo
 										#region 판독결과 저장 및 의뢰 상태값 갱신
 
 										RemoteClass.CResult _fjrs = JobAssist.LoadMdb("select EXAMID, PATID from Temp where REQID='" + _sRequestId.Replace("'", "''") + "'");
+										if (_fjrs.IsSucceed && (_fjrs.Data as DataTable).Rows.Count == 0) _fjrs.AddError("[LoadResult_FUJI]No corresponding UID.", string.Format("UID: {0}", _sRequestId));
 										if (_fjrs.IsSucceed)
 										{
 											DataTable _dt = _fjrs.Data as DataTable;
@@ -1499,9 +1500,11 @@ namespace SydeVo
 
 												string _sResult = string.Format("[Finding]\r\n{0}\r\n[Conclusion]\r\n{1}\r\n[Recommendation]\r\n{2}\r\n\r\nApproved by {3}   {4}",
 													sFinding, sConclusion, sRecommendation, sApprover, _approveTime.ToString("yyyy-MM-dd HH:mm:ss"));
+												bool _bWritten = false;
 												try
 												{
 													File.WriteAllText(_sFN, _sResult, Encoding.Default);
+													_bWritten = true;
 												}
 												catch (Exception ex)
 												{
@@ -1509,10 +1512,14 @@ namespace SydeVo
 												}
 												finally
 												{
-													string _sArg = string.Format("{0} {1} {2}", _sKey, sApproverLicenseNo, _sKey);
-													bool _b = RunXrayExportApp(_sArg);
+													// A report that was not written is neither exported nor counted.
+													if (_bWritten)
+													{
+														string _sArg = string.Format("{0} {1} {2}", _sKey, sApproverLicenseNo, _sKey);
+														bool _b = RunXrayExportApp(_sArg);
 
-													isSucceed = true;
+														isSucceed = true;
+													}
 												}
 											}
 											else

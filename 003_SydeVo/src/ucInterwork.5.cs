@@ -111,7 +111,7 @@ namespace SydeVo
             }
             if (IsRunning)
             {
-                MessageBox.Show(lstList.Count.ToString());
+                JobAssist.ShowResult("Reference studies : " + lstList.Count, "LoadSendListFromOracle3", false);
                 if (lstList.Count > 0)
                 {
                     // Walking the sorted list from the end visits the newest studies first. nCount

@@ -39,7 +39,7 @@ namespace SydeVo
 
                 for(int i = 0;i < lstFiles.Count; i++)
                 {
-                    SendFileToServer(curl, lstFiles[i], sCaseId, sToken);
+                    SendFileToServer(curl, lstFiles[i], sCaseId, sToken, cr);
                 }
             }
             else
@@ -58,11 +58,11 @@ namespace SydeVo
         }
 
         /// <summary>
-        /// Posts one file as multipart form data under the field name "files". Any send or read
-        /// error is written to the console and not passed to the caller, so the loop in
-        /// SetFileAttachment keeps going after a failed file.
+        /// Posts one file as multipart form data under the field name "files". A send error or an
+        /// error status is added to the caller's result, and the loop in SetFileAttachment keeps
+        /// going after a failed file.
         /// </summary>
-        private void SendFileToServer(string sBaseUrl, string fileFullPath, string sCaseId, string sToken)
+        private void SendFileToServer(string sBaseUrl, string fileFullPath, string sCaseId, string sToken, CResult cr)
         {
             string sServerURL = string.Format("{0}/attachment/{1}/requestor?encoded=false", sBaseUrl, sCaseId);
 
@@ -99,6 +99,7 @@ namespace SydeVo
 
                 var result = task.Result;
                 var statusCode = result.StatusCode;
+                if (!result.IsSuccessStatusCode) cr.AddError("Attachment : " + fileName, string.Format("{0} : {1}", (int)statusCode, statusCode));
 
                 var content = result.Content;
 
@@ -110,7 +111,7 @@ namespace SydeVo
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message);
+                cr.AddError("Attachment : " + fileName, ex.GetBaseException().Message);
             }
         }
 

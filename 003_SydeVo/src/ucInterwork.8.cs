@@ -369,9 +369,9 @@ namespace SydeVo
 
                                                                     DateTime dtStudy = DateTime.Parse(ls_receive[1].ToString());
                                                                     var dt1 = dtStudy.ToString("yyyyMMdd");
-                                                                    // "hh" gives a 12-hour clock, so an afternoon time
-                                                                    // such as 14:05:00 is written as 020500.
-                                                                    var dt2 = dtStudy.ToString("hhmmss");
+                                                                    // "HH" gives a 24-hour clock, so an afternoon time
+                                                                    // such as 14:05:00 is written as 140500.
+                                                                    var dt2 = dtStudy.ToString("HHmmss");
                                                                     // Sex is mapped as 남성 to M, 여성 to F and anything
                                                                     // else to O. PatientID comes from H2KEY2 and
                                                                     // StudyDescription from the diagnosis.
@@ -861,9 +861,10 @@ namespace SydeVo
                                         CLogFile.SetEmptyFolder(sEmptyList);
                                         JobAssist.ShowResult("빈폴더가 존재합니다.", sEmptyList.Replace("\r\n", ""), false);
                                     }
-                                    // Sites other than GR are sorted by file count, smallest
-                                    // first. Rows marked as deleted are excluded from ToTable, and
-                                    // GR keeps the query order.
+                                    // Rows marked as deleted leave the table here. Sites other than
+                                    // GR are sorted by file count, smallest first, and GR keeps the
+                                    // query order.
+                                    dtTemp.AcceptChanges();
                                     if (Properties.Settings.Default.HospitalCode != "GR")     // GR이 아닌경우는 파일갯수를 가지고 정렬하는 함수 입니다.
                                     {
                                         DataView dataView = dtTemp.DefaultView;

@@ -1259,8 +1259,8 @@ namespace SydeVo
             DS.Add(DicomTag.SOPClassUID, DicomUID.BasicTextSRStorage);
             DS.Add(DicomTag.TransferSyntaxUID, DicomUID.ExplicitVRLittleEndian);
             DS.Add(DicomTag.StudyInstanceUID, estudio.StudyInstanceUID);
-            DS.Add(DicomTag.SeriesInstanceUID, generateUID());
-            DS.Add(DicomTag.SOPInstanceUID, generateUID());
+            DS.Add(DicomTag.SeriesInstanceUID, generateUID(".1"));
+            DS.Add(DicomTag.SOPInstanceUID, generateUID(".2"));
             // ISO_IR 192 declares UTF-8 text, so Korean patient names can be stored.
             DS.Add(DicomTag.SpecificCharacterSet, "ISO_IR 192");
             DS.Add(DicomTag.PatientID, estudio.PatientID);
@@ -1294,13 +1294,15 @@ namespace SydeVo
             return DS;
         }
 
-        private Dicom.DicomUID generateUID()
+        private Dicom.DicomUID generateUID(string sKind)
         {
             string root = "1.08.1982.10121984.2.0.07.";
             StringBuilder str = new StringBuilder(root);
             str.Append(DateTime.UtcNow.Ticks);
+            str.Append(sKind);
 
-            // The UID is the fixed root followed by the current UTC tick count.
+            // The UID is the fixed root followed by the current UTC tick count and the kind, which
+            // keeps the series and instance UIDs made in the same tick apart.
             return new Dicom.DicomUID(str.ToString(), "SOP Instance UID", Dicom.DicomUidType.SOPInstance, false);
         }
 

@@ -145,7 +145,7 @@ namespace SydeVo
             m_bComplete = true;
 
             JobAssist.SendID.Clear();
-            JobAssist.SendReturns.RemoveAt(0);
+            if (JobAssist.SendReturns.Count > 0) JobAssist.SendReturns.RemoveAt(0);
             JobAssist.ShowResult(result);
         }
 
