@@ -162,6 +162,26 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
         });
     }
 
+    // TechheimMssqlOld writes each report to C:\Remote\<study key> for its export program. Where that folder is missing
+    // the report is not counted: the result date stays and the load is marked failed.
+    [Fact]
+    public void TechheimMssqlOldReportThatCannotBeWrittenIsNotCounted()
+    {
+        using (rs = new ReadingServerFixture())                         // its own, as above
+            Run(pass =>
+            {
+                string id = rs.Upload(JobAssist.ServerToken, "1.2.3.52", "P52"), since = Settings["Result_Date"].ToString();
+                JobAssist.SaveLocalWaitList(new Hashtable { { id, "K52___P52" } });
+                Call("POST", "/api/opinion", new JObject { { "token", rs.Login("reader1", "1234") }, { "isApproved", "true" },
+                    { "opinion", new JObject { { "caseId", id }, { "finding", "f" }, { "conclusion", "c" }, { "recommendation", "" } } } });
+                ucInterwork uc = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<ucInterwork>()).Single();
+                typeof(ucInterwork).GetMethod("LoadResult", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(uc, null);
+                Assert.Contains(messages, m => m.Contains("LoadResult_TechheimMssqlOld"));
+                Assert.Equal(since, Settings["Result_Date"].ToString());
+                Assert.True(JobAssist.IsErrorLoadResult);
+            }, settings: () => Set("Target", "TechheimMssqlOld"));
+    }
+
     // ELTERA (also named KAHP): the request list finds the study in dcmqrscp by C-FIND and requests it normal and
     // emergency; each run fetches it by C-GET for the agent, and the approved opinion replaces the exam's earlier
     // result lines through the Oracle stand-in.
