@@ -182,6 +182,29 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
             }, settings: () => Set("Target", "TechheimMssqlOld"));
     }
 
+    // AsanYD at site GR (send list through ODBC): a case folder with no files drops its row, and the rows sent are readable.
+    [Fact]
+    public void AsanYdGrSendListDropsTheRowOfAnEmptyFolder()
+    {
+        string empty = Path.Combine(study, "empty"), full = Path.Combine(study, "full");
+        Run(pass =>
+        {
+            Directory.CreateDirectory(empty);
+            Directory.CreateDirectory(full);
+            File.WriteAllText(Path.Combine(full, "1.dcm"), "");
+            ucInterwork uc = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<ucInterwork>()).Single();
+            typeof(ucInterwork).GetMethod("LoadSendList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(uc, null);
+            Assert.Equal(new[] { "K2" }, JobAssist.SendList.Rows.Cast<DataRow>().Select(r => r["H2KEY1"].ToString()));
+        }, settings: () =>
+        {
+            foreach (string line in File.ReadAllLines(Path.Combine(bin, "Agent_Setting.PacsPlus.ini")).Where(l => l.StartsWith("DB_ConnectionString,")))
+                Set("DB_ConnectionString", line.Substring(line.IndexOf(',') + 1));
+            Set("Target", "AsanYD");
+            Set("HospitalCode", "GR");
+            Set("SQL_SelSend1", "SELECT 'K1' AS \"H2KEY1\", '" + empty + "' AS \"H2PATH\", 0 AS \"FILECOUNT\" UNION ALL SELECT 'K2', '" + full + "', 0");
+        });
+    }
+
     // ELTERA (also named KAHP): the request list finds the study in dcmqrscp by C-FIND and requests it normal and
     // emergency; each run fetches it by C-GET for the agent, and the approved opinion replaces the exam's earlier
     // result lines through the Oracle stand-in.
