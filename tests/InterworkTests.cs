@@ -205,6 +205,32 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
         });
     }
 
+    // The reference search of the Oracle PACS targets runs unattended: it logs how many reference studies it found and
+    // shows no box.
+    [Fact]
+    public void ReferenceSearchLogsItsCountWithoutABox()
+    {
+        Run(pass =>
+        {
+            ucInterwork uc = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<ucInterwork>()).Single();
+            DataTable studies = new DataTable();
+            foreach (string column in new[] { "0008,0050", "0020,000D", "0008,0061" }) studies.Columns.Add(column);
+            List<string> boxes = new List<string>();
+            FieldInfo running = typeof(ucInterwork).GetField("m_bRunning", BindingFlags.NonPublic | BindingFlags.Instance);
+            running.SetValue(uc, true);                                 // running, without the loop timer
+            using (System.Windows.Forms.Timer closeBox = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                closeBox.Tick += (s, e) => { foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => !f.Controls.Contains(uc)).ToList()) { boxes.Add(box.Text); box.Close(); } };
+                closeBox.Start();
+                typeof(ucInterwork).GetMethod("LoadSendListFromOracle3", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(uc, new object[] { 1, studies, "C1", "A1", "1.2.3", "CR", true, false, new List<string>(), "20240102", "090000" });
+            }
+            running.SetValue(uc, false);
+            Assert.Empty(boxes);
+            Assert.Contains(messages, m => m.Contains("Reference studies : 0"));
+        });
+    }
+
     // ELTERA (also named KAHP): the request list finds the study in dcmqrscp by C-FIND and requests it normal and
     // emergency; each run fetches it by C-GET for the agent, and the approved opinion replaces the exam's earlier
     // result lines through the Oracle stand-in.
