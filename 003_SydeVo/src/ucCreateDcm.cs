@@ -67,8 +67,9 @@ namespace SydeVo
         //Request 진행할 때 컨트롤 비활성화 처리, 종료여부 false : true
         private void ControlEnableWhileRequest(bool bStatus)
         {
-            // Everything the request reads stays locked until EndRequest. This includes ls_attach,
-            // through the attachment list, which is uploaded only after the agent reports back.
+            // Everything the request reads stays locked until EndRequest, or until btnRequest_Click
+            // finds that no agent was started. This includes ls_attach, through the attachment
+            // list, which is uploaded only after the agent reports back.
             btnFileOpen.Enabled = bStatus;
             btnDelete.Enabled = bStatus;
             btnClear.Enabled = bStatus;
