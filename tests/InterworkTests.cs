@@ -165,6 +165,75 @@ public class InterworkTests : IClassFixture<ReadingServerFixture>
         });
     }
 
+    // TechheimMssqlOld writes each report to C:\Remote\<study key> for its export program. Where that folder is missing
+    // the report is not counted: the result date stays and the load is marked failed.
+    [Fact]
+    public void TechheimMssqlOldReportThatCannotBeWrittenIsNotCounted()
+    {
+        using (rs = new ReadingServerFixture())                         // its own, as above
+            Run(pass =>
+            {
+                string id = rs.Upload(JobAssist.ServerToken, "1.2.3.52", "P52"), since = Settings["Result_Date"].ToString();
+                JobAssist.SaveLocalWaitList(new Hashtable { { id, "K52___P52" } });
+                Call("POST", "/api/opinion", new JObject { { "token", rs.Login("reader1", "1234") }, { "isApproved", "true" },
+                    { "opinion", new JObject { { "caseId", id }, { "finding", "f" }, { "conclusion", "c" }, { "recommendation", "" } } } });
+                ucInterwork uc = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<ucInterwork>()).Single();
+                typeof(ucInterwork).GetMethod("LoadResult", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(uc, null);
+                Assert.Contains(messages, m => m.Contains("LoadResult_TechheimMssqlOld"));
+                Assert.Equal(since, Settings["Result_Date"].ToString());
+                Assert.True(JobAssist.IsErrorLoadResult);
+            }, settings: () => Set("Target", "TechheimMssqlOld"));
+    }
+
+    // AsanYD at site GR (send list through ODBC): a case folder with no files drops its row, and the rows sent are readable.
+    [Fact]
+    public void AsanYdGrSendListDropsTheRowOfAnEmptyFolder()
+    {
+        string empty = Path.Combine(study, "empty"), full = Path.Combine(study, "full");
+        Run(pass =>
+        {
+            Directory.CreateDirectory(empty);
+            Directory.CreateDirectory(full);
+            File.WriteAllText(Path.Combine(full, "1.dcm"), "");
+            ucInterwork uc = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<ucInterwork>()).Single();
+            typeof(ucInterwork).GetMethod("LoadSendList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(uc, null);
+            Assert.Equal(new[] { "K2" }, JobAssist.SendList.Rows.Cast<DataRow>().Select(r => r["H2KEY1"].ToString()));
+        }, settings: () =>
+        {
+            foreach (string line in File.ReadAllLines(Path.Combine(bin, "Agent_Setting.PacsPlus.ini")).Where(l => l.StartsWith("DB_ConnectionString,")))
+                Set("DB_ConnectionString", line.Substring(line.IndexOf(',') + 1));
+            Set("Target", "AsanYD");
+            Set("HospitalCode", "GR");
+            Set("SQL_SelSend1", "SELECT 'K1' AS \"H2KEY1\", '" + empty + "' AS \"H2PATH\", 0 AS \"FILECOUNT\" UNION ALL SELECT 'K2', '" + full + "', 0");
+        });
+    }
+
+    // The reference search of the Oracle PACS targets runs unattended: it logs how many reference studies it found and
+    // shows no box.
+    [Fact]
+    public void ReferenceSearchLogsItsCountWithoutABox()
+    {
+        Run(pass =>
+        {
+            ucInterwork uc = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<ucInterwork>()).Single();
+            DataTable studies = new DataTable();
+            foreach (string column in new[] { "0008,0050", "0020,000D", "0008,0061" }) studies.Columns.Add(column);
+            List<string> boxes = new List<string>();
+            FieldInfo running = typeof(ucInterwork).GetField("m_bRunning", BindingFlags.NonPublic | BindingFlags.Instance);
+            running.SetValue(uc, true);                                 // running, without the loop timer
+            using (System.Windows.Forms.Timer closeBox = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                closeBox.Tick += (s, e) => { foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => !f.Controls.Contains(uc)).ToList()) { boxes.Add(box.Text); box.Close(); } };
+                closeBox.Start();
+                typeof(ucInterwork).GetMethod("LoadSendListFromOracle3", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(uc, new object[] { 1, studies, "C1", "A1", "1.2.3", "CR", true, false, new List<string>(), "20240102", "090000" });
+            }
+            running.SetValue(uc, false);
+            Assert.Empty(boxes);
+            Assert.Contains(messages, m => m.Contains("Reference studies : 0"));
+        });
+    }
+
     // ELTERA (also named KAHP): the request list finds the study in dcmqrscp by C-FIND and requests it normal and
     // emergency; each run fetches it by C-GET for the agent, and the approved opinion replaces the exam's earlier
     // result lines through the Oracle stand-in.
