@@ -49,11 +49,20 @@ public class RemoteTests
             var remote = (CRemote)Activator.GetObject(typeof(CRemote), $"tcp://127.0.0.1:{port}/CRemote");
 
             Assert.True(Math.Abs((remote.GetDateTime() - DateTime.Now).TotalMinutes) < 1);
-            Assert.False(remote.SetSession("sydevo", "wrong").IsSucceed);
+            var wrong = remote.SetSession("sydevo", "wrong");
+            Assert.False(wrong.IsSucceed);
+            Assert.Null(wrong.Value); // not the user's row with its password
+            Assert.False(remote.SetSession("sydevo", "SYDEVO").IsSucceed);
 
             var login = remote.SetSession("sydevo", "sydevo");
             Assert.True(login.IsSucceed);
             string key = ((NameValueCollection)login.Value)["Key"];
+
+            // Direct SQL runs only for a session, as GetData does.
+            Assert.False(remote.GetQuery("", "Select usrid From jtusrinfa").IsSucceed);
+            Assert.False(remote.SetQuery("", "Update jtusrinfa Set chkdt = Now() Where usrno = 1").IsSucceed);
+            Assert.Equal("sydevo", ((DataTable)remote.GetQuery(key, "Select usrid From jtusrinfa Where usrno = 1").Value).Rows[0]["usrid"]);
+            Assert.True(remote.SetQuery(key, "Update jtusrinfa Set chkdt = Now() Where usrno = 1").IsSucceed);
 
             var data = remote.GetData(key, "USRSESCHKS", key);
             Assert.Equal("sydevo", ((DataTable)data.Value).Rows[0]["usrid"]);

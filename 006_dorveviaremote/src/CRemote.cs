@@ -27,9 +27,19 @@ namespace dorvevia.remote
 		{
 			return GetData(sKey, sSqlCode, 0, asArgs);
 		}
-		public CResult GetQuery(string sQuery, int nDataNo = 0)
+		public CResult GetQuery(string sKey, string sQuery, int nDataNo = 0)
 		{
-			return dorvevia.basic.Data.MySQL.CMySQL.GetQuery(sQuery, nDataNo);
+			CResult oReturn = new CResult();
+			if (isSession(sKey))
+			{
+				oReturn = dorvevia.basic.Data.MySQL.CMySQL.GetQuery(sQuery, nDataNo);
+			}
+			else
+			{
+				oReturn.AddWarning(CResources.enMesasge.W_Scode);
+			}
+
+			return oReturn;
 		}
 		public CResult GetData(string sKey, string sSqlCode, int nSqlNo, params string[] asArgs)
 		{
@@ -47,9 +57,19 @@ namespace dorvevia.remote
 
 		}
 
-		public CResult SetQuery(string sQuery, int nDataNo = 0)
+		public CResult SetQuery(string sKey, string sQuery, int nDataNo = 0)
 		{ 
-			return dorvevia.basic.Data.MySQL.CMySQL.SetQuery(sQuery, nDataNo);
+			CResult oReturn = new CResult();
+			if (isSession(sKey))
+			{
+				oReturn = dorvevia.basic.Data.MySQL.CMySQL.SetQuery(sQuery, nDataNo);
+			}
+			else
+			{
+				oReturn.AddWarning(CResources.enMesasge.W_Scode);
+			}
+
+			return oReturn;
 		}
 		public CResult SetData(string sKey, string sSqlCode, params string[] asArgs)
 		{
@@ -159,7 +179,7 @@ namespace dorvevia.remote
 
 					sPw = rw["usrpw"].ToString();
                     
-                    if (sPassword.ToUpper() == sPw.ToUpper()) 
+                    if (sPassword == sPw) 
 					{
 						bIn = true;
 						sUsrNo = rw["usrno"].ToString();
@@ -227,6 +247,7 @@ namespace dorvevia.remote
 				}
 				else
 				{
+					oReturn.Value = null;
 					oReturn.AddWarning(CResources.enMesasge.W_User, oReturn.LastQuery);
 				}
 			}
