@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration;
@@ -10,6 +11,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using RemoteClass;
 using SydeVo;
@@ -169,6 +171,26 @@ public class ToolsTests
             Assert.True(Pump(() => Get<TextBox>(uc, "tbClientConn").Text == "접속 중"));
             Run(form, "CLOSE");
         });
+    }
+
+    // Notice hub: the one CRMClass that every remote caller shares keeps each client that joins while a message
+    // goes out, and hands each message once when two callers poll the same client at the same time.
+    [Fact]
+    public async Task NoticeHubKeepsClientsAndMessagesUnderConcurrentCalls()
+    {
+        CRMClass hub = new CRMClass();
+        string sKey = hub.ClientAdd(CRMClient.enState.ReceiveClient, "Reader");
+        ConcurrentQueue<string> got = new ConcurrentQueue<string>();
+        bool bSent = false;
+        Action join = () => { for (int i = 0; i < 5000; i++) hub.ClientAdd(CRMClient.enState.SendClient, "Sender"); };
+        Action poll = () => { while (!Volatile.Read(ref bSent) || hub.ClientGet(sKey).Messages.Count > 0) { string s = hub.GetMessage(sKey); if (s != "") got.Enqueue(s); } };
+        Task[] tasks = { Task.Run(join), Task.Run(join), Task.Run(poll), Task.Run(poll) };
+        for (int i = 0; i < 5000; i++) hub.SetMessage("m" + i);
+        Volatile.Write(ref bSent, true);
+        await Task.WhenAll(tasks);
+        Assert.Equal(10001, hub.Clients.Count);
+        Assert.Equal(5000, got.Count);
+        Assert.Equal(5000, got.Distinct().Count());
     }
 
     // Gateway: the tab closed while its receiver runs frees the port, so the tab opened again runs on it.

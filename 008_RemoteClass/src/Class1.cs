@@ -411,6 +411,8 @@ namespace RemoteClass
         }
 
         List<CRMClient> m_lstClients = new List<CRMClient>();
+        // Remote callers run on their own threads: the client list and its queues change only under this lock.
+        readonly object m_oLock = new object();
 
         private string Base64Encodin(string str)
         {
@@ -430,16 +432,19 @@ namespace RemoteClass
             // relies on this when it returns "" to mean nothing is waiting.
             if (message.Trim().Length > 0)
             {
-                for (int i = 0; i < Clients.Count; i++)
+                lock (m_oLock)
                 {
-                    CRMClient mClient = Clients[i];
-                    // Only ReceiveClient entries get a copy. SendClient, ServerClient and None
-                    // registrations are skipped.
-                    if (mClient.State == CRMClient.enState.ReceiveClient)
+                    for (int i = 0; i < Clients.Count; i++)
                     {
-                        // Each receiving client gets its own queue entry, so one slow reader does
-                        // not hold back the others.
-                        mClient.Messages.Add(message);
+                        CRMClient mClient = Clients[i];
+                        // Only ReceiveClient entries get a copy. SendClient, ServerClient and None
+                        // registrations are skipped.
+                        if (mClient.State == CRMClient.enState.ReceiveClient)
+                        {
+                            // Each receiving client gets its own queue entry, so one slow reader does
+                            // not hold back the others.
+                            mClient.Messages.Add(message);
+                        }
                     }
                 }
             }
@@ -467,20 +472,26 @@ namespace RemoteClass
             key = Convert.ToBase64String(keyBytes);
             CRMClient net = new CRMClient(state, clientName, key, create);
             // Duplicate keys are not checked before adding.
-            Clients.Add(net);
+            lock (m_oLock)
+            {
+                Clients.Add(net);
+            }
             return key;
         }
 
         private Boolean ClientExists(string clientKey)
         {
             Boolean isexists = false;
-            for (int i = 0; i < Clients.Count; i++)
+            lock (m_oLock)
             {
-                CRMClient mClient = Clients[i];
-                if (mClient.ClientKey == clientKey)
+                for (int i = 0; i < Clients.Count; i++)
                 {
-                    isexists = true;
-                    break;
+                    CRMClient mClient = Clients[i];
+                    if (mClient.ClientKey == clientKey)
+                    {
+                        isexists = true;
+                        break;
+                    }
                 }
             }
             return isexists;
@@ -494,15 +505,18 @@ namespace RemoteClass
         public CRMClient ClientGet(string clientKey)
         {
             CRMClient mClient = null;
-            for (int i = 0; i < Clients.Count; i++)
+            lock (m_oLock)
             {
-                CRMClient mc = Clients[i];
-                if (mc.ClientKey == clientKey)
+                for (int i = 0; i < Clients.Count; i++)
                 {
-                    mClient = mc;
-                    break;
-                }
+                    CRMClient mc = Clients[i];
+                    if (mc.ClientKey == clientKey)
+                    {
+                        mClient = mc;
+                        break;
+                    }
 
+                }
             }
             return mClient;
         }
@@ -510,17 +524,20 @@ namespace RemoteClass
         public Boolean ClientRemote(string clientKey)
         {
             Boolean issucceed = false;
-            for (int i = 0; i < Clients.Count; i++)
+            lock (m_oLock)
             {
-                CRMClient mClient = Clients[i];
-                if (mClient.ClientKey == clientKey)
+                for (int i = 0; i < Clients.Count; i++)
                 {
-                    // The break right after RemoveAt keeps the loop from running on shifted
-                    // indexes.
-                    Clients.RemoveAt(i);
-                    mClient = null;
-                    issucceed = true;
-                    break;
+                    CRMClient mClient = Clients[i];
+                    if (mClient.ClientKey == clientKey)
+                    {
+                        // The break right after RemoveAt keeps the loop from running on shifted
+                        // indexes.
+                        Clients.RemoveAt(i);
+                        mClient = null;
+                        issucceed = true;
+                        break;
+                    }
                 }
             }
             // Returns false when no client has this key.
@@ -530,22 +547,25 @@ namespace RemoteClass
         public string GetMessage(string clientKey)
         {
             string message = "";
-            for (int i = 0; i < Clients.Count; i++)
+            lock (m_oLock)
             {
-                CRMClient mClient = Clients[i];
-                if (mClient.ClientKey == clientKey)
+                for (int i = 0; i < Clients.Count; i++)
                 {
-                    // An unknown key and an empty queue both return "". Messages come out first
-                    // in, first out, one per call.
-                    if (mClient.Messages.Count <= 0)
+                    CRMClient mClient = Clients[i];
+                    if (mClient.ClientKey == clientKey)
                     {
+                        // An unknown key and an empty queue both return "". Messages come out first
+                        // in, first out, one per call.
+                        if (mClient.Messages.Count <= 0)
+                        {
+                            break;
+                        }
+                        message = mClient.Messages[0];
+                        // The message is removed as it is read, so each message is delivered to a
+                        // given client only once.
+                        mClient.Messages.RemoveAt(0);
                         break;
                     }
-                    message = mClient.Messages[0];
-                    // The message is removed as it is read, so each message is delivered to a
-                    // given client only once.
-                    mClient.Messages.RemoveAt(0);
-                    break;
                 }
             }
             return message;
