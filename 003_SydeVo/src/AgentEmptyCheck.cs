@@ -424,7 +424,7 @@ namespace SydeVo
         public String m_sHttpUrl;
         public String m_sHttpProtocalVersion;
 
-        public Hashtable m_HttpHeaders = new Hashtable();
+        public Hashtable m_HttpHeaders = new Hashtable(StringComparer.OrdinalIgnoreCase); // header names are case-insensitive
 
         private const int BUF_SIZE = 4096;
 
@@ -937,6 +937,7 @@ namespace SydeVo
             Key6 = string.Empty;
             Key7 = string.Empty;
             Key8 = string.Empty;
+            Key9 = string.Empty;
             Folder = string.Empty;
             IO = string.Empty;
             NEU = string.Empty;
@@ -1029,6 +1030,12 @@ namespace SydeVo
                 case enWindowStyle.NoticeServer:
                     sRes = "NOTICESERVER";
                     break;
+                case enWindowStyle.LogServer:
+                    sRes = "LOGSERVER";
+                    break;
+                case enWindowStyle.CStore:
+                    sRes = "GATEWAY";
+                    break;
 
                 case enWindowStyle.CreateDicom:
                     sRes = "CREATEDCM";
@@ -1078,6 +1085,15 @@ namespace SydeVo
                     break;
                 case "CREATEDCM":
                     eRes = enWindowStyle.CreateDicom;
+                    break;
+                case "REQUESTLIST":
+                    eRes = enWindowStyle.RequestList;
+                    break;
+                case "LOGSERVER":
+                    eRes = enWindowStyle.LogServer;
+                    break;
+                case "GATEWAY":
+                    eRes = enWindowStyle.CStore;
                     break;
                 case "READLIST":
                     eRes = enWindowStyle.ReadList;

@@ -110,6 +110,10 @@ namespace SydeVo
 
                     gbCondition.Enabled = false;
                 }
+                else
+                {
+                    cbRun.Checked = false; // nothing listens, so Run must not stay on
+                }
             }
             else
             {
@@ -203,7 +207,7 @@ namespace SydeVo
             // nudPort
             // 
             this.nudPort.Location = new Point(274, 48);
-            this.nudPort.Maximum = new decimal(new int[] { 10000, 0, 0, 0 });
+            this.nudPort.Maximum = new decimal(new int[] { 65535, 0, 0, 0 });
             this.nudPort.Name = "nudPort";
             this.nudPort.Size = new Size(100, 21);
             this.nudPort.TabIndex = 8;

@@ -28,7 +28,7 @@ namespace SydeVo
                 strCode = args[0];
             }
 
-            // Disposed at the end once both branches finish.
+            // Disposed at the end, with the matches, once both branches finish.
             Process CurrProcess = Process.GetCurrentProcess();
 
             Process[] ProcessArray = Process.GetProcessesByName(CurrProcess.ProcessName);
@@ -66,6 +66,7 @@ namespace SydeVo
                 Application.Exit();
             }
             CurrProcess.Dispose();
+            foreach (Process oProcess in ProcessArray) { oProcess.Dispose(); }
         }
     }
 };

@@ -69,6 +69,8 @@ namespace SydeVo
                 string sName = "";
                 foreach (string sTmpLine in aLine)
                 {
+                    if (sTmpLine.Trim() == "") { continue; } // a blank line names no setting and adds nothing
+
                     string[] arr_pair = sTmpLine.Split(new string[] { "," }, StringSplitOptions.None);
                     if (Properties.Settings.Default.Properties.Cast<SettingsProperty>().Count(x => x.Name.CompareTo(arr_pair[0]).Equals(0)) > 0)
                     {

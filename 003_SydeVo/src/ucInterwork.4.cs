@@ -155,7 +155,7 @@ namespace SydeVo
 
                                     if (key1 != sRequestPacsKeyCode)
                                     {
-                                        if (modality == sRequestModality && bodyPart == sRequestBodyPart)
+                                        if (modality == sRequestModality && bodyPart == sRequestBodyPart && strStudyDt != "") // a row with no study date is skipped
                                         {
                                             DateTime stdyDt = DateTime.Parse(strStudyDt);
                                             long analyDt = long.Parse(stdyDt.ToString("yyyyMMddHHmmss"));
@@ -270,7 +270,7 @@ namespace SydeVo
                                         handFilmDate = DateTime.Now.AddMinutes(-20);
                                     }
 
-                                    if ("CT,MR".IndexOf(modality.Trim()) > -1)
+                                    if (modality.Trim() == "CT" || modality.Trim() == "MR")
                                     {
                                         handFilmDate = DateTime.Now.AddMinutes(iWaitMinutes);
                                     }

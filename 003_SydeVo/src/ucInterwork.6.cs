@@ -111,7 +111,7 @@ namespace SydeVo
                                         // The caller passes modality and body part already
                                         // upper-cased, because the row values are upper-cased
                                         // before this comparison.
-                                        if (strModalityCode == sRequestModality && strBodyPartName == sRequestBodyPart) //같은 모달, 같은 부위
+                                        if (strModalityCode == sRequestModality && strBodyPartName == sRequestBodyPart && strStudyDatetime != "") //같은 모달, 같은 부위 (a row with no study date is skipped)
                                         {
                                             DateTime testdate = DateTime.Parse(strStudyDatetime);
                                             long dbTime = long.Parse(testdate.ToString("yyyyMMddHHmmss"));

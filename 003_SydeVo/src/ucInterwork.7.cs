@@ -107,10 +107,17 @@ namespace SydeVo
                     var readTask = content.ReadAsStringAsync();
                     string po = readTask.Result;
                 }
+
+                result.Dispose();
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+            }
+            finally
+            {
+                message.Dispose();
+                httpClient.Dispose();
             }
         }
 

@@ -91,6 +91,7 @@ namespace SydeVo {
 		        ProcessStartInfo startInfo = new ProcessStartInfo( strXrayExportPath, strArg);
 		        Process proc = Process.Start( startInfo);
 		        proc.WaitForExit();
+		        proc.Dispose();
 
 		        bRslt = true;
 	        }
@@ -439,11 +440,17 @@ namespace SydeVo {
             // TransDateTime was produced by ParseExact, so neither carries quotes.
             sql = string.Format( sql, Xmlfiles.Replace( "'", "''" ), savefolder.Replace( "'", "''" ), FileCnt, ClinicalInfo.Replace( "'", "''" ), TransDateTime );
             NpgsqlCommand cmd = new NpgsqlCommand(sql, conn);
-            cmd.ExecuteNonQuery();
-            cmd.Dispose();
+            try
+            {
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                cmd.Dispose();
 
-            conn.Close();
-            conn.Dispose();
+                conn.Close();
+                conn.Dispose();
+            }
 
             //파일저장
             File.Copy(path, savefolder + "\\" + Xmlfiles);
