@@ -424,7 +424,7 @@ namespace SydeVo
         public String m_sHttpUrl;
         public String m_sHttpProtocalVersion;
 
-        public Hashtable m_HttpHeaders = new Hashtable();
+        public Hashtable m_HttpHeaders = new Hashtable(StringComparer.OrdinalIgnoreCase); // header names are case-insensitive
 
         private const int BUF_SIZE = 4096;
 
@@ -938,6 +938,7 @@ namespace SydeVo
             Key6 = string.Empty;
             Key7 = string.Empty;
             Key8 = string.Empty;
+            Key9 = string.Empty;
             Folder = string.Empty;
             IO = string.Empty;
             NEU = string.Empty;
@@ -1030,6 +1031,12 @@ namespace SydeVo
                 case enWindowStyle.NoticeServer:
                     sRes = "NOTICESERVER";
                     break;
+                case enWindowStyle.LogServer:
+                    sRes = "LOGSERVER";
+                    break;
+                case enWindowStyle.CStore:
+                    sRes = "GATEWAY";
+                    break;
 
                 case enWindowStyle.CreateDicom:
                     sRes = "CREATEDCM";
@@ -1079,6 +1086,15 @@ namespace SydeVo
                     break;
                 case "CREATEDCM":
                     eRes = enWindowStyle.CreateDicom;
+                    break;
+                case "REQUESTLIST":
+                    eRes = enWindowStyle.RequestList;
+                    break;
+                case "LOGSERVER":
+                    eRes = enWindowStyle.LogServer;
+                    break;
+                case "GATEWAY":
+                    eRes = enWindowStyle.CStore;
                     break;
                 case "READLIST":
                     eRes = enWindowStyle.ReadList;

@@ -108,10 +108,17 @@ namespace SydeVo
                     var readTask = content.ReadAsStringAsync();
                     string po = readTask.Result;
                 }
+
+                result.Dispose();
             }
             catch (Exception ex)
             {
                 cr.AddError("Attachment : " + fileName, ex.GetBaseException().Message);
+            }
+            finally
+            {
+                message.Dispose();
+                httpClient.Dispose();
             }
         }
 
