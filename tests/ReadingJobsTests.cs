@@ -84,6 +84,14 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
 
     static ToolStripItem Tool(frmMain form, string name) { return Find<ToolStrip>(form, "toolStrip1").Items[name]; }
 
+    // The folders beside the program before a request. The program makes Log and Temp there on first use: made
+    // first, they are not taken for folders that the request made.
+    static string[] StartupFolders()
+    {
+        foreach (string made in new[] { "Log", "Temp" }) Directory.CreateDirectory(Path.Combine(Application.StartupPath, made));
+        return Directory.GetDirectories(Application.StartupPath);
+    }
+
     static void Login(frmMain form, string id, string pwd)
     {
         ucLogin login = Tab<ucLogin>(form);
@@ -143,7 +151,7 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
             Login(form, "hospital", "pw");
             Tool(form, "tbarbCreateDcm").PerformClick();
             ucCreateDcm uc = Tab<ucCreateDcm>(form);
-            string[] folders = Directory.GetDirectories(Application.StartupPath);
+            string[] folders = StartupFolders();
             using (System.Windows.Forms.Timer closeBox = new System.Windows.Forms.Timer { Interval = 200 })
             {
                 closeBox.Tick += (s, e) => { foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList()) box.Close(); };
@@ -182,7 +190,7 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
             Find<TextBox>(uc, "tbChiefComplaint").Text = "cough";
             string req = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "req.txt");
             File.Delete(req);
-            string[] folders = Directory.GetDirectories(Application.StartupPath);
+            string[] folders = StartupFolders();
 
             Find<Button>(uc, "btnRequest").PerformClick();
             Until(() => File.Exists(req) && new FileInfo(req).Length > 0);
@@ -227,7 +235,7 @@ public class ReadingJobsTests : IClassFixture<ReadingServerFixture>
             Find<TextBox>(uc, "tbChiefComplaint").Text = "cough";
             SettingsBase settings = (SettingsBase)typeof(frmMain).Assembly.GetType("SydeVo.Properties.Settings").GetProperty("Default").GetValue(null);
             settings["Agent_File"] = "Missing.exe";
-            string[] folders = Directory.GetDirectories(Application.StartupPath);
+            string[] folders = StartupFolders();
             try
             {
                 using (System.Windows.Forms.Timer closeBox = new System.Windows.Forms.Timer { Interval = 200 })
