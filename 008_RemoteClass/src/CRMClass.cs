@@ -414,7 +414,7 @@ namespace RemoteClass
         // Remote callers run on their own threads: the client list and its queues change only under this lock.
         readonly object m_oLock = new object();
 
-        private string Base64Encodin(string str)
+        private string Base64Encoding(string str)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(str);
             return Convert.ToBase64String(bytes);
@@ -470,11 +470,11 @@ namespace RemoteClass
                 rng.GetBytes(keyBytes);
             }
             key = Convert.ToBase64String(keyBytes);
-            CRMClient net = new CRMClient(state, clientName, key, create);
+            CRMClient mClient = new CRMClient(state, clientName, key, create);
             // Duplicate keys are not checked before adding.
             lock (m_oLock)
             {
-                Clients.Add(net);
+                Clients.Add(mClient);
             }
             return key;
         }
