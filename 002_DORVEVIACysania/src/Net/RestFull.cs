@@ -214,7 +214,7 @@ namespace DORVEVIA.Cysania.Net
 
                 // Read Response Result
                 TextReader reader = new StreamReader(httpResponse.GetResponseStream());
-                string sChart = reader.ReadToEnd();
+                string sResponse = reader.ReadToEnd();
                 reader.Dispose();
 
                 // resource Free
@@ -222,7 +222,7 @@ namespace DORVEVIA.Cysania.Net
                 webResponse.Close();
 
                 // Data holds the raw response text; the public callers parse it into JSON.
-                oResult.Data = sChart;
+                oResult.Data = sResponse;
 
             }catch(Exception ex)
             {
@@ -269,14 +269,14 @@ namespace DORVEVIA.Cysania.Net
 
                 // Read Response Result
                 TextReader reader = new StreamReader(httpResponse.GetResponseStream());
-                string sChart = reader.ReadToEnd();
+                string sResponse = reader.ReadToEnd();
                 reader.Dispose();
 
                 // resource Free
                 httpResponse.Close();
                 webResponse.Close();
 
-                oResult.Data = sChart;
+                oResult.Data = sResponse;
             }
             catch (Exception ex)
             {
@@ -398,13 +398,13 @@ namespace DORVEVIA.Cysania.Net
                 // "contentId" must be present as an array of IDs; its order is kept in
                 // ContentList.
                 JArray jContentID = (JArray)jRoot["contentId"];
-                List<string> lstCaseIds = new List<string>();
+                List<string> lstContentIds = new List<string>();
                 for (int i = 0; i < jContentID.Count; i++)
                 {
                     string sContentId = jContentID[i].ToString();
-                    lstCaseIds.Add(sContentId);
+                    lstContentIds.Add(sContentId);
                 }
-                oDCM.ContentList = lstCaseIds;
+                oDCM.ContentList = lstContentIds;
 
                 oResult.Data = null;
                 jRoot = null;
