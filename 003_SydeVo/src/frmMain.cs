@@ -1257,13 +1257,13 @@ namespace SydeVo
             DateTime NOW = DateTime.Now;
             string sStatus = eStatus.ToString();
 
-            string sTancsOut = string.Format("---[{0} / {1}]------\r\n{2}\r\n", NOW.ToString("yyyy-MM-dd HH:mm:ss.fff"), sStatus, sMessage);
+            string sLogText = string.Format("---[{0} / {1}]------\r\n{2}\r\n", NOW.ToString("yyyy-MM-dd HH:mm:ss.fff"), sStatus, sMessage);
 
-            string sTancsPath = string.Format(@"{0}\Log\{1}", Application.StartupPath, NOW.ToString("yyyyMM"));
-            string sTancsFile = string.Format(@"{0}\Log_{1}.txt", sTancsPath, NOW.ToString("yyyyMMdd"));
+            string sLogFolder = string.Format(@"{0}\Log\{1}", Application.StartupPath, NOW.ToString("yyyyMM"));
+            string sLogFile = string.Format(@"{0}\Log_{1}.txt", sLogFolder, NOW.ToString("yyyyMMdd"));
 
-            if (!Directory.Exists(sTancsPath)) { Directory.CreateDirectory(sTancsPath); }
-            File.AppendAllText(sTancsFile, sTancsOut, Encoding.Default);
+            if (!Directory.Exists(sLogFolder)) { Directory.CreateDirectory(sLogFolder); }
+            File.AppendAllText(sLogFile, sLogText, Encoding.Default);
         }
 
         private CResult ShowSelectScu(string strText)
