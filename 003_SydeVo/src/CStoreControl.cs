@@ -68,9 +68,9 @@ namespace SydeVo
             }
             else
             {
-                string[] TMEP = sClientId.Split('_');
+                string[] asIdParts = sClientId.Split('_');
 
-                TreeNode oNode = tvwClient.Nodes.Add(sClientId, string.Format("Client[{0}]", TMEP[1]));
+                TreeNode oNode = tvwClient.Nodes.Add(sClientId, string.Format("Client[{0}]", asIdParts[1]));
 
                 oNode.Nodes.Add(string.Format("Folder:{0}", sDownloadFolder));
 
