@@ -685,8 +685,8 @@ namespace SydeVo
         {
             p.WriteSuccess("text/html");
 
-            string[] sFolders = CLogFile.GetTransferLog();
-            if (sFolders.Length > 0)
+            string[] asLogLines = CLogFile.GetTransferLog();
+            if (asLogLines.Length > 0)
             {
                 int nStart = m_sHtml.IndexOf("<%");
                 int nEnd = m_sHtml.IndexOf("%>");
@@ -696,13 +696,13 @@ namespace SydeVo
                 {
                     string tmp1 = m_sHtml.Substring(nStart, (nEnd + 2) - nStart);
                     string tmp2 = tmp1.Replace("<%", "").Replace("%>", "");
-                    string charset = "";
+                    string sRows = "";
 
                     //html은 utf8로 작성할 것.
 
-                    for (int i = 0; i < sFolders.Length; i++)
+                    for (int i = 0; i < asLogLines.Length; i++)
                     {
-                        string[] tmp = sFolders[i].Split(new string[] { CLogFile.FIELD_SEPAR }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] tmp = asLogLines[i].Split(new string[] { CLogFile.FIELD_SEPAR }, StringSplitOptions.RemoveEmptyEntries);
 
                         if (tmp.Length == 3)
                         {
@@ -713,7 +713,7 @@ namespace SydeVo
                             //CR : 0x0D ,  LF : 0x0A
                             // 13 , 10       
 
-                            charset += string.Format(tmp2 + "\r\n",
+                            sRows += string.Format(tmp2 + "\r\n",
                                                 WebUtility.HtmlEncode(tmp[2])//patient id
                                                 , WebUtility.HtmlEncode(tmp[3])//patient name
                                                 , WebUtility.HtmlEncode(tmp[4])//content count
@@ -726,9 +726,9 @@ namespace SydeVo
                         }
                     }
 
-                    if (charset.Length > 0)
+                    if (sRows.Length > 0)
                     {
-                        string sHtml = m_sHtml.Replace(tmp1, charset);
+                        string sHtml = m_sHtml.Replace(tmp1, sRows);
                         p.OutputStream.Write(sHtml);
                     }
                 }
