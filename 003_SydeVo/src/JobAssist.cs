@@ -1333,11 +1333,11 @@ namespace SydeVo
         public static CResult GetSql(String sKind, params String[] args)
         {
             CResult ret = new CResult();
-            SettingsPropertyValue obj = Properties.Settings.Default.PropertyValues[sKind];
+            SettingsPropertyValue oValue = Properties.Settings.Default.PropertyValues[sKind];
 
-            if (obj != null)
+            if (oValue != null)
             {
-                String sSql = obj.PropertyValue.ToString();
+                String sSql = oValue.PropertyValue.ToString();
                 if (!sSql.Equals(""))
                 {
 
@@ -1529,11 +1529,11 @@ namespace SydeVo
             foreach (var property in propeties)
             {
                 string sKey = property.Name;
-                SettingsPropertyValue obj = Properties.Settings.Default.PropertyValues[sKey];
-                if (obj != null)
+                SettingsPropertyValue oValue = Properties.Settings.Default.PropertyValues[sKey];
+                if (oValue != null)
                 {
-                    string sValue2 = Convert.ToString(obj.PropertyValue);
-                    sOut += String.Format("{0}|^@^|{1}\r\n", sKey, sValue2);
+                    string sValue = Convert.ToString(oValue.PropertyValue);
+                    sOut += String.Format("{0}|^@^|{1}\r\n", sKey, sValue);
                 }
             }
             return sOut;
