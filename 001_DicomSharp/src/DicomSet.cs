@@ -415,7 +415,7 @@ namespace DicomSharp
                 return null;
             }
             byte[] buf = new byte[count <= dataStream.Length - dataStream.Position ? count : dataStream.Length - dataStream.Position];
-            dataStream.Read(buf, 0, (int)buf.Length);
+            dataStream.Read(buf, 0, buf.Length);
             return buf;
         }
 
@@ -427,7 +427,7 @@ namespace DicomSharp
             }
             dataStream.Position = dataPosition + offset;
             byte[] buf = new byte[count <= dataStream.Length - dataStream.Position ? count : dataStream.Length - dataStream.Position];
-            dataStream.Read(buf, 0, (int)buf.Length);
+            dataStream.Read(buf, 0, buf.Length);
             return buf;
         }
 

@@ -87,11 +87,11 @@ namespace DicomSharp
                 {
                     if (dr.Tag == 0x186024)
                     {
-                        groupLength = (ushort)dr.ToUInt16();
+                        groupLength = dr.ToUInt16();
                     }
                     else if (dr.Tag == 0x186026)
                     {
-                        elementLength = (ushort)dr.ToUInt16();
+                        elementLength = dr.ToUInt16();
                     }
                     else if (dr.Tag == 0x18602C && groupLength == 3 && elementLength == 3)
                     {
@@ -111,9 +111,9 @@ namespace DicomSharp
                 {
                     switch (dr.Tag)
                     {
-                        case 0x280002: image.SamplesPerPixel = (ushort)dr.ToUInt16(); break;
+                        case 0x280002: image.SamplesPerPixel = dr.ToUInt16(); break;
                         case 0x280004: image.PhotometricInterpretation = dr.ToString(); break;
-                        case 0x280006: image.PlanarConfiguration = (ushort)dr.ToUInt16(); break;
+                        case 0x280006: image.PlanarConfiguration = dr.ToUInt16(); break;
                         case 0x280008: if (dr.ToString() != "") image.NumberOfFrames = int.Parse(dr.ToString()); break;
                         case 0x280009:
                             if (dr.Length >= 4)
@@ -178,8 +178,8 @@ namespace DicomSharp
                             break;
                         case 0x280010: image.Rows = dr.ToUInt16(); break;
                         case 0x280011: image.Columns = dr.ToUInt16(); break;
-                        case 0x280012: image.Planes = (ushort)dr.ToUInt16(); break;
-                        case 0x280100: image.BitsAllocated = (ushort)dr.ToUInt16(); break;
+                        case 0x280012: image.Planes = dr.ToUInt16(); break;
+                        case 0x280100: image.BitsAllocated = dr.ToUInt16(); break;
                         case 0x280101:
                             image.BitsStored = dr.ToUInt16();
                             if (image.BitsStored > 12)
@@ -190,9 +190,9 @@ namespace DicomSharp
                             if (image.HighBit > 11)
                                 image.HighBit = 15;
                             break;
-                        case 0x280103: image.PixelRepresentation = (ushort)dr.ToUInt16(); break;
-                        case 0x280106: image.SmallestImagePixelValue = (ushort)dr.ToUInt16(); break;
-                        case 0x280107: image.LargestImagePixelValue = (ushort)dr.ToUInt16(); break;
+                        case 0x280103: image.PixelRepresentation = dr.ToUInt16(); break;
+                        case 0x280106: image.SmallestImagePixelValue = dr.ToUInt16(); break;
+                        case 0x280107: image.LargestImagePixelValue = dr.ToUInt16(); break;
                         case 0x281201: image.RedPalette = dr.GetValue(0, (int)dr.Length); break;
                         case 0x281202: image.GreenPalette = dr.GetValue(0, (int)dr.Length); break;
                         case 0x281203: image.BluePalette = dr.GetValue(0, (int)dr.Length); break;
