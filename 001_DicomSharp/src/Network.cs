@@ -424,7 +424,7 @@ namespace DicomSharp
             {
                 try
                 {
-                    int length = network.m_socket.EndSend(ar);
+                    network.m_socket.EndSend(ar);
                 }
                 catch (Exception ex)
                 {
