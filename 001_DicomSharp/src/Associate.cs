@@ -27,66 +27,66 @@ namespace DicomSharp {
             ImplementationVersionName = "";
         }
         //---------------------------------------------------------------------------
-        public static Associate FromByteArray(byte[] array) {
-            if (array == null) {
+        public static Associate FromByteArray(byte[] buffer) {
+            if (buffer == null) {
                 return null;
             }
-            if (array.Length < 74) {
+            if (buffer.Length < 74) {
                 return null;
             }
-            if ((array[0] != 1) && (array[0] != 2)) {
+            if ((buffer[0] != 1) && (buffer[0] != 2)) {
                 return null;
             }
-            var oAssociate = new Associate(array[0]);
-            var nLength = (array[2] * 16777216) + (array[3] * 65536) + (array[4] * 256) + array[5];
-            if (array.Length < (nLength + 6)) {
+            var oAssociate = new Associate(buffer[0]);
+            var nLength = (buffer[2] * 16777216) + (buffer[3] * 65536) + (buffer[4] * 256) + buffer[5];
+            if (buffer.Length < (nLength + 6)) {
                 return null;
             }
-            oAssociate.ProtocolVersion = (ushort)((array[6] * 256) + array[7]);
-            oAssociate.CalledEntityTitle = Encoding.ASCII.GetString(array, 10, 16).TrimEnd(' ');
-            oAssociate.CallingEntityTitle = Encoding.ASCII.GetString(array, 26, 16).TrimEnd(' ');
+            oAssociate.ProtocolVersion = (ushort)((buffer[6] * 256) + buffer[7]);
+            oAssociate.CalledEntityTitle = Encoding.ASCII.GetString(buffer, 10, 16).TrimEnd(' ');
+            oAssociate.CallingEntityTitle = Encoding.ASCII.GetString(buffer, 26, 16).TrimEnd(' ');
             PresentationContext oPresentationContext = null;
             var i = 74;
             var nItemLength = 0;
             while (i <= (nLength + 2)) {
-                nItemLength = (array[i + 2] * 256) + array[i + 3];
-                if ((i + 4 + nItemLength) > array.Length) {
+                nItemLength = (buffer[i + 2] * 256) + buffer[i + 3];
+                if ((i + 4 + nItemLength) > buffer.Length) {
                     return oAssociate;
                 }
-                if ((array[i] == 81 || array[i] == 32 || array[i] == 33) && (i + 8) > array.Length) {
+                if ((buffer[i] == 81 || buffer[i] == 32 || buffer[i] == 33) && (i + 8) > buffer.Length) {
                     return oAssociate;
                 }
-                switch (array[i]) {
+                switch (buffer[i]) {
                     case 80:
                         nItemLength = 0;
                         break;
                     case 81:
-                        oAssociate.MaximumLength = (uint)((array[i + 4] * 16777216) + (array[i + 5] * 65536) +
-                                                          (array[i + 6] * 256) + array[i + 7]);
+                        oAssociate.MaximumLength = (uint)((buffer[i + 4] * 16777216) + (buffer[i + 5] * 65536) +
+                                                          (buffer[i + 6] * 256) + buffer[i + 7]);
                         break;
                     case 82:
-                        oAssociate.ImplementationClassUID = Encoding.ASCII.GetString(array, i + 4, nItemLength);
+                        oAssociate.ImplementationClassUID = Encoding.ASCII.GetString(buffer, i + 4, nItemLength);
                         break;
                     case 85:
-                        oAssociate.ImplementationVersionName = Encoding.ASCII.GetString(array, i + 4, nItemLength);
+                        oAssociate.ImplementationVersionName = Encoding.ASCII.GetString(buffer, i + 4, nItemLength);
                         break;
                     case 64:
-                        oPresentationContext?.TransferSyntaxes.Add(Encoding.ASCII.GetString(array, i + 4, nItemLength));
+                        oPresentationContext?.TransferSyntaxes.Add(Encoding.ASCII.GetString(buffer, i + 4, nItemLength));
                         break;
                     case 48:
                         if (oPresentationContext != null) {
-                            oPresentationContext.AbstractSyntax = Encoding.ASCII.GetString(array, i + 4, nItemLength);
+                            oPresentationContext.AbstractSyntax = Encoding.ASCII.GetString(buffer, i + 4, nItemLength);
                         }
                         break;
                     case 32:
                     case 33:
-                        oPresentationContext = new PresentationContext(array[i + 4], array[i + 6],
+                        oPresentationContext = new PresentationContext(buffer[i + 4], buffer[i + 6],
                             "");
                         oAssociate.PresentationContexts.Add(oPresentationContext);
                         nItemLength = 4;
                         break;
                     case 16:
-                        oAssociate.ApplicationContext = Encoding.ASCII.GetString(array, i + 4,
+                        oAssociate.ApplicationContext = Encoding.ASCII.GetString(buffer, i + 4,
                             nItemLength);
                         break;
                 }
@@ -156,12 +156,12 @@ namespace DicomSharp {
                 }
                 else {
                     if (Type == 2 && oPresentationContext.TransferSyntaxes.Count > 0) {
-                        var nIndex = (string)oPresentationContext.TransferSyntaxes[0];
+                        var sValue = (string)oPresentationContext.TransferSyntaxes[0];
                         bytes[i] = 64;
-                        bytes[i + 2] = (byte)(nIndex.Length / 256);
-                        bytes[i + 3] = (byte)(nIndex.Length % 256);
-                        Encoding.ASCII.GetBytes(nIndex).CopyTo(bytes, i + 4);
-                        i += 4 + nIndex.Length;
+                        bytes[i + 2] = (byte)(sValue.Length / 256);
+                        bytes[i + 3] = (byte)(sValue.Length % 256);
+                        Encoding.ASCII.GetBytes(sValue).CopyTo(bytes, i + 4);
+                        i += 4 + sValue.Length;
                     }
                 }
                 bytes[nItemStart + 2] = (byte)((i - nItemStart - 4) / 256);

@@ -60,44 +60,44 @@ namespace DicomSharp {
                 }
             }
             if (order == 2 && bytes != null) {
-                byte nIndex;
+                byte temp;
                 int i;
                 if (VR == "OW" || VR == "SS" || VR == "US") {
                     i = 0;
                     for (; i <= bytes.Length - 2; i += 2) {
-                        nIndex = bytes[i];
+                        temp = bytes[i];
                         bytes[i] = bytes[i + 1];
-                        bytes[i + 1] = nIndex;
+                        bytes[i + 1] = temp;
                     }
                 }
                 else {
                     if (VR == "SL" || VR == "UL" || VR == "FL" || VR == "OF") {
                         i = 0;
                         for (; i <= bytes.Length - 4; i += 4) {
-                            nIndex = bytes[i];
+                            temp = bytes[i];
                             bytes[i] = bytes[i + 3];
-                            bytes[i + 3] = nIndex;
-                            nIndex = bytes[i + 1];
+                            bytes[i + 3] = temp;
+                            temp = bytes[i + 1];
                             bytes[i + 1] = bytes[i + 2];
-                            bytes[i + 2] = nIndex;
+                            bytes[i + 2] = temp;
                         }
                     }
                     else {
                         if (VR == "FD") {
                             i = 0;
                             for (; i <= bytes.Length - 8; i += 8) {
-                                nIndex = bytes[i];
+                                temp = bytes[i];
                                 bytes[i] = bytes[i + 7];
-                                bytes[i + 7] = nIndex;
-                                nIndex = bytes[i + 1];
+                                bytes[i + 7] = temp;
+                                temp = bytes[i + 1];
                                 bytes[i + 1] = bytes[i + 6];
-                                bytes[i + 6] = nIndex;
-                                nIndex = bytes[i + 2];
+                                bytes[i + 6] = temp;
+                                temp = bytes[i + 2];
                                 bytes[i + 2] = bytes[i + 5];
-                                bytes[i + 5] = nIndex;
-                                nIndex = bytes[i + 3];
+                                bytes[i + 5] = temp;
+                                temp = bytes[i + 3];
                                 bytes[i + 3] = bytes[i + 4];
-                                bytes[i + 4] = nIndex;
+                                bytes[i + 4] = temp;
                             }
                         }
                     }
@@ -140,14 +140,14 @@ namespace DicomSharp {
         }
         //---------------------------------------------------------------------------
         public void SetValue(uint value) {
-            var nIndex = new byte[]
+            var bytes = new byte[]
                 {
                     (byte)value,
                     (byte)(value >> 8),
                     (byte)(value >> 16),
                     (byte)(value >> 24)
                 };
-            SetValue(nIndex);
+            SetValue(bytes);
         }
         //---------------------------------------------------------------------------
         public void SetValue(byte[] value, int index, int count) {
@@ -171,44 +171,44 @@ namespace DicomSharp {
                 var buffer = new byte[((size + 1)/2)*2];
                 input.Read(buffer, 0, size);
                 if (order == 2) {
-                    byte nIndex;
+                    byte temp;
                     int i;
                     if (VR == "OW" || VR == "SS" || VR == "US") {
                         i = 0;
                         for (; i <= buffer.Length - 2; i += 2) {
-                            nIndex = buffer[i];
+                            temp = buffer[i];
                             buffer[i] = buffer[i + 1];
-                            buffer[i + 1] = nIndex;
+                            buffer[i + 1] = temp;
                         }
                     }
                     else {
                         if (VR == "SL" || VR == "UL" || VR == "FL" || VR == "OF") {
                             i = 0;
                             for (; i <= buffer.Length - 4; i += 4) {
-                                nIndex = buffer[i];
+                                temp = buffer[i];
                                 buffer[i] = buffer[i + 3];
-                                buffer[i + 3] = nIndex;
-                                nIndex = buffer[i + 1];
+                                buffer[i + 3] = temp;
+                                temp = buffer[i + 1];
                                 buffer[i + 1] = buffer[i + 2];
-                                buffer[i + 2] = nIndex;
+                                buffer[i + 2] = temp;
                             }
                         }
                         else {
                             if (VR == "FD") {
                                 i = 0;
                                 for (; i <= buffer.Length - 8; i += 8) {
-                                    nIndex = buffer[i];
+                                    temp = buffer[i];
                                     buffer[i] = buffer[i + 7];
-                                    buffer[i + 7] = nIndex;
-                                    nIndex = buffer[i + 1];
+                                    buffer[i + 7] = temp;
+                                    temp = buffer[i + 1];
                                     buffer[i + 1] = buffer[i + 6];
-                                    buffer[i + 6] = nIndex;
-                                    nIndex = buffer[i + 2];
+                                    buffer[i + 6] = temp;
+                                    temp = buffer[i + 2];
                                     buffer[i + 2] = buffer[i + 5];
-                                    buffer[i + 5] = nIndex;
-                                    nIndex = buffer[i + 3];
+                                    buffer[i + 5] = temp;
+                                    temp = buffer[i + 3];
                                     buffer[i + 3] = buffer[i + 4];
-                                    buffer[i + 4] = nIndex;
+                                    buffer[i + 4] = temp;
                                 }
                             }
                         }
@@ -384,38 +384,38 @@ namespace DicomSharp {
                             i = 8;
                         }
                     }
-                    byte nIndex;
+                    byte temp;
                     if (VR == "OW" || VR == "SS" || VR == "US") {
                         for (; i <= bytes.Length - 2; i += 2) {
-                            nIndex = bytes[i];
+                            temp = bytes[i];
                             bytes[i] = bytes[i + 1];
-                            bytes[i + 1] = nIndex;
+                            bytes[i + 1] = temp;
                         }
                     }
                     else if (VR == "SL" || VR == "UL" || VR == "FL" || VR == "OF") {
                         for (; i <= bytes.Length - 4; i += 4) {
-                            nIndex = bytes[i];
+                            temp = bytes[i];
                             bytes[i] = bytes[i + 3];
-                            bytes[i + 3] = nIndex;
-                            nIndex = bytes[i + 1];
+                            bytes[i + 3] = temp;
+                            temp = bytes[i + 1];
                             bytes[i + 1] = bytes[i + 2];
-                            bytes[i + 2] = nIndex;
+                            bytes[i + 2] = temp;
                         }
                     }
                     else if (VR == "FD") {
                         for (; i <= bytes.Length - 8; i += 8) {
-                            nIndex = bytes[i];
+                            temp = bytes[i];
                             bytes[i] = bytes[i + 7];
-                            bytes[i + 7] = nIndex;
-                            nIndex = bytes[i + 1];
+                            bytes[i + 7] = temp;
+                            temp = bytes[i + 1];
                             bytes[i + 1] = bytes[i + 6];
-                            bytes[i + 6] = nIndex;
-                            nIndex = bytes[i + 2];
+                            bytes[i + 6] = temp;
+                            temp = bytes[i + 2];
                             bytes[i + 2] = bytes[i + 5];
-                            bytes[i + 5] = nIndex;
-                            nIndex = bytes[i + 3];
+                            bytes[i + 5] = temp;
+                            temp = bytes[i + 3];
                             bytes[i + 3] = bytes[i + 4];
-                            bytes[i + 4] = nIndex;
+                            bytes[i + 4] = temp;
                         }
                     }
                     break;

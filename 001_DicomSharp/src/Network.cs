@@ -398,13 +398,13 @@ namespace DicomSharp
 
         public void SendAssociateRJ(byte result, byte source, byte reason)
         {
-            byte[] dst = new byte[10];
-            dst[0] = 3;
-            dst[5] = 4;
-            dst[7] = result;
-            dst[8] = source;
-            dst[9] = reason;
-            this.Send(dst);
+            byte[] buffer = new byte[10];
+            buffer[0] = 3;
+            buffer[5] = 4;
+            buffer[7] = result;
+            buffer[8] = source;
+            buffer[9] = reason;
+            this.Send(buffer);
         }
 
         public void SendAssociateRQ(Associate rq)
