@@ -72,11 +72,11 @@ namespace DicomSharp
 
                 string pat_name = "";
                 string pat_id = "";
-                string sde = "";
-                string sdf = "";
-                string tim = "";
-                string sta = "";
-                string rpsta = "";
+                string study_uid = "";
+                string date_from = "";
+                string date_to = "";
+                string modality = "";
+                string series_uid = "";
 
                 foreach (PresentationContext pc in assoicate.PresentationContexts)
                 {
@@ -99,60 +99,60 @@ namespace DicomSharp
                     }
                     else if (row.Tag == 0x00080020)
                     {
-                        tim = sdf = row.ToString();
+                        date_to = date_from = row.ToString();
                     }
                     else if (row.Tag == 0x00080060)
                     {
-                        sta = row.ToString();
+                        modality = row.ToString();
                     }
-                    else if (sta == "" && row.Tag == 0x00080061)
+                    else if (modality == "" && row.Tag == 0x00080061)
                     {
-                        sta = row.ToString().Split('\\')[0];
+                        modality = row.ToString().Split('\\')[0];
                     }
                     else if (row.Tag == 0x0020000d)
                     {
                         //StudyInstanceUID
-                        sde = row.ToString();
+                        study_uid = row.ToString();
                     }
                     else if (row.Tag == 0x0020000e)
                     {
                         //SeriesInstanceUID
-                        rpsta = row.ToString();
+                        series_uid = row.ToString();
                     }
                     else if (row.Tag == 0x00400002)
                     {
-                        sdf = row.ToString();
+                        date_from = row.ToString();
                     }
                     else if (row.Tag == 0x00400004)
                     {
-                        tim = row.ToString();
+                        date_to = row.ToString();
                     }
 
                 }
 
-                if (sdf.Length > 8 && sdf.IndexOf('-') >= 0)
+                if (date_from.Length > 8 && date_from.IndexOf('-') >= 0)
                 {
-                    string[] array = sdf.Split('-');
-                    if (array[0] != "") sdf = array[0]; else sdf = "00000000";
-                    if (array[1] != "") tim = array[1]; else tim = "99999999";
+                    string[] dates = date_from.Split('-');
+                    if (dates[0] != "") date_from = dates[0]; else date_from = "00000000";
+                    if (dates[1] != "") date_to = dates[1]; else date_to = "99999999";
                 }
                 else
                 {
-                    if (sdf == "") sdf = "00000000";
-                    if (tim == "")
+                    if (date_from == "") date_from = "00000000";
+                    if (date_to == "")
                     {
-                        if (sdf != "00000000")
-                            tim = sdf;
+                        if (date_from != "00000000")
+                            date_to = date_from;
                         else
-                            tim = "99999999";
+                            date_to = "99999999";
                     }
                 }
 
-                if (sde != "")
+                if (study_uid != "")
                 {
                     ProcLog.WriteLog("CFind Response - ODBC - Search SeriesList");
                 }
-                else if (rpsta != "")
+                else if (series_uid != "")
                 {
                     ProcLog.WriteLog("CFind Response - ODBC - Search ImageList");
                 }
