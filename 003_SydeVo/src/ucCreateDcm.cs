@@ -309,7 +309,7 @@ namespace SydeVo
         {
             // The first value the agent reported is sent to the server as the request id
             // ("reqid").
-            string sqry_url = JobAssist.SendReturns[0];
+            string sqry_reqid = JobAssist.SendReturns[0];
             System.Collections.Specialized.NameValueCollection parm = new System.Collections.Specialized.NameValueCollection();
 
             parm.Add("token", JobAssist.ServerToken);
@@ -328,7 +328,7 @@ namespace SydeVo
                 {
                     parm = new System.Collections.Specialized.NameValueCollection();
                     parm.Add("token", JobAssist.ServerToken);
-                    parm.Add("reqid", sqry_url);
+                    parm.Add("reqid", sqry_reqid);
 
                     r = JobAssist.GetServerValue("URL_REQUEST", parm);
                     if (r.IsSucceed)
@@ -696,7 +696,7 @@ namespace SydeVo
             System.Drawing.Image ImgFile = Image.FromFile(sImagePath);
 
             string StandardExtendedSOPClassUID = "1.2.410.00000.0000.000.000000000000.00";
-            string MediaStrorageSOPInstanceUID = "1.2.410.0.0.0000000.0.0000.000.000.000.000.0.0.0.000.000.000";
+            string ImplementationClassUID = "1.2.410.0.0.0000000.0.0000.000.000.000.000.0.0.0.000.000.000";
             // Each file's own, from the series UID, the instance number and the time of conversion;
             // the file meta information's media storage SOP instance UID (0002,0003) is the same.
             string SOPInstanceUID = strSeriesInstanceUID + "." + sInstanceNumber + "." + DateTime.Now.ToString("HHmmssfff");
@@ -705,7 +705,7 @@ namespace SydeVo
             lstDicomElements.Add(new CDicomElement("0002", "0002", "UI", "1.2.840.10008.5.1.4.1.1.7"));
             lstDicomElements.Add(new CDicomElement("0002", "0003", "UI", SOPInstanceUID));
             lstDicomElements.Add(new CDicomElement("0002", "0010", "UI", "1.2.840.10008.1.2.4.50"));
-            lstDicomElements.Add(new CDicomElement("0002", "0012", "UI", MediaStrorageSOPInstanceUID));
+            lstDicomElements.Add(new CDicomElement("0002", "0012", "UI", ImplementationClassUID));
             lstDicomElements.Add(new CDicomElement("0002", "0013", "SH", "IMGAGENT 1.0"));
             lstDicomElements.Add(new CDicomElement("0002", "0016", "AE", "IMGAGENT"));
             lstDicomElements.Add(new CDicomElement("0008", "0008", "CS", "DERIVED\\SECONDARY\\"));
@@ -1068,8 +1068,8 @@ namespace SydeVo
                     {
                         // Without an image, files copied to the clipboard as a file list are added
                         // instead.
-                        string[] array = System.Windows.Forms.Clipboard.GetFileDropList().Cast<string>().ToArray();
-                        foreach (var stritem in array)
+                        string[] arrFiles = System.Windows.Forms.Clipboard.GetFileDropList().Cast<string>().ToArray();
+                        foreach (var stritem in arrFiles)
                             AddFileList(stritem, lv_focusView);
                     }
 
@@ -1109,8 +1109,8 @@ namespace SydeVo
                     }
                     else
                     {
-                        string[] array = System.Windows.Forms.Clipboard.GetFileDropList().Cast<string>().ToArray();
-                        foreach (var stritem in array)
+                        string[] arrFiles = System.Windows.Forms.Clipboard.GetFileDropList().Cast<string>().ToArray();
+                        foreach (var stritem in arrFiles)
                             AddFileList(stritem, lv_focusView);
                     }
                 }
