@@ -421,7 +421,7 @@ namespace SydeVo
                     {
                         sStudyID = c["PACCNO"].Value.ToString();
                     }
-                    string sCCStr = "O"; // 외부 의뢰....
+                    string sInOutCode = "O"; // 외부 의뢰....
 
                     // Vatech studies skip the related-study check.
                     if (!(JobAssist.GetTarget() == JobAssist.enTarget.Vatech))
@@ -471,7 +471,7 @@ namespace SydeVo
                         {
                             // For SView the last parameter is empty, whereas the related-study
                             // path passes the clinical summary in this slot.
-                            oXResult = JobAssist.SaveAccDB("SQL_InsUnique", new string[] { sStudyKey, sRequest, sEMGYN, sStudyDesc, sCoCT, sPatID, sStudyID, sCCStr, "" });
+                            oXResult = JobAssist.SaveAccDB("SQL_InsUnique", new string[] { sStudyKey, sRequest, sEMGYN, sStudyDesc, sCoCT, sPatID, sStudyID, sInOutCode, "" });
                         }
                         else
                         {
@@ -492,7 +492,7 @@ namespace SydeVo
                                 // For Vatech, the CC cell goes in the slot that other targets use
                                 // for the study description, followed by five extra patient and
                                 // study values.
-                                oXResult = JobAssist.SaveAccDB("SQL_InsUnique", new string[] { sStudyKey, sRequest, sEMGYN, sCC, sCoCT, sPatID, sCCStr, "", sBod, sPName, sPBirth, sPSex, sPAge });
+                                oXResult = JobAssist.SaveAccDB("SQL_InsUnique", new string[] { sStudyKey, sRequest, sEMGYN, sCC, sCoCT, sPatID, sInOutCode, "", sBod, sPName, sPBirth, sPSex, sPAge });
                             }
                             else if (JobAssist.GetTarget() == JobAssist.enTarget.PacsPlusV5141)
                             {
@@ -513,12 +513,12 @@ namespace SydeVo
 
                                 // PacsPlusV5141 passes 18 parameters. The first eight keep the
                                 // common order and the ten extra fields follow.
-                                oXResult = JobAssist.SaveAccDB("SQL_InsUnique", new string[]{ sStudyKey, sRequest, sEMGYN, sStudyDesc, sCoCT, sPatID, sCCStr, "",
+                                oXResult = JobAssist.SaveAccDB("SQL_InsUnique", new string[]{ sStudyKey, sRequest, sEMGYN, sStudyDesc, sCoCT, sPatID, sInOutCode, "",
                                                                                                 sPName, sPSex, sPBirth, sPAge, sModality, sBodyPart, sStudyInsUID, sStudyDate, sStudyTime, sSICK});
                             }
                             else
                             {
-                                oXResult = JobAssist.SaveAccDB("SQL_InsUnique", new string[] { sStudyKey, sRequest, sEMGYN, sStudyDesc, sCoCT, sPatID, sCCStr, "" });
+                                oXResult = JobAssist.SaveAccDB("SQL_InsUnique", new string[] { sStudyKey, sRequest, sEMGYN, sStudyDesc, sCoCT, sPatID, sInOutCode, "" });
                             }
                         }
 
@@ -1194,8 +1194,8 @@ namespace SydeVo
                             // A grid row is matched to Temp by comparing UNIQUE_ID with its
                             // STUDYKEY. When several rows match, the first one's RESULT_TEXT is
                             // used.
-                            DataRow[] t10 = dt2.Rows.Cast<DataRow>().Where(x => x["UNIQUE_ID"].ToString().CompareTo(dgvr.Cells["STUDYKEY"].Value.ToString()).Equals(0)).ToArray();
-                            if (t10.Count() > 0) dgvr.Cells["OPINION"].Value = t10[0]["RESULT_TEXT"];
+                            DataRow[] arrMatch = dt2.Rows.Cast<DataRow>().Where(x => x["UNIQUE_ID"].ToString().CompareTo(dgvr.Cells["STUDYKEY"].Value.ToString()).Equals(0)).ToArray();
+                            if (arrMatch.Count() > 0) dgvr.Cells["OPINION"].Value = arrMatch[0]["RESULT_TEXT"];
                         }
                     }, System.Threading.CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
                     }
