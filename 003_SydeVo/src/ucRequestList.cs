@@ -250,12 +250,7 @@ namespace SydeVo
 
         private CResult RequestStudy(string sReq, string sEMGY)
         {
-            CResult oResult = new CResult();
-
-            oResult = RequestStudyData(sReq, sEMGY);
-
-            
-            return oResult;
+            return RequestStudyData(sReq, sEMGY);
         }
 
         private CResult RequestStudyDicomGet(CRemote.RequestCode eRequest, CRemote.EmergencyCode eEmergency)
@@ -610,14 +605,8 @@ namespace SydeVo
             //--- REST API
             string strCancelRe = string.Format("수동의뢰취소\r\nUniqueId : {0}", strUniqueId);
 
-            //--- REST API 호출 URL
-            string strReqId1 = strReqId;          // 의뢰영상 식별자
-            string strToken1 = strToken;          // 인증토큰
-
-            string strMemo = strCancelRe;                        // 로그처리 메모
-
             //--- REST API 전문생성
-            string strPostVal = string.Format(strRequestUrl, strReqId1, strToken1, strMemo);
+            string strPostVal = string.Format(strRequestUrl, strReqId, strToken, strCancelRe);
 
             string sEResult = "";
 
