@@ -50,7 +50,7 @@ namespace SydeVo
         //---------------------------------------------------------------
         // UI가 Load되면서 나타는 이벤트핸들러
         //---------------------------------------------------------------
-        private void ucFileReceive_Load(object sender, EventArgs e)
+        private void ucNoticeServer_Load(object sender, EventArgs e)
         {
             tbHostPort.Text = SydeVo.Properties.Settings.Default.HostPort;
         }
@@ -352,7 +352,7 @@ namespace SydeVo
             this.Name = "ucNoticeServer";
             this.Padding = new Padding(3);
             this.Size = new Size(406, 213);
-            this.Load += new EventHandler(this.ucFileReceive_Load);
+            this.Load += new EventHandler(this.ucNoticeServer_Load);
             this.groupBox1.ResumeLayout(false);
             this.groupBox1.PerformLayout();
             this.groupBox2.ResumeLayout(false);
