@@ -97,7 +97,6 @@ namespace SydeVo
 
         private void Bgw_request_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            var sender_obj = sender as BackgroundWorker;
             var result = new CResult();
 
             if (!JobAssist.SendReturns.Count.Equals(0))
@@ -220,7 +219,7 @@ namespace SydeVo
 
         private void ucSelectScu_Load(object sender, EventArgs e)
         {
-            Control parent = this as Control;
+            Control parent = this;
             while (parent.Parent != null)
             {
                 parent = parent.Parent;
