@@ -96,11 +96,8 @@ namespace dorvevia.basic.Data.MongoDB
             {
                 var db = DBClient.GetDatabase(sDatabase);
                 var coll = db.GetCollection<BsonDocument>(sCollection);
-                var filter = sFilter;
 
-                var sort = sSort;
-
-                var lst2 = coll.Find(filter).Sort(sort).ToList();
+                var lst2 = coll.Find(sFilter).Sort(sSort).ToList();
 
                 if(eReturnStyle.Equals(enReturnStyle.Json))
                 {
