@@ -183,7 +183,7 @@ namespace dorvevia.basic.dicom
         {
             bool rc = false;
 
-            bool b1 = false; //포함,제외 관련 검사일 경우.
+            bool bInclude = false; //포함,제외 관련 검사일 경우.
 
             string sTemp = sStudy.Trim().ToUpper();
             // Punctuation becomes a space in the study text, so "CT-CHEST" splits into the words
@@ -223,7 +223,7 @@ namespace dorvevia.basic.dicom
             // this always holds.
             if (n.Equals(IncludeList.Count))
             {
-                b1 = true;
+                bInclude = true;
 
                 // Exclusion starts as passing and fails on the first excluded word found in the
                 // study.
@@ -250,24 +250,24 @@ namespace dorvevia.basic.dicom
                 }
             }
 
-            if (b1 && rcEx)
+            if (bInclude && rcEx)
             {
-                bool b5 = false;
-                bool b6 = false;
+                bool bPriceLt = false;
+                bool bPriceGt = false;
 
                 // Zero disables each price bound; both bounds are strict, e.g. PriceGt 1000 and
                 // PriceLt 5000 accept 1001 to 4999.
                 if (this.PriceLt.Equals(0) || nPrice < PriceLt)
                 {
-                    b5 = true;
+                    bPriceLt = true;
                 }
 
                 if (this.PriceGt.Equals(0) || nPrice > PriceGt)
                 {
-                    b6 = true;
+                    bPriceGt = true;
                 }
 
-                if (b5 && b6)
+                if (bPriceLt && bPriceGt)
                 {
                      // BodypartCode is compared as stored, with no upper-casing or stripping, so
                      // it only matches if already saved in that form.

@@ -97,15 +97,15 @@ namespace dorvevia.basic.Data.MongoDB
                 var db = DBClient.GetDatabase(sDatabase);
                 var coll = db.GetCollection<BsonDocument>(sCollection);
 
-                var lst2 = coll.Find(sFilter).Sort(sSort).ToList();
+                var lstBson = coll.Find(sFilter).Sort(sSort).ToList();
 
                 if(eReturnStyle.Equals(enReturnStyle.Json))
                 {
                     List<Newtonsoft.Json.Linq.JObject> lstJson = new List<Newtonsoft.Json.Linq.JObject>();
                     var settings = new global::MongoDB.Bson.IO.JsonWriterSettings { OutputMode = global::MongoDB.Bson.IO.JsonOutputMode.Strict };
-                    for (int i = 0; i < lst2.Count; i++)
+                    for (int i = 0; i < lstBson.Count; i++)
                     {
-                        string sJson = lst2[i].ToJson<BsonDocument>(settings);
+                        string sJson = lstBson[i].ToJson<BsonDocument>(settings);
                         Newtonsoft.Json.Linq.JObject ojson = Newtonsoft.Json.Linq.JObject.Parse(sJson);
                         lstJson.Add(ojson);
                     }
@@ -116,7 +116,7 @@ namespace dorvevia.basic.Data.MongoDB
                 else
                 {
                     ret.ValueStyle = CResult.enValueStyle.ListBson;
-                    ret.Value = lst2;
+                    ret.Value = lstBson;
                 }
             }
             catch (Exception ex)
