@@ -46,8 +46,7 @@ namespace dorvevia.cysania
         #region private static MongoClient GetMongoClient()
         private static MongoClient GetMongoClient()
         {
-            MongoClient client = new MongoClient(MongoDbConnString);
-            return client;
+            return new MongoClient(MongoDbConnString);
         }
         #endregion
 
@@ -57,8 +56,7 @@ namespace dorvevia.cysania
             // A new MongoClient is created on every call.
             var client = GetMongoClient();
             var database = client.GetDatabase(MongoDataBasName);
-            var coll = database.GetCollection<BsonDocument>(GetCollectionSring(eCollection));
-            return coll;
+            return database.GetCollection<BsonDocument>(GetCollectionSring(eCollection));
         }
         #endregion
 
