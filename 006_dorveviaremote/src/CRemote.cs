@@ -107,15 +107,11 @@ namespace dorvevia.remote
 
 		private CResult GetDataExt(string sSqlCode, int nSqlNo, params string[] asArgs)
 		{
-			CResult oReturn = new CResult();
-			oReturn = dorvevia.basic.Data.MySQL.CMySQL.GetData(sSqlCode, nSqlNo, asArgs);
-			return oReturn;
+			return dorvevia.basic.Data.MySQL.CMySQL.GetData(sSqlCode, nSqlNo, asArgs);
 		}
 		private CResult SetDataExt(string sSqlCode, int nSqlNo, params string[] asArgs)
 		{
-			CResult oReturn = new CResult();
-			oReturn = dorvevia.basic.Data.MySQL.CMySQL.SetData(sSqlCode, nSqlNo, asArgs);
-			return oReturn;
+			return dorvevia.basic.Data.MySQL.CMySQL.SetData(sSqlCode, nSqlNo, asArgs);
 		}
 
 		private bool isSession(string sKey)
