@@ -87,7 +87,7 @@ namespace SydeVo
             }
 
             // DoEvents repaints the label while the caller keeps the UI thread busy, as in the
-            // long copy loop in button1_Click.
+            // long copy loop in QueueUnsentCaltetiaStudies.
             System.Windows.Forms.Application.DoEvents();
         }
 
@@ -213,7 +213,7 @@ namespace SydeVo
 
             return rst;
         }
-        private void button1_Click(object sender, EventArgs e)
+        private void QueueUnsentCaltetiaStudies(object sender, EventArgs e)
         {
             Hashtable htJson = new Hashtable();
             String[] result = System.IO.File.ReadAllLines("CALTETIA_SentFilm.txt");
@@ -631,10 +631,10 @@ namespace SydeVo
             MessageBox.Show(string.Format("{0:#,##0} : {1:#,##0}MB", lCount, lTotal / 1024 / 1024));
             JobAssist.ShowResult(rst);
         }
-        private void button1_1_Click(object sender, EventArgs e)
+        private void button1_Click(object sender, EventArgs e)
         {
         }
-        private void AAA()
+        private void ExtractRequestFields()
         {
             string s = System.IO.File.ReadAllText(@"D:\aaa.txt");
             int iStart = 0;
@@ -677,13 +677,13 @@ namespace SydeVo
                 iT2 = s.IndexOf("\"", iT1 + sFindT.Length);
                 string studyDescription = s.Substring(iT1 + sFindT.Length, iT2 - (iT1 + sFindT.Length));
 
-                // Fields are joined with "___" in the order that ABC splits and indexes.
+                // Fields are joined with "___" in the order that MatchRequestsToStudies splits and indexes.
                 sLog += string.Format("{0}___{1}___{2}___{3}___{4}\r\n", requestId, studyInstanceUID, modality, patientID, studyDescription);
 
                 iStart = iT2 + 2;
             }
         }
-        private void ABC()
+        private void MatchRequestsToStudies()
         {
             DataTable dt = new DataTable();
 
@@ -715,13 +715,13 @@ namespace SydeVo
                             int iYes = 0;
                             int iHasTwo = 0;
                             int iHasMore = 0;
-                            for (int iAAA = 0; iAAA < sl.Length; iAAA++)
+                            for (int iLine = 0; iLine < sl.Length; iLine++)
                             {
                                 // The fields are requestId, studyInstanceUID, modality, patientID
-                                // and description, in the layout AAA writes. RemoveEmptyEntries
+                                // and description, in the layout ExtractRequestFields writes. RemoveEmptyEntries
                                 // drops empty fields, so a record with an empty field has fewer
                                 // than five parts and is reported as an error.
-                                string[] sData = sl[iAAA].Split(new string[] { "___" }, StringSplitOptions.RemoveEmptyEntries);
+                                string[] sData = sl[iLine].Split(new string[] { "___" }, StringSplitOptions.RemoveEmptyEntries);
                                 if (sData.Length == 5)
                                 {
                                     // Single quotes are doubled so that values containing a quote
@@ -732,7 +732,7 @@ namespace SydeVo
                                         iNone++;
                                         // none.txt is appended to as well, so it keeps lines from
                                         // earlier runs.
-                                        System.IO.File.AppendAllText(Application.StartupPath + @"\none.txt", sl[iAAA] + "\r\n");
+                                        System.IO.File.AppendAllText(Application.StartupPath + @"\none.txt", sl[iLine] + "\r\n");
                                     }
                                     else if (dr1.Length == 1)
                                     {
