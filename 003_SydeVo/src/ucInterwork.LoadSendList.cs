@@ -422,13 +422,13 @@ namespace SydeVo
                                                 #region "X-Ray"
                                                 if (esserFiles.Count() > 0)
                                                 {
-                                                    // Despite its name, this list holds the files whose
+                                                    // This list holds the files whose
                                                     // third underscore-separated part does not start
                                                     // with "0000". Any such file marks the study as a
                                                     // data error. A name with fewer than two underscores
                                                     // throws here.
-                                                    var noDateFiles = esserFiles.Where(x => !x.Split('_')[2].Substring(0, 4).CompareTo("0000").Equals(0)).ToList();
-                                                    if (noDateFiles.Count() > 0)
+                                                    var datedFiles = esserFiles.Where(x => !x.Split('_')[2].Substring(0, 4).CompareTo("0000").Equals(0)).ToList();
+                                                    if (datedFiles.Count() > 0)
                                                     {
                                                         ret.AddError("DBError", "chart=" + sKey2 + ",filename(studydate)=" + sKey1);
                                                     }
@@ -452,7 +452,7 @@ namespace SydeVo
                                                             SysArray[5] = new byte[] { 0x42, 0x4D };
 
                                                             tmpFs.Close();
-                                                            bool flag = false;
+                                                            bool bImageFile = false;
                                                             foreach (byte[] sysChk in SysArray)
                                                             {
                                                                 // Take limits the comparison to each signature's own
@@ -460,12 +460,12 @@ namespace SydeVo
                                                                 // bytes to match.
                                                                 if (sysChk.SequenceEqual(FileDateHeader.Take(sysChk.Length)))
                                                                 {
-                                                                    flag = true;
+                                                                    bImageFile = true;
                                                                     break;
                                                                 }
                                                             }
 
-                                                            if (flag)
+                                                            if (bImageFile)
                                                             {
                                                                 string sOriginFile = filePath;
                                                                 string filename2 = fi.Name;

@@ -133,7 +133,7 @@ namespace SydeVo
                                     JobAssist.ShowResult(rr);
                                 }
 
-                                List<int> deletes = new List<int>();
+                                List<int> keepRows = new List<int>();
                                 // This is the cutoff for earlier studies: one hour before the
                                 // request study, as a yyyyMMddHHmmss number so times compare as
                                 // integers. A request study at 10:30 keeps only history studies
@@ -181,7 +181,7 @@ namespace SydeVo
                                                 // history rows, never to the request study itself.
                                                 if (!sentSUIDs.Contains(studyUID))
                                                 {
-                                                    deletes.Add(i);
+                                                    keepRows.Add(i);
                                                     iCount += 1;
                                                 }
                                                 else
@@ -194,14 +194,14 @@ namespace SydeVo
 
                                 }
                                 
-                                // The list named deletes actually holds the row indexes to keep;
+                                // The list keepRows holds the row indexes to keep;
                                 // every other row is removed here. Walking from the last index
                                 // down keeps the lower indexes valid while rows are removed. If no
                                 // row matched, the table ends up empty and no history study is
                                 // queued.
                                 for (int i = dt.Rows.Count - 1; i >= 0; i--)
                                 {
-                                    if (!deletes.Contains(i))
+                                    if (!keepRows.Contains(i))
                                     {
                                         dt.Rows.RemoveAt(i);
                                         dt.AcceptChanges();
@@ -233,17 +233,17 @@ namespace SydeVo
                                 // daytime.
                                 if (Properties.Settings.Default.UseNighttimeRequest)
                                 {
-                                    CResult test = new CResult();
+                                    CResult rNight = new CResult();
                                     NameValueCollection sec = new NameValueCollection();
                                     DateTime now = DateTime.Now;
                                     string time = now.ToString("yyyyMMddHHmm");
                                     sec.Add("time", time);
                                     sec.Add("token", JobAssist.ServerToken);
-                                    test = JobAssist.GetServerValue("URL_IS_NIGHTTIME", sec);
+                                    rNight = JobAssist.GetServerValue("URL_IS_NIGHTTIME", sec);
 
-                                    if (test.IsSucceed)
+                                    if (rNight.IsSucceed)
                                     {
-                                        if (test.Data.ToString() == "true")
+                                        if (rNight.Data.ToString() == "true")
                                         {
                                             if (strRemoteStatus == "")
                                             {

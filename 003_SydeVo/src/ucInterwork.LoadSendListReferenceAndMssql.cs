@@ -76,8 +76,8 @@ namespace SydeVo
                     // again.
                     if (!lstSentSUIDs.Contains(sTechStudyUID))
                     {
-                        string techkeycd = dr["0008,0020"].ToString(); //검사일
-                        string techlaterality = dr["0008,0030"].ToString(); //검사시간
+                        string techstudydate = dr["0008,0020"].ToString(); //검사일
+                        string techstudytime = dr["0008,0030"].ToString(); //검사시간
                         string techpid = dr["0010,0020"].ToString(); //환자번호
                         string techorderinfo = dr["0008,0050"].ToString(); //검사번호
                         string techstudyuid = dr["0020,000D"].ToString(); //Studyuid
@@ -96,7 +96,7 @@ namespace SydeVo
                                 // "20170321||093000||...", sorting the strings orders them by
                                 // study date and time. Fields must not contain "||", because the
                                 // record is split on that separator.
-                                string sList = string.Format("{0}||{1}||{2}||{3}||{4}", techkeycd, techlaterality, techpid, techorderinfo, techstudyuid);
+                                string sList = string.Format("{0}||{1}||{2}||{3}||{4}", techstudydate, techstudytime, techpid, techorderinfo, techstudyuid);
                                 lstList.Add(sList);
                             }
                         }
@@ -127,15 +127,15 @@ namespace SydeVo
                     for (int i = lstList.Count - 1; i >= 0; i--) //내림차순 정렬이니까 최근것 부터
                     {
                         string[] arr = lstList[i].Split(new string[] { "||" }, StringSplitOptions.None);
-                        string techkeycd = arr[0];
-                        string techlaterality = arr[1];
+                        string techstudydate = arr[0];
+                        string techstudytime = arr[1];
                         string techpid = arr[2];
                         string techorderinfo = arr[3];
                         string techstudyuid = arr[4];
 
                         // This key uses the same date-plus-time form as the requested study, so
                         // the two numbers compare in time order.
-                        long lTechOrderTime = long.Parse(techkeycd + techlaterality);
+                        long lTechOrderTime = long.Parse(techstudydate + techstudytime);
                         // Only studies at or before the requested study are used as references. A
                         // study with an equal key is kept.
                         if (lStuTime < lTechOrderTime) //검사시간보다 높은것이 오면 Skip
@@ -151,8 +151,8 @@ namespace SydeVo
                             NameValueCollection sendData = new NameValueCollection();
                             sendData.Add("H2KEY1", techpid);
                             sendData.Add("H2KEY5", techorderinfo);
-                            sendData.Add("H2KEY6", techkeycd);
-                            sendData.Add("H2KEY7", techlaterality);
+                            sendData.Add("H2KEY6", techstudydate);
+                            sendData.Add("H2KEY7", techstudytime);
                             sendData.Add("H2KEY9", "S"); //제품만 참조
                             sendData.Add("H2PATH", sOutFolder);
                             sendData.Add("H2PTIO", "O"); //Outbound

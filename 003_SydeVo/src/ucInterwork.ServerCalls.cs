@@ -106,7 +106,7 @@ namespace SydeVo
                 if (content != null)
                 {
                     var readTask = content.ReadAsStringAsync();
-                    string po = readTask.Result;
+                    string sBody = readTask.Result;
                 }
 
                 result.Dispose();
