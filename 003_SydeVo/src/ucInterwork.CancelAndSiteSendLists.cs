@@ -572,18 +572,12 @@ namespace SydeVo {
         }
 
         private RemoteClass.CResult LoadSendList_TechheimOracle() {
-	        RemoteClass.CResult cResult = new RemoteClass.CResult();
-
-	        string[] strFieldArr = null;
-
-	        strFieldArr = Properties.Settings.Default.Test_SendListField.Split( ',' );
+	        string[] strFieldArr = Properties.Settings.Default.Test_SendListField.Split( ',' );
 	        // SendList is reset to an empty table with the configured fields before the Galrovia
 	        // load fills it.
 	        JobAssist.SendList = JobAssist.SendListInit( strFieldArr );
 
-	        cResult = LoadSendList_GalroviaOracle2( true, "", "", "", "", "" );
-
-	        return cResult;
+	        return LoadSendList_GalroviaOracle2( true, "", "", "", "", "" );
         }
     }
 }

@@ -701,7 +701,7 @@ namespace SydeVo
 																command.Parameters.Add(paramReturn);
 																command.Parameters.Add(new OracleParameter("P_USER", OracleDbType.Varchar2, sApproverLicenseNo, ParameterDirection.Input));
 
-																int ft1 = command.ExecuteNonQuery();
+																command.ExecuteNonQuery();
 																iExist = int.Parse(paramReturn.Value.ToString());
 															}
 															catch (Exception ex)
@@ -728,7 +728,7 @@ namespace SydeVo
 																	command.Parameters.Add(new OracleParameter("P_OUT", OracleDbType.Varchar2, ParameterDirection.Output));
 																	command.Parameters["P_OUT"].Size = 10;
 
-																	int ft2 = command.ExecuteNonQuery();
+																	command.ExecuteNonQuery();
 																}
 																catch (Exception ex)
 																{
@@ -823,7 +823,7 @@ namespace SydeVo
 															command.Parameters.Add(new OracleParameter("P_OUT", OracleDbType.Varchar2, ParameterDirection.Output));
 															command.Parameters["P_OUT"].Size = 100;
 
-															int ft3 = command.ExecuteNonQuery();
+															command.ExecuteNonQuery();
 														}
 														catch (Exception ex)
 														{
@@ -1523,7 +1523,7 @@ namespace SydeVo
 													if (_bWritten)
 													{
 														string _sArg = string.Format("{0} {1} {2}", _sKey, sApproverLicenseNo, _sKey);
-														bool _b = RunXrayExportApp(_sArg);
+														RunXrayExportApp(_sArg);
 
 														isSucceed = true;
 													}

@@ -586,7 +586,7 @@ namespace SydeVo
                                                                         // CreateDicomFile receives the male and female flags
                                                                         // separately. When sex is neither value, both are
                                                                         // false.
-                                                                        ucCreateDcm.CreateDicomFile(sFolder, sToFile, "1", sSTUDYDATE, sDiag, sPTNM2, sKey2, sPABD, (sPAS.CompareTo("남성").Equals(0) ? true : false), (sPAS.CompareTo("여성").Equals(0) ? true : false), modality);
+                                                                        ucCreateDcm.CreateDicomFile(sFolder, sToFile, "1", sSTUDYDATE, sDiag, sPTNM2, sKey2, sPABD, sPAS.CompareTo("남성").Equals(0), sPAS.CompareTo("여성").Equals(0), modality);
                                                                     }
                                                                     catch (Exception ex)
                                                                     {

@@ -196,8 +196,7 @@ namespace SydeVo
                                 // there still get copied.
                                 try
                                 {
-                                    string sID = strKey1;
-                                    bool bExceed = RunXrayExportApp(sID);
+                                    RunXrayExportApp(strKey1);
                                 }
                                 catch (Exception ex)
                                 {

@@ -233,13 +233,12 @@ namespace SydeVo
                                 // daytime.
                                 if (Properties.Settings.Default.UseNighttimeRequest)
                                 {
-                                    CResult rNight = new CResult();
                                     NameValueCollection sec = new NameValueCollection();
                                     DateTime now = DateTime.Now;
                                     string time = now.ToString("yyyyMMddHHmm");
                                     sec.Add("time", time);
                                     sec.Add("token", JobAssist.ServerToken);
-                                    rNight = JobAssist.GetServerValue("URL_IS_NIGHTTIME", sec);
+                                    CResult rNight = JobAssist.GetServerValue("URL_IS_NIGHTTIME", sec);
 
                                     if (rNight.IsSucceed)
                                     {
@@ -302,7 +301,7 @@ namespace SydeVo
                                                 cmds.CommandType = CommandType.StoredProcedure;
                                                 cmds.Parameters.Add(new OracleParameter("P_StudyInfoID", OracleDbType.Int32, int.Parse(key1), ParameterDirection.Input));
                                                 cmds.Parameters.Add(new OracleParameter("P_RemoteStatus", OracleDbType.Varchar2, "X", ParameterDirection.Input));
-                                                var result = cmds.ExecuteNonQuery();
+                                                cmds.ExecuteNonQuery();
                                             }
                                             catch (Exception ex)
                                             {

@@ -198,17 +198,12 @@ namespace SydeVo
         /// <returns></returns>
         private CResult LoadSendList_TechheimMssql()
         {
-            CResult cResult = new CResult();
-            string[] arrHeader = null;
-            arrHeader = Properties.Settings.Default.Test_SendListField.Split(',');
+            string[] arrHeader = Properties.Settings.Default.Test_SendListField.Split(',');
             JobAssist.SendList = JobAssist.SendListInit(arrHeader);
 
             // The send list is rebuilt from the configured field names before each load, so every
             // run starts with an empty list.
-            cResult = LoadSendList_GalroviaMssql2(true, "", "", "", "", "");
-
-
-            return cResult;
+            return LoadSendList_GalroviaMssql2(true, "", "", "", "", "");
         }
         /// <summary>
         /// DB에서 영상바이너리, 파일
@@ -680,15 +675,10 @@ namespace SydeVo
         #region Old
         private CResult LoadSendList_TechheimMssqlOld()
         {
-            CResult cResult = new CResult();
-            string[] arrHeader = null;
-            arrHeader = Properties.Settings.Default.Test_SendListField.Split(',');
+            string[] arrHeader = Properties.Settings.Default.Test_SendListField.Split(',');
             JobAssist.SendList = JobAssist.SendListInit(arrHeader);
 
-            cResult = LoadSendList_GalroviaMssqlOld2(true, "", "", "", "", "");
-
-
-            return cResult;
+            return LoadSendList_GalroviaMssqlOld2(true, "", "", "", "", "");
 
         }
         #endregion

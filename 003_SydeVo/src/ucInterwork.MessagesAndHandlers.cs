@@ -278,7 +278,7 @@ namespace SydeVo
                 {
                     for (int i = 0; i < lstCV3.Count; i++)
                     {
-                        string sID = lstCV3[i].ToString();
+                        string sID = lstCV3[i];
                         DataTable dt = new DataTable();
                         OracleDataAdapter da = new OracleDataAdapter("SELECT * FROM StudyInformation Where OID=:OID", conn);
                         da.SelectCommand.Parameters.Add(new OracleParameter("OID", sID));
