@@ -1,6 +1,6 @@
 -- ELTERA target (Target=ELTERA, also written KAHP): the hospital's exams that LoadResult writes an approved opinion
 -- to through the Oracle stand-in, found by the accession number kept in the wait list. The SQL_* settings of
--- 003_SydeVo/Agent_Setting.ELTERA.ini: SQL_SelPacsList1 the exam's date and person (JDATE, JUMIN), SQL_SelPacsList2
+-- SydeVo/Agent_Setting.ELTERA.ini: SQL_SelPacsList1 the exam's date and person (JDATE, JUMIN), SQL_SelPacsList2
 -- their exams (CORPCODE, SEQNO), SQL_SelPacsList3 and SQL_DelPacsList1 an earlier result, SQL_InsPacsList1 one
 -- result line. The sample exam is the study that README's archive holds (accession ACC1).
 CREATE TABLE IF NOT EXISTS eltera_exam (

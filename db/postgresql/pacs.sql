@@ -1,5 +1,5 @@
 -- PACS study list that the request list (ucRequestList) reads through ODBC for the PacsPlus target;
--- the SQL_SelPacsList* settings in 003_SydeVo/Agent_Setting.PacsPlus.ini select from it.
+-- the SQL_SelPacsList* settings in SydeVo/Agent_Setting.PacsPlus.ini select from it.
 CREATE TABLE IF NOT EXISTS pacs_study (
     studykey        varchar(64) PRIMARY KEY,
     studyinsuid     varchar(64) NOT NULL,
