@@ -811,8 +811,7 @@ namespace SydeVo
         #region [LoadAccDB]   데이타베이스에서 쿼리를 읽어드림.
         public static CResult LoadAccDB(String sKind, params String[] args)
         {
-            CResult ret = new CResult();
-            ret = GetSql(sKind, args);
+            CResult ret = GetSql(sKind, args);
 
             if (ret.IsSucceed)
             {
@@ -860,8 +859,7 @@ namespace SydeVo
         #region [SaveAccDB]
         public static CResult SaveAccDB(String sKind, params String[] args)
         {
-            CResult ret = new CResult();
-            ret = GetSql(sKind, args);
+            CResult ret = GetSql(sKind, args);
 
             if (ret.IsSucceed)
             {
@@ -1064,8 +1062,7 @@ namespace SydeVo
         #region [GetData] Remote 데이타베이스에서 쿼리를 읽어드림.
         public static CResult GetData(String sKind, params String[] asArgs)
         {
-            CResult cReturn = new CResult();
-            cReturn = GetSql(sKind, asArgs);
+            CResult cReturn = GetSql(sKind, asArgs);
             if (cReturn.IsSucceed)
             {
                 String sSql = cReturn.Data.ToString();
@@ -1151,8 +1148,7 @@ namespace SydeVo
         #region [SetData] Remote 데이타베이스에 쿼리를 실행함. (저장, 생성, 변경)
         public static CResult SetData(String sKind, params String[] asArgs)
         {
-            CResult cReturn = new CResult();
-            cReturn = GetSql(sKind, asArgs);
+            CResult cReturn = GetSql(sKind, asArgs);
             if (cReturn.IsSucceed)
             {
                 String sSql = cReturn.Data.ToString();
@@ -1268,8 +1264,7 @@ namespace SydeVo
         #region [LoadLocalDB]   LOCAL 데이타베이스에서 쿼리를 읽어드림.
         public static CResult LoadLocalDB(String sKind, params String[] args)
         {
-            CResult ret = new CResult();
-            ret = GetSql(sKind, args);
+            CResult ret = GetSql(sKind, args);
 
             if (ret.IsSucceed)
             {
@@ -1285,8 +1280,7 @@ namespace SydeVo
 
         public static CResult SaveLocalDB(String sKind, params String[] args)
         {
-            CResult ret = new CResult();
-            ret = GetSql(sKind, args);
+            CResult ret = GetSql(sKind, args);
 
             if (ret.IsSucceed)
             {
