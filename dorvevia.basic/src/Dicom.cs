@@ -88,9 +88,7 @@ namespace dorvevia.basic
 
 		public CResult SetFile(string sFile, UInt16 nGroup , UInt16 nElement, string sAddTagValue)
         {
-			CResult ret = new CResult();
-
-			ret = h2dicom.GetDicomFile(sFile);
+			CResult ret = h2dicom.GetDicomFile(sFile);
 
 			if (ret.IsSucceed)
 			{
