@@ -475,7 +475,7 @@ namespace SydeVo
                             {
                                 // Study date and time are sent as one value with a single space
                                 // between them.
-                                string sBod = c["STUDYDATE"].Value.ToString() + " " + c["STUDYTIME"].Value.ToString();
+                                string sStudyDateTime = c["STUDYDATE"].Value.ToString() + " " + c["STUDYTIME"].Value.ToString();
                                 string sPName = c["PKNAME"].Value.ToString();
                                 string sPBirth = c["PBIRTHDATETIME"].Value.ToString();
                                 string sPSex = c["PSEX"].Value.ToString();
@@ -487,7 +487,7 @@ namespace SydeVo
                                 // For Vatech, the CC cell goes in the slot that other targets use
                                 // for the study description, followed by five extra patient and
                                 // study values.
-                                oXResult = JobAssist.SaveAccDB("SQL_InsUnique", new string[] { sStudyKey, sRequest, sEMGYN, sCC, sCoCT, sPatID, sInOutCode, "", sBod, sPName, sPBirth, sPSex, sPAge });
+                                oXResult = JobAssist.SaveAccDB("SQL_InsUnique", new string[] { sStudyKey, sRequest, sEMGYN, sCC, sCoCT, sPatID, sInOutCode, "", sStudyDateTime, sPName, sPBirth, sPSex, sPAge });
                             }
                             else if (JobAssist.GetTarget() == JobAssist.enTarget.PacsPlusV5141)
                             {
