@@ -25,7 +25,7 @@ namespace SydeVo
             this.tbarbInterwork = new System.Windows.Forms.ToolStripButton();
             this.tbarbCStore = new System.Windows.Forms.ToolStripButton();
             this.tbarbFolderWatcher = new System.Windows.Forms.ToolStripButton();
-            this.tbarbNoticeServer = new System.Windows.Forms.ToolStripButton();
+            this.tbarbLogServer = new System.Windows.Forms.ToolStripButton();
             this.tbarbCreateDcm = new System.Windows.Forms.ToolStripButton();
             this.tbarbRequestList = new System.Windows.Forms.ToolStripButton();
             this.tbarbReadList = new System.Windows.Forms.ToolStripButton();
@@ -35,7 +35,7 @@ namespace SydeVo
             this.tbardLab = new System.Windows.Forms.ToolStripDropDownButton();
             this.tbarbTestTable = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
-            this.tbarbFolderReceive = new System.Windows.Forms.ToolStripMenuItem();
+            this.tbarbNoticeServer = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItem3 = new System.Windows.Forms.ToolStripSeparator();
             this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripSeparator();
             this.tbarbForcequit = new System.Windows.Forms.ToolStripMenuItem();
@@ -74,7 +74,7 @@ namespace SydeVo
             this.tbarbInterwork,
             this.tbarbCStore,
             this.tbarbFolderWatcher,
-            this.tbarbNoticeServer,
+            this.tbarbLogServer,
             this.tbarbCreateDcm,
             this.tbarbRequestList,
             this.tbarbReadList,
@@ -151,16 +151,16 @@ namespace SydeVo
             this.tbarbFolderWatcher.Text = "폴더감시";
             this.tbarbFolderWatcher.Click += new System.EventHandler(this.ToolStrip_Click);
             // 
-            // tbarbNoticeServer
+            // tbarbLogServer
             // 
-            this.tbarbNoticeServer.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-            this.tbarbNoticeServer.Image = ((System.Drawing.Image)(resources.GetObject("tbarbNoticeServer.Image")));
-            this.tbarbNoticeServer.ImageTransparentColor = System.Drawing.Color.Magenta;
-            this.tbarbNoticeServer.Name = "tbarbNoticeServer";
-            this.tbarbNoticeServer.Size = new System.Drawing.Size(59, 22);
-            this.tbarbNoticeServer.Tag = "LOGSERVER";
-            this.tbarbNoticeServer.Text = "로그서버";
-            this.tbarbNoticeServer.Click += new System.EventHandler(this.ToolStrip_Click);
+            this.tbarbLogServer.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.tbarbLogServer.Image = ((System.Drawing.Image)(resources.GetObject("tbarbLogServer.Image")));
+            this.tbarbLogServer.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this.tbarbLogServer.Name = "tbarbLogServer";
+            this.tbarbLogServer.Size = new System.Drawing.Size(59, 22);
+            this.tbarbLogServer.Tag = "LOGSERVER";
+            this.tbarbLogServer.Text = "로그서버";
+            this.tbarbLogServer.Click += new System.EventHandler(this.ToolStrip_Click);
             // 
             // tbarbCreateDcm
             // 
@@ -228,7 +228,7 @@ namespace SydeVo
             this.tbardLab.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.tbarbTestTable,
             this.toolStripMenuItem1,
-            this.tbarbFolderReceive,
+            this.tbarbNoticeServer,
             this.toolStripMenuItem3,
             this.toolStripMenuItem2,
             this.tbarbForcequit});
@@ -257,13 +257,13 @@ namespace SydeVo
             this.toolStripMenuItem1.Text = "SqlView";
             this.toolStripMenuItem1.Click += new System.EventHandler(this.ToolStrip_Click);
             // 
-            // tbarbFolderReceive
+            // tbarbNoticeServer
             // 
-            this.tbarbFolderReceive.Name = "tbarbFolderReceive";
-            this.tbarbFolderReceive.Size = new System.Drawing.Size(138, 22);
-            this.tbarbFolderReceive.Tag = "NOTICESERVER";
-            this.tbarbFolderReceive.Text = "알림서버";
-            this.tbarbFolderReceive.Click += new System.EventHandler(this.ToolStrip_Click);
+            this.tbarbNoticeServer.Name = "tbarbNoticeServer";
+            this.tbarbNoticeServer.Size = new System.Drawing.Size(138, 22);
+            this.tbarbNoticeServer.Tag = "NOTICESERVER";
+            this.tbarbNoticeServer.Text = "알림서버";
+            this.tbarbNoticeServer.Click += new System.EventHandler(this.ToolStrip_Click);
             // 
             // toolStripMenuItem3
             // 
@@ -444,9 +444,9 @@ namespace SydeVo
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
         private System.Windows.Forms.ToolStripButton toolStripButton1;
         private System.Windows.Forms.ToolStripButton tbarbFolderWatcher;
-        private System.Windows.Forms.ToolStripMenuItem tbarbFolderReceive;
+        private System.Windows.Forms.ToolStripMenuItem tbarbNoticeServer;
         private System.Windows.Forms.ToolStripSeparator toolStripMenuItem2;
-        private System.Windows.Forms.ToolStripButton tbarbNoticeServer;
+        private System.Windows.Forms.ToolStripButton tbarbLogServer;
         private System.Windows.Forms.ToolStripButton tbarbCreateDcm;
         private System.Windows.Forms.ToolStripButton tbarbRequestList;
         private System.Windows.Forms.ToolStripButton tbarbLogin;

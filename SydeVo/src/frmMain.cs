@@ -724,10 +724,10 @@ namespace SydeVo
                                 {
                                     case "INTERWORK": this.tbarbInterwork.Visible = true; break;
                                     case "FILEWATCHER": this.tbarbFolderWatcher.Visible = true; break;
-                                    case "LOGSERVER": this.tbarbNoticeServer.Visible = true; break;
+                                    case "LOGSERVER": this.tbarbLogServer.Visible = true; break;
                                     case "CREATEDCM": this.tbarbCreateDcm.Visible = true; break;
                                     case "REQUESTLIST": this.tbarbRequestList.Visible = true; break;
-                                    case "NOTICESERVER": this.tbarbFolderReceive.Visible = true; break;
+                                    case "NOTICESERVER": this.tbarbNoticeServer.Visible = true; break;
                                     case "READLIST": this.tbarbReadList.Visible = true; break;
                                     case "SELECTSCU": this.tbarbSelectScu.Visible = true; break;
                                     case "GATEWAY": this.tbarbCStore.Visible = true; break;
@@ -745,10 +745,10 @@ namespace SydeVo
                     tbars2.Visible = false; // 조회버튼 分割線
                     tbarbLogout.Visible = false;
                     tbarbFolderWatcher.Visible = false; // 파일감시
-                    tbarbNoticeServer.Visible = false;
+                    tbarbLogServer.Visible = false;
                     tbarbCreateDcm.Visible = false; // 의뢰문서생성
                     tbarbRequestList.Visible = false;
-                    tbarbFolderReceive.Visible = false;
+                    tbarbNoticeServer.Visible = false;
                     tbarbInterwork.Visible = false; // 연동
                     tbarbReadList.Visible = false;
                     tbarbSelectScu.Visible = false;
